@@ -1,0 +1,9 @@
+using System;
+
+namespace Nordemex.Report
+{
+    /// <summary>
+    /// Type of target (path/device) for generating request
+    /// </summary>
+    public enum TargetType : int { Unset = 0, Printer = 2, Email = 16, Sms = 32 };
+}

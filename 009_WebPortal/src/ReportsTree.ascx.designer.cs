@@ -1,0 +1,7 @@
+namespace WebPortal
+{
+    public partial class ReportsTree
+    {
+        protected global::WebCore.ReportTree treeMain;
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using WebCore;
+
+namespace WebPortal
+{
+    public class ToolBar : UserControl
+    {
+        protected Panel ToolBarPanel;
+        protected HyperLink HomeLink;
+        protected HyperLink ReloadLink;
+        protected HyperLink LogoutLink;
+        protected HyperLink HyperLink1;
+        protected HyperLink HyperLink2;
+        protected HyperLink HyperLink3;
+
+        protected static bool useSkin
+        {
+            get
+            {
+                String empireImages = AppSettingsProxy.Instance["showImageBkg"];
+                if (empireImages.Length > 0)
+                {
+                    Int32 showEmpireNumber = Int32.Parse(empireImages);
+                    return showEmpireNumber == 1;
+                }
+                return true;
+            }
+        }
+
+        public void ShowNavLinks()
+        {
+            // Logout link:
+            if (!PortalDataManager.IsNeedAuth() || (PortalDataManager.IsNeedAuth() && !PortalDataManager.IsLoggedIn()))
+            {
+                LogoutLink.Visible = false;
+            }
+
+            // Home link:
+            if (DRWeb.GetPageName() != "main.aspx")
+            {
+                HomeLink.Visible = true;
+            }
+            else
+            {
+                HomeLink.Visible = false;
+            }
+
+            // Reload link:
+            ReloadLink.Visible = true;
+
+            // Tool bar panel:
+            ToolBarPanel.Visible = true;
+        }
+
+        public void HideNavLInks()
+        {
+            // Tool bar panel:
+            ToolBarPanel.Visible = false;
+
+            // Individual settings:
+            LogoutLink.Visible = false;
+            HomeLink.Visible = false;
+            ReloadLink.Visible = false;
+        }
+
+        public void HomeLinkVisibity(Boolean visible)
+        {
+            HomeLink.Visible = visible;
+        }
+    }
+}

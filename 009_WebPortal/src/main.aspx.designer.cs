@@ -1,0 +1,7 @@
+namespace WebPortal
+{
+    public partial class main
+    {
+        protected TreeBrowser treeBrowser;
+    }
+}
