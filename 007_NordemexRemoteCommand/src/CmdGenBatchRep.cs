@@ -56,7 +56,7 @@ namespace Nordemex.RemoteCommand
                 if (value == null)
                 {
                     m_itemList.Items.Clear();
-                    m_itemList.DsType = DataSourceType.INVALID;
+                    m_itemList.DsType = DataSourceType.Invalid;
                     m_itemList.DsName = "";
                 }
                 else
@@ -76,10 +76,10 @@ namespace Nordemex.RemoteCommand
             Type = CmdType.GenBatch;
             OpType = OperationType.Invalid;
 
-            m_nGenRequestSource = GenRequestSource.NONE;
+            m_nGenRequestSource = GenRequestSource.Unset;
 
-            // HTML is the default format; the target mask keeps its enum default value of 0.
-            m_FormatMask = FormatType.HTML;
+            // Web (HTML) is the default format; the target mask keeps its enum default value of 0.
+            m_FormatMask = FormatType.Web;
             m_iBatchCnt = 0;
             m_strRepName = "";
             m_strInstName = "";
@@ -159,19 +159,19 @@ namespace Nordemex.RemoteCommand
 
             int std_param_int = reader.ReadInt32();
 
-            // Only the GENERATE_DIRECT, HTML and MHTML bits are taken over; any other bit in the
+            // Only the GenerateDirect, Web (HTML) and Mhtml bits are taken over; any other bit in the
             // int is dropped.
-            m_FormatMask = FormatType.NONE;
-            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.GENERATE_DIRECT);
-            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.HTML);
-            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.MHTML);
+            m_FormatMask = FormatType.Unknown;
+            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.GenerateDirect);
+            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.Web);
+            m_FormatMask = m_FormatMask | (FormatType)(std_param_int & (int)FormatType.Mhtml);
 
-            // Target flags are picked from the same int; only REDIRECT_WEB, SINK_FILE and PRINT
+            // Target flags are picked from the same int; only Web, File and Printer
             // survive.
-            m_TargetMask = TargetType.NONE;
-            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.REDIRECT_WEB);
-            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.SINK_FILE);
-            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.PRINT);
+            m_TargetMask = TargetType.Unset;
+            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.Web);
+            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.File);
+            m_TargetMask = m_TargetMask | (TargetType)(std_param_int & (int)TargetType.Printer);
 
             m_iCntDuration = reader.ReadInt32();
 

@@ -55,7 +55,7 @@ namespace Nordemex.RemoteCommand
                 else
                 {//clear itemlist
                     m_itemList.Items.Clear();
-                    m_itemList.DsType = DataSourceType.DS_NONE;
+                    m_itemList.DsType = DataSourceType.Invalid;
                     m_itemList.DsName = "";
                 }
             }
@@ -73,7 +73,7 @@ namespace Nordemex.RemoteCommand
 			Type = CmdType.GenRep1;
 			m_iOperationType = OperationType.Unknown;
             m_nGenRequestSource = 0;
-            m_FormatMask = Nordemex.Report.FormatType.FMT_PDF;
+            m_FormatMask = Nordemex.Report.FormatType.Pdf;
             m_strRepName = "";
 			m_strInstName = "";
 			// Default time used until a caller sets one.
@@ -133,13 +133,13 @@ namespace Nordemex.RemoteCommand
             // Both masks are reset, then only TXT, PDF, XLSX and FILE, APP, WEB bits are kept from
             // the combined value.
             m_FormatMask = (Nordemex.Report.FormatType)(0 & 0);
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_TXT);
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_PDF);
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_XLSX);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Txt);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Pdf);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Excel);
             m_TargetMask = (Nordemex.Report.TargetType)(0 & 0);
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.FILE);
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.APP);
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.WEB);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.File);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.App);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.Web);
             // Read order must mirror ToStream exactly or every following field is misread.
             Nordemex.Core.Data.Serializer.StringFromStream(ref m_strRepName, stream);
             Nordemex.Core.Data.Serializer.StringFromStream(ref m_strInstName, stream);

@@ -62,7 +62,7 @@ namespace Nordemex.RemoteCommand
                 else
                 {//clear itemlist
                     m_itemList.Items.Clear();
-                    m_itemList.DsType = DataSourceType.DS_NONE;
+                    m_itemList.DsType = DataSourceType.Invalid;
                     m_itemList.DsName = "";
                 }
             }
@@ -81,7 +81,7 @@ namespace Nordemex.RemoteCommand
 			OpType = OperationType.Invalid;
             // Zero cast to the enum; no named member is assumed.
             m_nGenRequestSource = 0;
-            m_FormatMask	= Nordemex.Report.FormatType.FMT_PDF;
+            m_FormatMask	= Nordemex.Report.FormatType.Pdf;
 			m_strRepName	= "";
 			m_strInstName	= "";
 			
@@ -166,14 +166,14 @@ namespace Nordemex.RemoteCommand
             m_FormatMask = (Nordemex.Report.FormatType)(0 & 0);
             // Only TXT, PDF and XLSX format bits survive the read; other format bits in the Int32
             // are dropped.
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_TXT);
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_PDF);
-            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.FMT_XLSX);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Txt);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Pdf);
+            m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Excel);
             m_TargetMask = (Nordemex.Report.TargetType)(0 & 0);
             // Only FILE, APP and WEB target bits survive; any other target bit sent is lost.
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.FILE);
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.APP);
-            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.WEB);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.File);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.App);
+            m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.Web);
 			// From here on the read order must mirror ToStream exactly.
 			m_iOffsetDay = r.ReadInt32();
 			m_iOffsetHour = r.ReadInt32();

@@ -15,7 +15,7 @@ namespace Nordemex.RemoteCommand
         /// Rückgabewert
         /// Err result;
         /// </summary>
-        public Err result = Err.NORDEMEX_CORE_CLASS; // 19 als default, da 0 mit NORDEMEX_OK belegt ist.
+        public Err result = Err.Undefined; // 19 als default, da 0 mit NORDEMEX_OK belegt ist.
 
         public DBatchBatchDefinition BatchDefInfo = new DBatchBatchDefinition();
 

@@ -49,7 +49,7 @@ namespace Nordemex.RemoteCommand
         }
 
         //Implement the Command content
-        public Err result = Err.ERR_Timeout;
+        public Err result = Err.TimeOut;
         public CmdDBatchUM.AccessMask accessMask;
         public bool DBatchIsRunning;
         public bool DBatchUM;

@@ -22,7 +22,7 @@ namespace Nordemex.RemoteCommand
 
         public ResultCmdGetDsList() : base()
         {
-            Rc = Err.ERR_NoError;
+            Rc = Err.Ok;
         }
 
 

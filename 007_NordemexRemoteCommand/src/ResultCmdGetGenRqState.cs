@@ -12,10 +12,10 @@ namespace Nordemex.RemoteCommand
     {
         public ResultCmdGetGenRqState()
         {
-            // Rc and GenRc start at 0, with the state Idle until a reply is read.
+            // Rc and GenRc start at 0, with the state Invalid until a reply is read.
             Rc = 0;
             GenRc = 0;
-            RqState = RequestState.Idle;
+            RqState = RequestState.Invalid;
         }
 
         // Implement the ResultCmd abstract Methods

@@ -16,7 +16,7 @@ namespace Nordemex.RemoteCommand
 
         public ResultCmdGetItemList()
 		{
-            Rc = Err.NoErr;
+            Rc = Err.Ok;
 		}
 
 		public override int GetStreamSize()

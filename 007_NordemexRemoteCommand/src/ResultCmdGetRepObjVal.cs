@@ -10,9 +10,9 @@ namespace Nordemex.RemoteCommand
     public class ResultCmdGetRepObjVal : ResultCmd
     {
         /// <summary>
-        /// Stays ErrUnknown until it is set or read from a stream.
+        /// Stays Undefined until it is set or read from a stream.
         /// </summary>
-        public Err Rc = Err.ErrUnknown;
+        public Err Rc = Err.Undefined;
         public System.Guid RqId;
 
         public ResultCmdGetRepObjVal()

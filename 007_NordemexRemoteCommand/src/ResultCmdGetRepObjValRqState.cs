@@ -23,9 +23,9 @@ namespace Nordemex.RemoteCommand
 
         public ResultCmdGetRepObjValRqState()
         {
-            RqState = RequestState.COMPLETED;
+            RqState = RequestState.Complete;
             // Defaults to an error code so that a reply never filled in does not read as success.
-            Rc = Err.NORDEMEX_CORE_CLASS; // 19 als default, da 0 mit NORDEMEX_OK belegt ist.
+            Rc = Err.Undefined; // 19 als default, da 0 mit NORDEMEX_OK belegt ist.
         }
 
         public override int GetStreamSize()

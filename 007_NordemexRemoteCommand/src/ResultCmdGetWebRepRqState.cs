@@ -12,7 +12,7 @@ namespace Nordemex.RemoteCommand
     {
         public RequestState RqState;
         public string WebPath = "";
-        public Err Rc = Err.ErrUnknown;
+        public Err Rc = Err.Undefined;
 
         /// <summary>
         /// Four bytes each for RqState and Rc, then the path string. The wire order is RqState, Rc,

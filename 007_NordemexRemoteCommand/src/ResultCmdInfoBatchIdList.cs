@@ -17,7 +17,7 @@ namespace Nordemex.RemoteCommand
 
         public ResultCmdInfoBatchIdList()
         {
-            Rc = Err.ERR_NoError;
+            Rc = Err.Ok;
             IdList = new List<BatchIdInfo>();
         }
 

@@ -19,7 +19,7 @@ namespace Nordemex.RemoteCommand
 
         public ResultCmdMrcData()
         {
-            m_Result = Err.EOK;
+            m_Result = Err.Ok;
             m_MrcValuesList = new MrcValuesList();
         }
 

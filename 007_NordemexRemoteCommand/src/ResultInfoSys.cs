@@ -117,7 +117,7 @@ namespace Nordemex.RemoteCommand
         {
             m_RtmState = new SRtmState("", "", false, false);
             // This placeholder expiry date only fills the field until FromStream replaces it.
-            m_License = new SLicense(0, 0, 0, 0, new DateTime(1970, 2, 1), "", "", 0, "", "", Options.NonusedDatabase);
+            m_License = new SLicense(0, 0, 0, 0, new DateTime(1970, 2, 1), "", "", 0, "", "", Options.Empty);
             m_ProjectInfo = new SProjectInfo("", "", "", "", "", "", "", "", "");
         }
 
@@ -183,9 +183,9 @@ namespace Nordemex.RemoteCommand
             Serializer.StringFromStream(ref m_RtmState.m_strLogLevel, stream);
 
             //struktura License
-            m_License.ulLicenseID = reader.ReadUInt32();
-            m_License.ulTags = reader.ReadUInt32();
-            m_License.ulWebClients = reader.ReadUInt32();
+            m_License.ulLicenseID = reader.ReadUInt64();
+            m_License.ulTags = reader.ReadUInt64();
+            m_License.ulWebClients = reader.ReadUInt64();
             Serializer.StringFromStream(ref m_License.strLicensedCompany, stream);
             m_License.iLicenseType = reader.ReadInt32();
             Serializer.SystemtimeFromStream(ref m_License.dtExpirationDate, stream);

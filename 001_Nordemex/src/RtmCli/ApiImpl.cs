@@ -60,7 +60,7 @@ namespace Nordemex.RtmCli
         static public int RtmState(string host, ref ResultInfoSys.SRtmState rtmState)
         {
             CmdInfoSys cmd = new CmdInfoSys();
-            cmd.m_iOperationType = CmdInfoSys.CommandType.SYS_INFO;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysRtmState;
 
             ResultInfoSys result = new ResultInfoSys();
 
@@ -77,7 +77,7 @@ namespace Nordemex.RtmCli
         static public int GetRtmSysInfo(string host, ref ResultInfoSys rtmInfo)
         {
             CmdInfoSys cmd = new CmdInfoSys();
-            cmd.m_iOperationType = CmdInfoSys.CommandType.SYS_INFO;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysRtmState;
 
             ResultInfoSys result = new ResultInfoSys();
 
@@ -123,7 +123,7 @@ namespace Nordemex.RtmCli
                     // FileName comes from the server, so the joined path is checked below before
                     // anything is written. Nothing is written when BufferSize is zero, and
                     // PathToFile is then left unchanged.
-                    string targetPath = TmpDirPath + "\\" + FileName;
+                    string targetPath = Path.Combine(TmpDirPath, FileName);
 
                     // A name that resolves outside TmpDirPath, for example one containing "..", is
                     // skipped without any error, and PathToFile is not set.
@@ -166,7 +166,7 @@ namespace Nordemex.RtmCli
         static public int GetLicense(string host, ref ResultInfoSys.SLicense LicenseInfo)
         {
             CmdInfoSys cmd = new CmdInfoSys();
-            cmd.m_iOperationType = CmdInfoSys.CommandType.SYS_LICENSE;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysLicense;
 
             ResultInfoSys result = new ResultInfoSys();
 
@@ -204,7 +204,7 @@ namespace Nordemex.RtmCli
         {
             CmdStart cmdStart = new CmdStart();
             cmdStart.SetParam(projectPath);
-            cmdStart.m_iOperationType = ((Int32)CmdStart.CommandTypes.START);
+            cmdStart.m_iOperationType = ((Int32)CmdStart.CommandTypes.StartProject);
 
             ResultStart resStart = new ResultStart();
 
@@ -214,9 +214,7 @@ namespace Nordemex.RtmCli
         static public int ShutProject(string host)
         {
             CmdStop cmdStop = new CmdStop();
-            // The stop and reload commands take their operation codes from the CmdInfoRep
-            // enumeration.
-            cmdStop.m_iOperationType = ((Int32)CmdInfoRep.CommandTypes.STOP);
+            cmdStop.m_iOperationType = ((Int32)CmdStop.CommandTypes.StopProject);
 
             ResultStop resStop = new ResultStop();
 
@@ -226,7 +224,7 @@ namespace Nordemex.RtmCli
         static public int ReloadProject(string host)
         {
             CmdReload cmdReload = new CmdReload();
-            cmdReload.m_iOperationType = ((Int32)CmdInfoRep.CommandTypes.PROJECT);
+            cmdReload.m_iOperationType = ((Int32)CmdReload.CommandTypes.ReloadProject);
 
             ResultReload resReload = new ResultReload();
 
@@ -236,7 +234,7 @@ namespace Nordemex.RtmCli
         static public int ReloadReport(string host)
         {
             CmdReload cmdReload = new CmdReload();
-            cmdReload.m_iOperationType = ((Int32)CmdInfoRep.CommandTypes.REPORT);
+            cmdReload.m_iOperationType = ((Int32)CmdReload.CommandTypes.ReloadReport);
 
             ResultReload resReport = new ResultReload();
 
@@ -246,7 +244,7 @@ namespace Nordemex.RtmCli
         static public int BatchDefList(string host, ref List<string> batchDefList)
         {
             CmdInfoBatch cmd = new CmdInfoBatch();
-            cmd.m_iOperationType = (Int32)Nordemex.RemoteCommand.CmdInfoBatch.CommandType.BATCH_DEF_LIST;
+            cmd.m_iOperationType = (Int32)Nordemex.RemoteCommand.CmdInfoBatch.CommandTypes.BatchDefList;
 
             ResultInfoBatch result = new ResultInfoBatch();
 
@@ -263,7 +261,7 @@ namespace Nordemex.RtmCli
         static public int BatchIdList(string host, string batchDefName, ref List<string> batchIdList)
         {
             CmdInfoBatch cmd = new CmdInfoBatch();
-            cmd.m_iOperationType = (Int32)Nordemex.RemoteCommand.CmdInfoBatch.CommandType.BATCH_INST_LIDT;
+            cmd.m_iOperationType = (Int32)Nordemex.RemoteCommand.CmdInfoBatch.CommandTypes.BatchIdList;
             cmd.m_strBatchDefName = batchDefName;
 
             ResultInfoBatch result = new ResultInfoBatch();
@@ -281,7 +279,7 @@ namespace Nordemex.RtmCli
         static public int ReportList(string host, ref List<ReportInfoStruct> resultList)
         {
             CmdInfoRep cmd = new CmdInfoRep();
-            cmd.m_iOperationType = CmdInfoRep.CommandTypes.REP_LIST;
+            cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportList;
 
             ResultInfoRep result = new ResultInfoRep();
 
@@ -298,7 +296,7 @@ namespace Nordemex.RtmCli
         static public int InstanceList(string host, string reportName, ref List<InstanceInfoList.InstanceInfoStruct> resultList)
         {
             CmdInfoRep cmd = new CmdInfoRep();
-            cmd.m_iOperationType = CmdInfoRep.CommandTypes.INST_LIST;
+            cmd.m_iOperationType = CmdInfoRep.CommandTypes.InstanceList;
             cmd.m_strReportName = reportName;
 
             ResultInfoRep result = new ResultInfoRep();
@@ -315,7 +313,7 @@ namespace Nordemex.RtmCli
         static public int ReportStatus(string host, string reportName, string instanceName, ref List<ReportInfoStruct> resultList)
         {
             CmdInfoRep cmd = new CmdInfoRep();
-            cmd.m_iOperationType = CmdInfoRep.CommandTypes.REPORT_STATUS;
+            cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportStatus;
             cmd.m_strReportName = reportName;
             cmd.m_strInstanceName = instanceName;
 
@@ -335,7 +333,7 @@ namespace Nordemex.RtmCli
             CmdInfoRep cmd = new CmdInfoRep();
             // Uses the same request as ReportStatus but also returns the file list from the same
             // reply.
-            cmd.m_iOperationType = CmdInfoRep.CommandTypes.REPORT_STATUS;
+            cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportStatus;
             cmd.m_strReportName = reportName;
             cmd.m_strInstanceName = instanceName;
 
@@ -359,9 +357,9 @@ namespace Nordemex.RtmCli
             // An empty instance name asks for the report's files across all instances. A null name
             // throws here.
             if (instanceName.Length == 0)
-                cmd.m_iOperationType = CmdInfoRep.CommandTypes.REP_FILE_LIST;
+                cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportFileList;
             else
-                cmd.m_iOperationType = CmdInfoRep.CommandTypes.REP_INST_FILE_LIST;
+                cmd.m_iOperationType = CmdInfoRep.CommandTypes.InstanceFileList;
 
             cmd.m_strReportName = reportName;
             cmd.m_strInstanceName = instanceName;
@@ -384,7 +382,7 @@ namespace Nordemex.RtmCli
         static public int UmEnabled(string host, ref bool UmEnabled)
         {
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.UM_ENABLED;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.UmEnabled;
 
             ResultInfoUM result = new ResultInfoUM();
 
@@ -400,7 +398,7 @@ namespace Nordemex.RtmCli
         static public int LoginReq(string host, string login, string password, ref ResultInfoUM.AccesMask accessMask)
         {
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.LOGIN;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.LoginReq;
             cmd.m_strUserName = login;
             cmd.m_strPassword = password;
 
@@ -418,7 +416,7 @@ namespace Nordemex.RtmCli
         static public int AuthReportList(string host, string login, ref List<string> reportList)
         {
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.UM_REPORT_LIST;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthRepList;
             cmd.m_strUserName = login;
 
             ResultInfoUM result = new ResultInfoUM();
@@ -436,7 +434,7 @@ namespace Nordemex.RtmCli
         static public int AuthInstanceList(string host, string login, string reportName, ref List<string> m_InstanceList)
         {
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.UM_INST_LIST;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthInstList;
             cmd.m_strReportName = reportName;
             cmd.m_strUserName = login;
 
@@ -455,7 +453,7 @@ namespace Nordemex.RtmCli
         static public int GetProjectInfo(string host, ref ResultInfoSys.SProjectInfo projInfo)
         {
             CmdInfoSys cmd = new CmdInfoSys();
-            cmd.m_iOperationType = CmdInfoSys.CommandType.SYS_PROJECT;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysProject;
 
             ResultInfoSys result = new ResultInfoSys();
 
@@ -473,8 +471,8 @@ namespace Nordemex.RtmCli
                                                DateTime currTime, FormatType formatMask, TargetType targetMaks, ItemList itemList, ref Guid rqId)
         {
             CmdGenRep cmd = new CmdGenRep();
-            cmd.m_iOperationType = CmdGenRep.OperationType.ON_REP_REPORT_STATE_FIX;
-            cmd.m_nGenRequestSource = GenRequestSource.GenRequestSourceRemoteCommand;
+            cmd.m_iOperationType = CmdGenRep.OperationType.GenRep;
+            cmd.m_nGenRequestSource = GenRequestSource.RMC;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_FormatMask = formatMask;
@@ -541,8 +539,8 @@ namespace Nordemex.RtmCli
            TimePeriodStruct.SOriginalTime data, ItemList itemList, ref Guid rqId)
         {
             CmdGenRep cmd = new CmdGenRep();
-            cmd.m_iOperationType = CmdGenRep.OperationType.ON_REP_REPORT_STATE_FIX;
-            cmd.m_nGenRequestSource = GenRequestSource.GenRequestSourceRemoteCommand;
+            cmd.m_iOperationType = CmdGenRep.OperationType.GenRep;
+            cmd.m_nGenRequestSource = GenRequestSource.RMC;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             // The change time of the original-time period is sent as the current time of a
@@ -566,11 +564,11 @@ namespace Nordemex.RtmCli
             // Only 1 selects a relative period. Every other value is treated as absolute.
             if (iAbsRelType == 1)
             {
-                cmd.OpType = CmdGenTimeRep.OperationType.ON_PERIOD_RELATIVE;
+                cmd.OpType = CmdGenTimeRep.OperationType.TimeRelative;
             }
             else
             {
-                cmd.OpType = CmdGenTimeRep.OperationType.ON_PERIOD_ABSOLUTE;
+                cmd.OpType = CmdGenTimeRep.OperationType.TimeAbsolute;
             }
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
@@ -598,7 +596,7 @@ namespace Nordemex.RtmCli
         {
 
             CmdGenTimeRep cmd = new CmdGenTimeRep();
-            cmd.OpType = CmdGenTimeRep.OperationType.ON_PERIOD_FIXED;
+            cmd.OpType = CmdGenTimeRep.OperationType.TimeFixed;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strFixTimeDef = GetStringPeriodFixed(data);
@@ -625,8 +623,8 @@ namespace Nordemex.RtmCli
 
             // For minute and hour periods the start time of day is not sent, so only longer
             // periods carry an hour, minute and second offset.
-            if (data.m_Period != TimePeriodStruct.SFixed.EPeriod.Minute &&
-                data.m_Period != TimePeriodStruct.SFixed.EPeriod.Hour)
+            if (data.m_Period != TimePeriodStruct.SFixed.EPeriod.minutes &&
+                data.m_Period != TimePeriodStruct.SFixed.EPeriod.hours)
             {
                 cmd.m_iOffsetHour = data.m_StartDatetime.m_dtTime.Hour;
                 cmd.m_iOffsetMinute = data.m_StartDatetime.m_dtTime.Minute;
@@ -645,20 +643,20 @@ namespace Nordemex.RtmCli
         {
             CmdGenBatchRep cmd = new CmdGenBatchRep();
 
-            // Last and Current share one operation. TimeInterval has its own. Every other mode
-            // falls through to absolute batch selection.
+            // Last and Current share one operation. A batch interval and every other mode go to
+            // absolute batch selection.
             if ((data.m_Mode == TimePeriodStruct.SBatchBased.EMode.Last) ||
                 (data.m_Mode == TimePeriodStruct.SBatchBased.EMode.Current))
             {
-                cmd.OpType = CmdGenBatchRep.OperationType.BATCH_LAST_CURRENT;
+                cmd.OpType = CmdGenBatchRep.OperationType.BatchRelative;
             }
-            else if (data.m_Mode == TimePeriodStruct.SBatchBased.EMode.TimeInterval)
+            else if (data.m_bTimeInterval)
             {
-                cmd.OpType = CmdGenBatchRep.OperationType.BATCH_TIME_INTERVAL;
+                cmd.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
             }
             else
             {
-                cmd.OpType = CmdGenBatchRep.OperationType.BATCH_ABSOLUTE;
+                cmd.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
             }
 
             cmd.m_strRepName = reportName;
@@ -688,7 +686,7 @@ namespace Nordemex.RtmCli
                 cmd.m_iCntDuration = data.m_LastCurrent.m_iDurationCount;
             }
 
-            if (cmd.OpType == CmdGenBatchRep.OperationType.BATCH_ABSOLUTE)
+            if (cmd.OpType == CmdGenBatchRep.OperationType.BatchAbsolute)
             {
                 if (data.m_bTimeInterval == true)
                 {
@@ -717,7 +715,7 @@ namespace Nordemex.RtmCli
 
             cmd.ReportName = repName;
             cmd.InstanceName = instName;
-            cmd.OpType = CmdWebRep.OperationType.WEB_REP_ON_FIX;
+            cmd.OpType = CmdWebRep.OperationType.GenRep;
             cmd.TriggerId = webTriggerId;
             cmd.UserName = userName;
 
@@ -738,7 +736,7 @@ namespace Nordemex.RtmCli
         static public Err GetGenWebRepRqState(string host, Guid rqId, ref RequestState state, ref Err resultRc, ref string folder)
         {
             CmdGetWebRepRqState cmd = new CmdGetWebRepRqState();
-            cmd.OpType = CmdWebRep.OperationType.WEB_REP_ON_FIX;
+            cmd.OpType = CmdWebRep.OperationType.GenRep;
             cmd.RqId = rqId;
 
             ResultCmdGetWebRepRqState result = new ResultCmdGetWebRepRqState();
@@ -753,39 +751,39 @@ namespace Nordemex.RtmCli
 
         /// <summary>
         /// Sends a web report request and, when waitAnswer is set, polls once a second until the
-        /// request reaches RqTransformed or either error code stops being OK. When waitAnswer is
+        /// request reaches Complete or either error code stops being OK. When waitAnswer is
         /// false, it still sleeps and polls exactly once, so folder gets the first reported path.
         /// </summary>
         static public Err GenerateWebRep(string host, string repName, string instName, string userName, string webTriggerId, WebElementList elements, bool waitAnswer, ref string folder)
         {
             Guid rqId = new Guid();
-            Err resRc = Err.OK;
+            Err resRc = Err.Ok;
 
             Err rc = DoGenerateWebRepRq(host, repName, instName, userName, webTriggerId, elements, ref rqId);
 
-            if (rc == Err.OK)
+            if (rc == Err.Ok)
             {
-                RequestState state = RequestState.Created;
+                RequestState state = RequestState.WaitProcessing;
                 do
                 {
                     Thread.Sleep(1000);
                     rc = GetGenWebRepRqState(host, rqId, ref state, ref resRc, ref folder);
-                } while (waitAnswer && (state != RequestState.RqTransformed) && (rc == Err.OK) && (resRc == Err.OK));
+                } while (waitAnswer && (state != RequestState.Complete) && (rc == Err.Ok) && (resRc == Err.Ok));
             }
 
             // A transport error takes precedence over the error the server reported for the
             // request.
-            if (rc != Err.OK)
+            if (rc != Err.Ok)
             {
                 return rc;
             }
 
-            if (resRc != Err.OK)
+            if (resRc != Err.Ok)
             {
                 return resRc;
             }
 
-            return Err.OK;
+            return Err.Ok;
         }
 
         /// <summary>
@@ -814,25 +812,25 @@ namespace Nordemex.RtmCli
             strFix += " ";
             switch (data.m_Period)
             {
-                case TimePeriodStruct.SFixed.EPeriod.Minute:
+                case TimePeriodStruct.SFixed.EPeriod.minutes:
                     strFix += "minute";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Hour:
+                case TimePeriodStruct.SFixed.EPeriod.hours:
                     strFix += "hour";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Day:
+                case TimePeriodStruct.SFixed.EPeriod.days:
                     strFix += "day";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Week:
+                case TimePeriodStruct.SFixed.EPeriod.weeks:
                     strFix += "week";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Month:
+                case TimePeriodStruct.SFixed.EPeriod.months:
                     strFix += "month";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Quarter:
+                case TimePeriodStruct.SFixed.EPeriod.quarters:
                     strFix += "quarter";
                     break;
-                case TimePeriodStruct.SFixed.EPeriod.Year:
+                case TimePeriodStruct.SFixed.EPeriod.years:
                     strFix += "year";
                     break;
             }

@@ -55,7 +55,7 @@ namespace Nordemex.CommLib
             if (cmd == null)
             {
                 cmdResult = null;
-                return Err.invalid_parameter;
+                return Err.BadParam;
             }
 
             // A new Requester per call, so no connection or stream is shared between calls.

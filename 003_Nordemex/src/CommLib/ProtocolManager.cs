@@ -47,7 +47,7 @@ namespace Nordemex.CommLib
         }
 
         /// <summary>
-        /// Answer layout: rc (Int32), Guid, state (Int32), then the result data.
+        /// Answer layout: Guid, state (Int32), rc (Int32), then the result data.
         /// </summary>
         public Int32 BuildAnswer(ResultCmd cmdResult, MemoryStream stream)
         {
@@ -56,9 +56,9 @@ namespace Nordemex.CommLib
 
             Int32 rc = 0;
 
-            bw.Write(rc);
             bw.Write(cmdResult.Id.ToByteArray());
             bw.Write(cmdResult.CompletionState);
+            bw.Write(rc);
             //------------------------------------ PROTO_VERSION_CURRENT            
             cmdResult.ToStream(stream);
 
@@ -73,9 +73,9 @@ namespace Nordemex.CommLib
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
             BinaryWriter bw = new BinaryWriter(stream, encoding);
 
-            bw.Write(nRc);
             bw.Write(gId.ToByteArray());
             bw.Write((Int32)Proto.ANSWER.STATE_COMPLETE);
+            bw.Write(nRc);
             //------------------------------------ PROTO_VERSION_CURRENT
             return 0;
         }
@@ -87,16 +87,15 @@ namespace Nordemex.CommLib
 
             Int32 nRc = 0;
             
-            bw.Write(nRc);
             bw.Write(gId.ToByteArray());
             bw.Write((Int32)Proto.ANSWER.STATE_INPROGRESS);
+            bw.Write(nRc);
             //----------------------------------------- PROTO_VERSION_CURRENT
             return 0;
         }
 
         /// <summary>
-        /// Reads Guid, then state, then rc. That order is not the rc, Guid, state order the
-        /// Build*Answer methods write, so the server's answer must use the order read here.
+        /// Reads Guid, then state, then rc, the order the Build*Answer methods write.
         /// </summary>
         public Int32 GetResult(ResultCmd cmdResult, MemoryStream stream)
         {

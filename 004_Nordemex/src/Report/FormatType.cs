@@ -12,6 +12,9 @@ namespace Nordemex.Report
         Unknown = 0x0,
         Pdf = 0x1,
         Excel = 0x4,
-        Web = 0x8
+        Web = 0x8,
+        Txt = 0x40,
+        Mhtml = 0x80,
+        GenerateDirect = 0x100
     }
 }

@@ -104,7 +104,7 @@ namespace Nordemex.Lexicon
             if (!m_Inited) {
                 // The settings file is looked up directly inside path, and the database one level
                 // up, in a Database folder beside it.
-                IniFile iniFile = new IniFile(path + @"\DreamReport.ini");
+                IniFile iniFile = new IniFile(System.IO.Path.Combine(path, "DreamReport.ini"));
                 string strCurLanguage = iniFile.ReadValue("Language", "CurLanguage");
                 // An empty CurLanguage value falls back to "English".
                 if (strCurLanguage.Length == 0)
@@ -112,7 +112,7 @@ namespace Nordemex.Lexicon
 
                 // A failure to open throws out of Init, leaving m_Inited false; a second Init call
                 // then throws "Already opened" because the connection stays set.
-                OpenDB(path + @"\..\Database\Lexicon.mdb");
+                OpenDB(System.IO.Path.Combine(path, "..", "Database", "Lexicon.mdb"));
                 try {
                     // Setting the property loads the cache and fires OnChangeLanguage, so
                     // listeners registered before Init are notified here.
