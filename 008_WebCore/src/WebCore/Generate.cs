@@ -218,15 +218,15 @@ namespace WebCore
         /// </summary>
         public void GetReportGenStatus(ref ReportGenStatusData rdata)
         {
-            Nordemex.Core.Generation.RequestState state = Nordemex.Core.Generation.RequestState.CreationAck;
+            Nordemex.Core.Generation.RequestState state = Nordemex.Core.Generation.RequestState.WaitProcessing;
             ReportFileStruct name = new ReportFileStruct();
             int indexWithin = 0;
 
-            Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, out indexWithin, out state, out name);
-            while (state != Nordemex.Core.Generation.RequestState.Done)
+            Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref indexWithin, ref state, ref name);
+            while (state != Nordemex.Core.Generation.RequestState.Complete)
             {
                 Thread.Sleep(1000);
-                if (Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, out indexWithin, out state, out name) == Nordemex.Err.Failure)
+                if (Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref indexWithin, ref state, ref name) == Nordemex.Core.Generation.RequestState.Invalid)
                 {
                     rdata.result = false;
                     return;
@@ -243,10 +243,10 @@ namespace WebCore
         public bool GenerateWebReport()
         {
             string webPath = "";
-            Nordemex.Err res = Nordemex.RtmCli.Api.GenerateWebRep(RtmClient.DEFAULT_RTM_SRV_ADDRESS, reportName, instanceName, authUserName, data.WebRequestData.TriggerId, data.WebRequestData.WebElementList, true, out webPath );
+            Nordemex.Err res = Nordemex.RtmCli.Api.GenerateWebRep(RtmClient.DEFAULT_RTM_SRV_ADDRESS, reportName, instanceName, authUserName, data.WebRequestData.TriggerId, data.WebRequestData.WebElementList, true, ref webPath );
 
             data.WebRequestData.Reset();
-            if (res == Nordemex.Err.Success)
+            if (res == Nordemex.Err.Ok)
             {
                 // Only the file name is kept, so the directory part of the server path is dropped.
                 RunResult.webPath = System.IO.Path.GetFileName(webPath);

@@ -202,14 +202,14 @@ namespace WebCore
 
         /// <summary>
         /// When no authentication is required web reports are always allowed; otherwise the
-        /// AM_ACCESS_WEB_REPORT bit must be set in the mask.
+        /// ACCESS_WEB_GENERATE bit must be set in the mask.
         /// </summary>
         public static bool IsWebReportEnabled()
         {
             if (IsNeedAuth())
             {
                 Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = GetAuthAccessMask();
-                if ((mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_ACCESS_WEB_REPORT) == Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_ACCESS_WEB_REPORT)
+                if ((mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
                 {
                     return true;
                 }

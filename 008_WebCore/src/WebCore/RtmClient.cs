@@ -9,8 +9,6 @@ namespace     WebCore
     using     Nordemex.CommLib;
     using     Nordemex.Core.Data;
     using     Nordemex.Core.Generation;
-    using     ReportMng;
-    using     Utils;
     
     /// <summary>
     /// Wraps one Client built from the configured server address and turns each portal query into a
@@ -68,13 +66,13 @@ namespace     WebCore
             CmdInfoSys cmd = new CmdInfoSys();
             // The state query is the only operation this command carries. The result is cast to
             // ResultInfoSys below, so the result object must be created as that type.
-            cmd.m_iOperationType = CmdInfoSys.CommandType.GET_STATE;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysRtmState;
             // create result
             ResultCmd res = new ResultInfoSys();
             // execute command
             Err err = cli.ExecuteCommand(cmd, res);
             // if success
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
                 ResultInfoSys infosys = (ResultInfoSys)res;
                 // The server counts as enabled when either the generator or the logger is running.
@@ -172,11 +170,11 @@ namespace     WebCore
         public bool     GetReportsFolder(ref string strReportsFolder)
         {
             CmdInfoSys cmd = new CmdInfoSys();
-            cmd.m_iOperationType = CmdInfoSys.CommandType.GET_REPORTS_FOLDER;
+            cmd.m_iOperationType = CmdInfoSys.CommandType.InfoSysProject;
             ResultInfoSys resInfo = new ResultInfoSys();
             Err err = cli.ExecuteCommand(cmd, resInfo);
 						   		      
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
                 // strReportsFolder is written only on success. On failure it keeps the caller's
                 // value.
@@ -230,7 +228,7 @@ namespace     WebCore
             cmd.TimeStart = start;
             cmd.TimeEnd = end;
             Err err = this.cli.ExecuteCommand(cmd, resInfo);
-            if (err != Err.OK)
+            if (err != Err.Ok)
             {
                 return false;
             }
@@ -260,7 +258,7 @@ namespace     WebCore
             }
 		
             CmdInfoRep    cmd = new     CmdInfoRep();
-            cmd.m_iOperationType     = CmdInfoRep.CommandTypes.GET_REPORT_LIST;
+            cmd.m_iOperationType     = CmdInfoRep.CommandTypes.ReportList;
             ResultInfoRep resInfo = new ResultInfoRep();
 						
             // The error is ignored, so a failed call gives whatever the result object holds by
@@ -277,7 +275,7 @@ namespace     WebCore
                 // One more round trip per report fetches its files, so the cost grows with the
                 // number of reports.
                 CmdInfoRep cmd2 = new CmdInfoRep();
-                cmd2.m_iOperationType = CmdInfoRep.CommandTypes.GET_REPORT_FILES;
+                cmd2.m_iOperationType = CmdInfoRep.CommandTypes.ReportFileList;
                 cmd2.m_strReportName = rep.m_strNameReport;
                 // The search window runs from a fixed early date up to local now, so in practice
                 // it asks for every file of the report.
@@ -358,7 +356,7 @@ namespace     WebCore
             }
 		
             CmdInfoRep cmd1 = new CmdInfoRep();
-		    cmd1.m_iOperationType = CmdInfoRep.CommandTypes.GET_INSTANCE_LIST;
+		    cmd1.m_iOperationType = CmdInfoRep.CommandTypes.InstanceList;
 		    cmd1.m_strReportName = repName;
             ResultCmd resInfo1 = new     ResultInfoRep();
 		
@@ -380,7 +378,7 @@ namespace     WebCore
                 // One extra request per instance fetches its files over the same open-ended window
                 // as GetReports.
                 CmdInfoRep cmd2 = new CmdInfoRep();
-                cmd2.m_iOperationType = CmdInfoRep.CommandTypes.GET_INSTANCE_FILES;
+                cmd2.m_iOperationType = CmdInfoRep.CommandTypes.InstanceFileList;
                 cmd2.m_strReportName = repName;
                 cmd2.m_strInstanceName = inst.m_strInstanceName;
                 cmd2.m_dtStartSearchTime = new System.DateTime(1970,2,1);
@@ -482,11 +480,11 @@ namespace     WebCore
             // asked for and its name is sent too.
             if(instance == null)
             {
-	            cmd.m_iOperationType = CmdInfoRep.CommandTypes.GET_REPORT_FILES;
+	            cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportFileList;
             }
             else
             {
-                cmd.m_iOperationType = CmdInfoRep.CommandTypes.GET_INSTANCE_FILES;
+                cmd.m_iOperationType = CmdInfoRep.CommandTypes.InstanceFileList;
                 cmd.m_strInstanceName = instance.strNameInstance;
             }
 
@@ -554,12 +552,12 @@ namespace     WebCore
             CmdGetGenRqState cmd = new CmdGetGenRqState();
 		
 		    int errCode = 0;
-            RequestState st = RequestState.RQ_STATE_NONE;
+            RequestState st = RequestState.Invalid;
             // Loops with no delay and no limit until the request reports done. errCode is not
             // checked, so a request that never reaches done keeps this thread busy forever.
             do{
                 Api.GetGenerationRequestState(DEFAULT_RTM_SRV_ADDRESS,rqid, ref errCode, ref st);
-            }while(st != RequestState.RQ_STATE_DONE);
+            }while(st != RequestState.Complete);
 	
             // This always returns false, even after the request has completed.
             return false;
@@ -573,13 +571,13 @@ namespace     WebCore
         public bool GetReportStatus(string reportName, string instanceName, ref List<ReportInfoStruct> resultList)
         {
             CmdInfoRep cmd = new CmdInfoRep();
-            cmd.m_iOperationType = CmdInfoRep.CommandTypes.GET_REPORT_STATE;
+            cmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportStatus;
             cmd.m_strReportName = reportName;
             // instanceName is sent as given and may be null to ask only about the report.
             cmd.m_strInstanceName = instanceName;
             ResultCmd resInfo = new ResultInfoRep();
             Err err = cli.ExecuteCommand(cmd, resInfo);
-            if (err != Err.OK)
+            if (err != Err.Ok)
             {
                 return false;
             }
@@ -602,7 +600,7 @@ namespace     WebCore
             CmdInfoProj cmd = new CmdInfoProj();
             ResultCmdInfoProj resInfo = new ResultCmdInfoProj();
             Err err = cli.ExecuteCommand(cmd, resInfo);
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
                 // SessionId and State are written only when the command succeeds.
                 ResultCmdInfoProj result = resInfo;
@@ -652,7 +650,7 @@ namespace     WebCore
                 stationList.Add(sst);                   
             }
 
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
                 return true;
             }
@@ -679,13 +677,13 @@ namespace     WebCore
             // defaultReport is left unchanged on failure.
             accessMask = 0;
             CmdInfoUM                  cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.AUTHENTICATE;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.LoginReq;
             cmd.m_strUserName = username;
             cmd.m_strPassword = password;
             ResultInfoUM res = new ResultInfoUM();
             // Only an OK result counts as successful authentication, and only then are rights and
             // the default report copied.
-            if (cli.ExecuteCommand(cmd, res) == Err.OK)
+            if (cli.ExecuteCommand(cmd, res) == Err.Ok)
             {
                accessMask = res.m_UserAccessMask;
                defaultReport = res.UserDefaultReportName;
@@ -711,7 +709,7 @@ namespace     WebCore
             }
 	
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.GET_USER_REPORTS;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthRepList;
             cmd.m_strUserName = username;
             cmd.m_strPassword = password;
             ResultInfoUM res = new     ResultInfoUM();
@@ -741,7 +739,7 @@ namespace     WebCore
             }
 	
             CmdInfoUM cmd = new CmdInfoUM();
-            cmd.m_iOperationType = CmdInfoUM.CommandTypes.GET_USER_INSTANCES;
+            cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthInstList;
             cmd.m_strUserName = username;
             cmd.m_strPassword = password;
             cmd.m_strReportName = reportname;
@@ -975,11 +973,11 @@ namespace     WebCore
             CmdGenRep               cmd = new CmdGenRep();
             // Every generate method asks for both XLS and PDF and marks the request as coming from
             // the web. Only the operation type and its own fields differ.
-            cmd.m_iOperationType    = CmdGenRep.OperationType.GENERATE_STATIC_INSTANCE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
+            cmd.m_iOperationType    = CmdGenRep.OperationType.GenRep;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
             cmd.m_strRepName        = reportName;
             cmd.m_strInstName       = instanceName;
-            cmd.m_FormatMask        = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.m_FormatMask        = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.TriggerId           = triggerId;
             cmd.itemList            = itemList;
             cmd.UserName            = userName;
@@ -1013,11 +1011,11 @@ namespace     WebCore
             )
         {
             CmdGenRep cmd = new CmdGenRep();
-            cmd.m_iOperationType = CmdGenRep.OperationType.GENERATE_STATIC_INSTANCE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
+            cmd.m_iOperationType = CmdGenRep.OperationType.GenRep;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.currTime = time;
             cmd.itemList = itemList;
             cmd.UserName = userName;
@@ -1042,9 +1040,9 @@ namespace     WebCore
             ref Guid rqId)
         {
             CmdGenTimeRep cmd = new CmdGenTimeRep();
-            cmd.OpType = CmdGenTimeRep.OperationType.GENERATE_DYNAMIC_FIXED_PERIOD;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenTimeRep.OperationType.TimeFixed;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             // The time definition string is passed to the server as is and is not parsed here.
@@ -1074,9 +1072,9 @@ namespace     WebCore
             ref Guid rqId)
         {
             CmdGenTimeRep cmd = new CmdGenTimeRep();
-            cmd.OpType = CmdGenTimeRep.OperationType.GENERATE_DYNAMIC_ABSOLUTE_PERIOD;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenTimeRep.OperationType.TimeAbsolute;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strStartTime = timeFrom;
@@ -1108,9 +1106,9 @@ namespace     WebCore
             ref Guid rqId)
         {
             CmdGenTimeRep cmd = new CmdGenTimeRep();
-            cmd.OpType = CmdGenTimeRep.OperationType.GENERATE_DYNAMIC_RELATIVE_PERIOD;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenTimeRep.OperationType.TimeRelative;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strStartTime = timeFrom;
@@ -1141,9 +1139,9 @@ namespace     WebCore
             CmdGenBatchRep cmd = new CmdGenBatchRep();
             // The last and current variants share one operation and differ only in the relative
             // batch keyword. nCountBatch sets how many batches back are counted.
-            cmd.OpType = CmdGenBatchRep.OperationType.GENERTE_BATCH_BY_SEQUENCE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenBatchRep.OperationType.BatchRelative;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strBatchDefName = batchName;
@@ -1174,9 +1172,9 @@ namespace     WebCore
             ref Guid rqId)
         {
             CmdGenBatchRep cmd = new CmdGenBatchRep();
-            cmd.OpType = CmdGenBatchRep.OperationType.GENERTE_BATCH_BY_SEQUENCE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenBatchRep.OperationType.BatchRelative;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strBatchDefName = batchName;
@@ -1206,9 +1204,9 @@ namespace     WebCore
         {
             CmdGenBatchRep cmd = new CmdGenBatchRep();
             // The golden variant sends only the batch definition name, with no ID or count.
-            cmd.OpType = CmdGenBatchRep.OperationType.GENERTE_BATCH_BY_ID;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenBatchRep.OperationType.BatchGolden;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strBatchDefName = batchName;
@@ -1234,9 +1232,9 @@ namespace     WebCore
             ref Guid rqId)
         {
             CmdGenBatchRep cmd = new CmdGenBatchRep();
-            cmd.OpType = CmdGenBatchRep.OperationType.GENERTE_BATCH_ABSOLUTE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strBatchDefName = batchName;
@@ -1270,9 +1268,9 @@ namespace     WebCore
             CmdGenBatchRep cmd = new CmdGenBatchRep();
             // Uses the same absolute operation as GenBatchAbsolute, but with separate start and
             // end IDs, so it covers the whole range.
-            cmd.OpType = CmdGenBatchRep.OperationType.GENERTE_BATCH_ABSOLUTE;
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.GENERATE_SOURCE_WEB;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.FORMAT_XLS_FLAG | Nordemex.Report.FormatType.FORMAT_PDF_FLAG;
+            cmd.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Excel | Nordemex.Report.FormatType.Pdf;
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_strBatchDefName = batchName;

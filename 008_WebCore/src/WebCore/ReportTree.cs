@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace WebCore
+{
+/// <summary>
+///	Specialized TreeNode class that stores a report or an instance; a node with neither is a
+///	folder of the report path.
+/// </summary>
+public class ReportTreeNode : System.Web.UI.WebControls.TreeNode
+{
+public enum NodeType { Path, Report, Instance };
+
+public	NodeType	nodeType;
+
+/// <summary>
+/// Setting the report or the instance also sets nodeType, so the last one set decides it.
+/// </summary>
+public	SReport		report
+{
+	get { return m_report; }
+	set
+	{
+		m_report = value;
+		nodeType = NodeType.Report;
+	}
+}
+
+public	SInstance	instance
+{
+	get { return m_instance; }
+	set
+	{
+		m_instance = value;
+		nodeType = NodeType.Instance;
+	}
+}
+
+private	SReport		m_report;
+private	SInstance	m_instance;
+
+
+public ReportTreeNode() : base()
+{
+	nodeType = NodeType.Path;
+}
+
+
+
+public ReportTreeNode(System.Web.UI.WebControls.TreeView owner, bool isRoot):base(owner, isRoot)
+{
+	nodeType = NodeType.Path;
+}
+
+
+#region StoreAndRecall
+
+/// <summary>
+/// Reports match by name and instances by report and instance name, so nodes of a reloaded
+/// report list are found as well.
+/// </summary>
+public ReportTreeNode FindNodeByReport(SReport rep)
+{
+ReportTreeNode	n;
+
+	if(nodeType == NodeType.Report && m_report.strNameReport == rep.strNameReport)
+	return this;
+
+	foreach(ReportTreeNode node in ChildNodes)
+	{
+	n = node.FindNodeByReport(rep);
+		if(n != null)
+		return n;
+	}
+
+	return null;
+}
+
+
+public ReportTreeNode FindNodeByInstance(SInstance inst)
+{
+ReportTreeNode	n;
+
+	if(nodeType == NodeType.Instance && m_instance.strNameInstance == inst.strNameInstance
+		&& m_instance.parentReport.strNameReport == inst.parentReport.strNameReport)
+	return this;
+
+	foreach(ReportTreeNode node in ChildNodes)
+	{
+	n = node.FindNodeByInstance(inst);
+		if(n != null)
+		return n;
+	}
+
+	return null;
+}
+
+
+/// <summary>
+/// Folders come first, then reports, then instances, each by name.
+/// </summary>
+public string SortKey()
+{
+	switch(nodeType) {
+		case NodeType.Report:
+			return "1" + m_report.strNameReport;
+		case NodeType.Instance:
+			return "2" + m_instance.strNameInstance;
+		default:
+			return "0" + Text;
+	}
+}
+
+
+protected override void LoadViewState(object state)
+{
+	// The layout is [owner states, base state], written by SaveViewState.
+	object[]	states = state as object[];
+
+	object[]	ownerStates = states[0] as object[];
+
+	if(ownerStates.Length == 3)
+	{
+	m_report = ownerStates[0] as SReport;
+	m_instance = ownerStates[1] as SInstance;
+	nodeType = (NodeType) ownerStates[2];
+	}
+
+	base.LoadViewState(states[1]);
+}
+
+
+protected override object SaveViewState()
+{
+	object[]	states = new object[2];
+
+	// SReport and SInstance are serializable, so they survive postbacks with the node.
+	object[]	ownerStates = { m_report, m_instance, nodeType };
+
+	states[0] = ownerStates;
+	states[1] = base.SaveViewState();
+
+	return (object) states;
+}
+
+
+#endregion
+
+};
+
+
+/// <summary>
+///	Custom TreeView class that creates ReportTreeNode nodes.
+/// </summary>
+public class ReportTree : System.Web.UI.WebControls.TreeView
+{
+
+/// <summary>
+/// Every node the tree builds, including nodes restored on postback, is a ReportTreeNode.
+/// </summary>
+protected override System.Web.UI.WebControls.TreeNode CreateNode()
+{
+	return new ReportTreeNode(this, false);
+}
+
+
+
+public ReportTreeNode FindNodeByReport(SReport rep)
+{
+ReportTreeNode	n;
+
+	foreach(ReportTreeNode node in Nodes)
+	{
+	n = node.FindNodeByReport(rep);
+		 if(n != null)
+			return n;
+	}
+
+ return null;
+}
+
+
+
+public ReportTreeNode FindNodeByInstance(SInstance inst)
+{
+ReportTreeNode	n;
+
+	foreach(ReportTreeNode node in Nodes)
+	{
+	n = node.FindNodeByInstance(inst);
+		 if(n != null)
+			return n;
+	}
+
+ return null;
+}
+
+
+
+public void Sort()
+{
+	SortNodes(Nodes);
+}
+
+
+
+protected static void SortNodes(TreeNodeCollection nodes)
+{
+List<ReportTreeNode>	list = new List<ReportTreeNode>();
+
+	foreach(ReportTreeNode node in nodes)
+	{
+	SortNodes(node.ChildNodes);
+	list.Add(node);
+	}
+
+	list.Sort((a, b) => String.Compare(a.SortKey(), b.SortKey(), StringComparison.CurrentCultureIgnoreCase));
+	nodes.Clear();
+	foreach(ReportTreeNode node in list)
+	nodes.Add(node);
+}
+
+}
+
+}
