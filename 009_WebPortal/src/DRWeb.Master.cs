@@ -357,12 +357,12 @@ namespace WebPortal
                         Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = 0;
                         if (WebCore.PortalDataManager.GetPortalData().GetAuthUser(login, password, ref mask, ref DefaultReport))
                         {
-                            if (mask == 0 || (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_ERROR == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_ERROR))
+                            if (mask == 0 || (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED))
                             {
                                 WebCore.PortalDataManager.ResetAuthCredentials();
                                 return false;
                             }
-                            if ((int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_LOGIN == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_LOGIN))
+                            if ((int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK))
                             {
                                 WebCore.PortalDataManager.SetAuthCredentials(login, password, mask);
                                 return true;
@@ -389,7 +389,7 @@ namespace WebPortal
                 if (WebCore.PortalDataManager.IsLoggedIn())
                 {
                     Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = WebCore.PortalDataManager.GetAuthAccessMask();
-                    if (((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_WEBREPORTS) == (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.AM_WEBREPORTS)
+                    if (((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
                     {
                         if (WebCore.PortalDataManager.GetPortalData().GetUmReports(WebCore.PortalDataManager.GetAuthLogin(), WebCore.PortalDataManager.GetAuthPassword()))
                         {
@@ -657,7 +657,7 @@ namespace WebPortal
                             Nordemex.RemoteCommand.CmdInfoProj.ProjectState pState = 0;
                             if (portalData.GetProjectState(ref pState))
                             {
-                                if (pState != Nordemex.RemoteCommand.CmdInfoProj.ProjectState.PS_OPENED)
+                                if (pState != Nordemex.RemoteCommand.CmdInfoProj.ProjectState.StateGL)
                                 {
                                     RedirectDefault();
                                 }

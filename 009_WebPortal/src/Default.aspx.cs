@@ -49,7 +49,7 @@ namespace WebPortal
                             CmdInfoProj.ProjectState pState = 0;
                             if (portalData.GetProjectState(ref pState))
                             {
-                                if (pState == CmdInfoProj.ProjectState.PS_OPENED)
+                                if (pState == CmdInfoProj.ProjectState.StateGL)
                                 {
                                     if (WebCore.PortalDataManager.IsWebEnabled())
                                     {
@@ -104,16 +104,16 @@ namespace WebPortal
             {
                 switch (pState)
                 {
-                    case CmdInfoProj.ProjectState.PS_INITIALIZED:
+                    case CmdInfoProj.ProjectState.StateE:
                         DefaultMessage.Text = DRWeb.GetLangString("PROJECT_NOT_RUNNING");
                         break;
-                    case CmdInfoProj.ProjectState.PS_LOADING:
+                    case CmdInfoProj.ProjectState.StateG:
                         DefaultMessage.Text = DRWeb.GetLangString("PROJECT_STATE_G");
                         break;
-                    case CmdInfoProj.ProjectState.PS_LOADED:
+                    case CmdInfoProj.ProjectState.StateL:
                         DefaultMessage.Text = DRWeb.GetLangString("PROJECT_STATE_L");
                         break;
-                    case CmdInfoProj.ProjectState.PS_OPENED:
+                    case CmdInfoProj.ProjectState.StateGL:
                         {
                             string missingFile = "";
                             if (DRWeb.CheckWebPortalIntegrity(ref missingFile))

@@ -104,7 +104,7 @@ namespace WebPortal
         {
             // Selecting current tree node:
             WebCore.SReportFile currFile = null;
-            PortalDataManager.GetPortalData().reports.GetReportFile(repId, instId, fileId, out currFile);
+            PortalDataManager.GetPortalData().reports.GetReportFile(repId, instId, fileId, ref currFile);
             if (currFile != null)
             {
                 FileTreeNode fileNode = treeMain.FindNodeByFile(currFile);
@@ -131,10 +131,10 @@ namespace WebPortal
                 String formatText = "";
                 switch (file.Format)
                 {
-                    case SReportFile.EFormat.PDF:
+                    case SReportFile.EFormat.FORMAT_PDF:
                         formatText = Snippets.FileFormatPDFReport;
                         break;
-                    case SReportFile.EFormat.XLS:
+                    case SReportFile.EFormat.FORMAT_EXCEL:
                         formatText = Snippets.FileFormatXLSReport;
                         break;
                     default:
@@ -156,10 +156,10 @@ namespace WebPortal
                 String formatText = "";
                 switch (file.Format)
                 {
-                    case SReportFile.EFormat.PDF:
+                    case SReportFile.EFormat.FORMAT_PDF:
                         formatText = Snippets.FileFormatPDFInstance;
                         break;
-                    case SReportFile.EFormat.XLS:
+                    case SReportFile.EFormat.FORMAT_EXCEL:
                         formatText = Snippets.FileFormatXLSInstance;
                         break;
                     default:

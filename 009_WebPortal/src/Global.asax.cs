@@ -9,12 +9,13 @@ namespace WebPortal
     public class Global : System.Web.HttpApplication
     {
         /// <summary>
-        /// Stops HttpRuntime's subdirectory file-change monitoring through reflection; any rename
-        /// of these non-public members makes this throw at startup.
+        /// Stops HttpRuntime's subdirectory file-change monitoring through reflection; skipped where
+        /// HttpRuntime has no FileChangesMonitor (Mono), any other rename throws at startup.
         /// </summary>
         protected void Application_Start(object sender, EventArgs e)
         {
             // space for access to HttpRuntime private members
+            if (typeof(System.Web.HttpRuntime).GetProperty("FileChangesMonitor", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static) != null) // Mono has none
             {
                 PropertyInfo p = typeof(System.Web.HttpRuntime).GetProperty("FileChangesMonitor", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
                 object o = p.GetValue(null, null);

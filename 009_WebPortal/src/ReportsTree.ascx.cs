@@ -48,7 +48,7 @@ namespace WebPortal
 			{
 				if(repURL.Length > 0)
 				{
-                    int cnt = instance.GetFilesCount(SReportFile.EFormat.PDF);
+                    int cnt = instance.GetFilesCount(SReportFile.EFormat.FORMAT_PDF);
                     if(cnt > 0)
                     {
                         tmpImgs += String.Format(Properties.Snippets.ReportFormatPDFStyle, "filereport.aspx?" + repParams + "&FormatType=0", cnt);
@@ -68,11 +68,11 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.InstanceCellFormatPDFNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Xls) == (int)Nordemex.Report.FormatType.Xls)
+			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Excel) == (int)Nordemex.Report.FormatType.Excel)
 			{
 				if(repURL.Length > 0)
 				{
-                    int cnt = instance.GetFilesCount(SReportFile.EFormat.XLS);
+                    int cnt = instance.GetFilesCount(SReportFile.EFormat.FORMAT_EXCEL);
                     if(cnt > 0)
                     {
                         tmpImgs += String.Format(Properties.Snippets.ReportFormatXLSStyle, "filereport.aspx?" + repParams + "&FormatType=1", cnt);
@@ -169,7 +169,7 @@ namespace WebPortal
 			{
 				if(repURL.Length > 0)
 				{
-                    int cnt = report.GetFilesCount(SReportFile.EFormat.PDF);
+                    int cnt = report.GetFilesCount(SReportFile.EFormat.FORMAT_PDF);
 					if(cnt > 0)
 					{
                         tmpImgs += String.Format(Properties.Snippets.ReportFormatPDFStyle, "filereport.aspx?" + repParams + "&FormatType=0", cnt);
@@ -189,11 +189,11 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.ReportCellFormatPDFNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Xls) == (int)Nordemex.Report.FormatType.Xls)
+			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Excel) == (int)Nordemex.Report.FormatType.Excel)
 			{
 				if(repURL.Length > 0)
 				{
-                    int cnt = report.GetFilesCount(SReportFile.EFormat.XLS);
+                    int cnt = report.GetFilesCount(SReportFile.EFormat.FORMAT_EXCEL);
 					if(cnt > 0)
 					{
                         tmpImgs += String.Format(Properties.Snippets.ReportFormatXLSStyle, "filereport.aspx?" + repParams + "&FormatType=1", cnt);

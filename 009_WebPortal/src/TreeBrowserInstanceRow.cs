@@ -49,21 +49,21 @@ namespace WebPortal
 
                 // Formats come from the parent report; links carry both the report id and the
                 // instance index so the instance can be found.
-                if ((Instance.parentReport.reportInfo.m_ReportFormat & FormatType.PDF) == FormatType.PDF)
+                if ((Instance.parentReport.reportInfo.m_ReportFormat & FormatType.Pdf) == FormatType.Pdf)
                 {
                     // An existing file wins over a generate link, which needs generation rights
                     // and showSRG.
-                    if (Instance.GetFirstFile(SReportFile.EFormat.PDF) != null)
-                        cell.Text += string.Format(Properties.Snippets.InstanceCellFormatPDFLast, Instance.parentReport.id, Instance.index, Instance.GetFilesCount(SReportFile.EFormat.PDF));
+                    if (Instance.GetFirstFile(SReportFile.EFormat.FORMAT_PDF) != null)
+                        cell.Text += string.Format(Properties.Snippets.InstanceCellFormatPDFLast, Instance.parentReport.id, Instance.index, Instance.GetFilesCount(SReportFile.EFormat.FORMAT_PDF));
                     else if(bUIAllowGenerateReports && DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.InstanceCellFormatPDFNew, Instance.parentReport.id, Instance.index);
                     else
                         cell.Text += Properties.Snippets.InstanceCellFormatPDFNone;
                 }
-                if ((Instance.parentReport.reportInfo.m_ReportFormat & FormatType.XLS) == FormatType.XLS)
+                if ((Instance.parentReport.reportInfo.m_ReportFormat & FormatType.Excel) == FormatType.Excel)
                 {
-                    if (Instance.GetFirstFile(SReportFile.EFormat.XLS) != null)
-                        cell.Text += string.Format(Properties.Snippets.InstanceCellFormatXLSLast, Instance.parentReport.id, Instance.index, Instance.GetFilesCount(SReportFile.EFormat.XLS));
+                    if (Instance.GetFirstFile(SReportFile.EFormat.FORMAT_EXCEL) != null)
+                        cell.Text += string.Format(Properties.Snippets.InstanceCellFormatXLSLast, Instance.parentReport.id, Instance.index, Instance.GetFilesCount(SReportFile.EFormat.FORMAT_EXCEL));
                     else if (bUIAllowGenerateReports && DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.InstanceCellFormatXLSNew, Instance.parentReport.id, Instance.index);
                     else
@@ -72,7 +72,7 @@ namespace WebPortal
                 }
                 // The web link needs generation rights; without showSRG it falls back to the
                 // "none" text.
-                if (bUIAllowGenerateReports && (Instance.parentReport.reportInfo.m_ReportFormat & FormatType.WEB) == FormatType.WEB)
+                if (bUIAllowGenerateReports && (Instance.parentReport.reportInfo.m_ReportFormat & FormatType.Web) == FormatType.Web)
                 {
                     if (DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.InstanceCellFormatWEB, Instance.parentReport.id, Instance.index);
@@ -104,7 +104,7 @@ namespace WebPortal
                 TreeBrowserCell cell = new TreeBrowserCell();
                 cell.HorizontalAlign = HorizontalAlign.Center;
                 // Only a web-only parent report skips the new-report links.
-                if (Instance.parentReport.reportInfo.m_ReportFormat == FormatType.WEB)
+                if (Instance.parentReport.reportInfo.m_ReportFormat == FormatType.Web)
                     cell.Text = Properties.Snippets.ReportCellWebOnly;
                 else
                 {

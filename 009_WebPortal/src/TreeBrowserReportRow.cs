@@ -56,21 +56,21 @@ namespace WebPortal
 
                 // Format flags are tested bit by bit, so a report may show PDF, XLS and web links
                 // together, appended in that order.
-                if ((Report.reportInfo.m_ReportFormat & FormatType.PDF) == FormatType.PDF)
+                if ((Report.reportInfo.m_ReportFormat & FormatType.Pdf) == FormatType.Pdf)
                 {
                     // An existing file wins over a generate link; the generate link needs both
                     // generation rights and showSRG, else the "none" text is shown.
-                    if (Report.GetFirstFile(SReportFile.EFormat.PDF) != null)
-                        cell.Text += string.Format(Properties.Snippets.ReportCellFormatPDFLast, Report.id, Report.GetFilesCount(SReportFile.EFormat.PDF));
+                    if (Report.GetFirstFile(SReportFile.EFormat.FORMAT_PDF) != null)
+                        cell.Text += string.Format(Properties.Snippets.ReportCellFormatPDFLast, Report.id, Report.GetFilesCount(SReportFile.EFormat.FORMAT_PDF));
                     else if (bUIAllowGenerateReports && DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.ReportCellFormatPDFNew, Report.id);
                     else
                         cell.Text += Properties.Snippets.ReportCellFormatPDFNone;
                 }
-                if ((Report.reportInfo.m_ReportFormat & FormatType.XLS) == FormatType.XLS)
+                if ((Report.reportInfo.m_ReportFormat & FormatType.Excel) == FormatType.Excel)
                 {
-                    if (Report.GetFirstFile(SReportFile.EFormat.XLS) != null)
-                        cell.Text += string.Format(Properties.Snippets.ReportCellFormatXLSLast, Report.id, Report.GetFilesCount(SReportFile.EFormat.XLS));
+                    if (Report.GetFirstFile(SReportFile.EFormat.FORMAT_EXCEL) != null)
+                        cell.Text += string.Format(Properties.Snippets.ReportCellFormatXLSLast, Report.id, Report.GetFilesCount(SReportFile.EFormat.FORMAT_EXCEL));
                     else if (bUIAllowGenerateReports && DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.ReportCellFormatXLSNew, Report.id);
                     else
@@ -78,7 +78,7 @@ namespace WebPortal
                 }
                 // The web link is shown only with generation rights; without showSRG it degrades
                 // to the "none" text.
-                if (bUIAllowGenerateReports && (Report.reportInfo.m_ReportFormat & FormatType.WEB) == FormatType.WEB)
+                if (bUIAllowGenerateReports && (Report.reportInfo.m_ReportFormat & FormatType.Web) == FormatType.Web)
                 {
                     if (DRWeb.showSRG)
                         cell.Text += string.Format(Properties.Snippets.ReportCellFormatWeb, Report.id);
@@ -111,7 +111,7 @@ namespace WebPortal
                 cell.HorizontalAlign = HorizontalAlign.Center;
                 // Exact equality: only a report whose sole format is web skips the new-report
                 // links; a web format mixed with PDF or XLS still gets them.
-                if(Report.reportInfo.m_ReportFormat == FormatType.WEB)
+                if(Report.reportInfo.m_ReportFormat == FormatType.Web)
                     cell.Text = Properties.Snippets.ReportCellWebOnly;
                 else
                 {

@@ -28,7 +28,7 @@ namespace WebPortal
         public int DRInstanceId = -1;
         public String DRReportName = "";
         public String DRInstanceName = "";
-        public SReportFile.EFormat DRFormat = SReportFile.EFormat.Unset;
+        public SReportFile.EFormat DRFormat = SReportFile.EFormat.FORMAT_UNSET;
 
         public String DRFrameSrc;
         public String DRFrameSrcParams;

@@ -516,19 +516,19 @@ namespace WebPortal
                 genData.generateType = (Generate.ReportType)int.Parse(Request.QueryString["typeRep"]);
                 switch (genData.generateType)
                 {
-                    case Generate.ReportType.RT_web_static:
+                    case Generate.ReportType.Static:
                         return GetWebParams();
-                    case Generate.ReportType.RT_static_snapshot:
+                    case Generate.ReportType.Web:
                         return GetStaticParams();
-                    case Generate.ReportType.RT_dynamic_fixed:
+                    case Generate.ReportType.Fixed:
                         return GetFixedParams();
-                    case Generate.ReportType.RT_dynamic_relative:
+                    case Generate.ReportType.Relative:
                         return GetRelativeParams();
-                    case Generate.ReportType.RT_dynamic_absolute:
+                    case Generate.ReportType.Absolute:
                         return GetAbsoluteParams();
-                    case Generate.ReportType.RT_dynamic_orig_time:
+                    case Generate.ReportType.OrigTime:
                         return GetOrigTimeParams();
-                    case Generate.ReportType.RT_dynamic_batch:
+                    case Generate.ReportType.Batch:
                         return GetBatchParams();
                     default:
                         PortalDataManager.AddErrorMessage("Parameter error. Unknown report type - " + genData.generateType);
@@ -552,25 +552,25 @@ namespace WebPortal
 
             switch (genData.generateType)
             {
-                case Generate.ReportType.RT_web_static:
+                case Generate.ReportType.Static:
                     genData.GenerateStaticReport();
                     break;
-                case Generate.ReportType.RT_dynamic_fixed:
+                case Generate.ReportType.Fixed:
                     genData.GenerateDynFixedReport(genData.fixedData);
                     break;
-                case Generate.ReportType.RT_dynamic_relative:
+                case Generate.ReportType.Relative:
                     genData.GenerateDynRelativeReport(genData.relativeData);
                     break;
-                case Generate.ReportType.RT_dynamic_absolute:
+                case Generate.ReportType.Absolute:
                     genData.GenerateDynAbsoluteReport(genData.absoluteData);
                     break;
-                case Generate.ReportType.RT_dynamic_orig_time:
+                case Generate.ReportType.OrigTime:
                     genData.GenerateReportOrigTime(genData.originalData);
                     break;
-                case Generate.ReportType.RT_dynamic_batch:
+                case Generate.ReportType.Batch:
                     genData.GenerateBatchReport(genData.batchData);
                     break;
-                case Generate.ReportType.RT_static_snapshot:
+                case Generate.ReportType.Web:
                     genData.GenerateWebReport();
                     break;
                 default:
@@ -587,10 +587,10 @@ namespace WebPortal
 
             switch(ps)
             {
-                case WaitPageProcessorCtl.ProcessState.PS_inprogress:
+                case WaitPageProcessorCtl.ProcessState.Running:
                     DRWeb.Redirect("wait.aspx");
                     break;
-                case WaitPageProcessorCtl.ProcessState.PS_processError:
+                case WaitPageProcessorCtl.ProcessState.Setup:
                     PortalDataManager.AddErrorMessage("System error. Wait process already running.");
                     DRWeb.RedirectDefault();
                     break;
@@ -613,16 +613,16 @@ namespace WebPortal
 		{
 			switch(this.genData.generateType)
 			{
-                case Generate.ReportType.RT_web_static:
-                case Generate.ReportType.RT_static_snapshot:
+                case Generate.ReportType.Static:
+                case Generate.ReportType.Web:
                     // Static and snapshot types are gated by showSRG, all dynamic types by
                     // showDRG, and unknown types are always denied.
                     return DRWeb.showSRG;
-                case Generate.ReportType.RT_dynamic_fixed:
-                case Generate.ReportType.RT_dynamic_relative:
-                case Generate.ReportType.RT_dynamic_absolute:
-                case Generate.ReportType.RT_dynamic_orig_time:
-                case Generate.ReportType.RT_dynamic_batch:
+                case Generate.ReportType.Fixed:
+                case Generate.ReportType.Relative:
+                case Generate.ReportType.Absolute:
+                case Generate.ReportType.OrigTime:
+                case Generate.ReportType.Batch:
                     return DRWeb.showDRG;
                 default:
                     return false;
@@ -692,15 +692,15 @@ namespace WebPortal
                 WebPortal.DRWeb.ReloadPortalData();
                 switch (genData.generateType)
                 {
-                    case WebCore.Generate.ReportType.RT_web_static:
-                    case WebCore.Generate.ReportType.RT_dynamic_absolute:
-                    case WebCore.Generate.ReportType.RT_dynamic_batch:
-                    case WebCore.Generate.ReportType.RT_dynamic_fixed:
-                    case WebCore.Generate.ReportType.RT_dynamic_orig_time:
-                    case WebCore.Generate.ReportType.RT_dynamic_relative:
+                    case WebCore.Generate.ReportType.Static:
+                    case WebCore.Generate.ReportType.Absolute:
+                    case WebCore.Generate.ReportType.Batch:
+                    case WebCore.Generate.ReportType.Fixed:
+                    case WebCore.Generate.ReportType.OrigTime:
+                    case WebCore.Generate.ReportType.Relative:
                         DRWeb.RedirectToFileReport(genData.RunResult.reportName, genData.RunResult.instanceName);
                         break;
-                    case WebCore.Generate.ReportType.RT_static_snapshot:
+                    case WebCore.Generate.ReportType.Web:
                         // webPath is inserted without URL encoding, while the report and instance
                         // names are encoded.
                         string redirectURL = DRWeb.GetRedirectBase() + string.Format("webreport.aspx?reportPath={0}&reportName={1}&instanceName={2}", genData.RunResult.webPath,

@@ -121,7 +121,7 @@ namespace WebPortal
 
         protected Boolean CopySourceFiles()
         {
-            String sourcePath = Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath) + "\\" + templatePath;
+            String sourcePath = Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath) + Path.DirectorySeparatorChar + templatePath;
             String destPath = Path.GetTempPath() + templatePath;
             try
             {
@@ -151,16 +151,16 @@ namespace WebPortal
             {
                 if (CopySourceFiles())
                 {
-                    String tmpHTML = fwPath + "\\" + templatePath + ".html";
+                    String tmpHTML = fwPath + Path.DirectorySeparatorChar + templatePath + ".html";
                     FileStream htmlStream = File.Open(tmpHTML, FileMode.Create);
                     Byte[] htmlData_Bytes = System.Text.Encoding.UTF8.GetBytes(htmlData);
                     htmlStream.Write(htmlData_Bytes, 0, htmlData_Bytes.Length);
                     htmlStream.Close();
 
-                    String targetPDF = fwPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
+                    String targetPDF = fwPath + Path.DirectorySeparatorChar + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
                     Process wkhtml2pdf = new Process();
                     wkhtml2pdf.StartInfo.FileName = wkhtmltopdfexe;
-                    wkhtml2pdf.StartInfo.Arguments = "--encoding utf8 --disable-javascript \"" + tmpHTML + "\" \"" + targetPDF + "\"";
+                    wkhtml2pdf.StartInfo.Arguments = "--encoding utf8 --disable-javascript --enable-local-file-access \"" + tmpHTML + "\" \"" + targetPDF + "\"";
                     wkhtml2pdf.StartInfo.UseShellExecute = false;
                     wkhtml2pdf.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     wkhtml2pdf.StartInfo.CreateNoWindow = true;

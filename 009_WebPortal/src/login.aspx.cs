@@ -54,7 +54,7 @@ namespace WebPortal
         }
 
         /// <summary>
-        /// Signs in only when data is loaded and the server's project state reads Prepared; any
+        /// Signs in only when data is loaded and the server's project state reads StateGL; any
         /// other state redirects to the default page.
         /// </summary>
         private void TryAuthorize(string login, string password)
@@ -65,10 +65,10 @@ namespace WebPortal
             {
                 // get state of remote server
                 WebCore.PortalData portalData = WebCore.PortalDataManager.GetPortalData();
-                CmdInfoProj.ProjectState projState = CmdInfoProj.ProjectState.None;
+                CmdInfoProj.ProjectState projState = CmdInfoProj.ProjectState.Unknown;
                 if (portalData.GetProjectState(ref projState))
                 {
-                    if (projState == CmdInfoProj.ProjectState.Prepared)
+                    if (projState == CmdInfoProj.ProjectState.StateGL)
                     {
                         string repName = "";
                         // repName is filled by the sign-in call and, when not empty, turns into a

@@ -50,7 +50,7 @@ namespace WebPortal
                         WebCore.PortalDataManager.AddErrorMessage("No wait process found on start");
                         DRWeb.RedirectDefault();
                         break;
-                    case WebCore.WaitPageProcessorCtl.ProcessState.PS_PENDING:
+                    case WebCore.WaitPageProcessorCtl.ProcessState.Setup:
                         {// start the process
                             Title = WebCore.WaitPageProcessorCtl.GetProcessTitle(Session.SessionID);
                             WaitMessageLabel.Text = WebCore.WaitPageProcessorCtl.GetProcessMessage(Session.SessionID);
@@ -62,7 +62,7 @@ namespace WebPortal
                                 DRWeb.RedirectDefault();
                             }
                         } break;
-                    case WebCore.WaitPageProcessorCtl.ProcessState.PS_RUNNED:
+                    case WebCore.WaitPageProcessorCtl.ProcessState.Running:
                         // just wait
                         break;
                 }
@@ -73,15 +73,15 @@ namespace WebPortal
         {
             switch (WebCore.WaitPageProcessorCtl.CheckProcessDone(Session.SessionID))
             {
-                case WebCore.WaitPageProcessorCtl.ProcessState.PS_DONE:
+                case WebCore.WaitPageProcessorCtl.ProcessState.Done:
                     WebCore.WaitPageProcessorCtl.FinalizeWaitProcess(Session.SessionID, true);
                     break;
-                case WebCore.WaitPageProcessorCtl.ProcessState.PS_CANCELED:
-                case WebCore.WaitPageProcessorCtl.ProcessState.PS_NORESULT:
+                case WebCore.WaitPageProcessorCtl.ProcessState.Canceled:
+                case WebCore.WaitPageProcessorCtl.ProcessState.Finished:
                     WaitTimer.Tick -= WaitTimer_Tick;
                     WaitTimer.Dispose();
                     break;
-                case WebCore.WaitPageProcessorCtl.ProcessState.PS_RUNNED:
+                case WebCore.WaitPageProcessorCtl.ProcessState.Running:
                     break;
                 default:
                     WebCore.PortalDataManager.AddErrorMessage("Unexpected wait process state");

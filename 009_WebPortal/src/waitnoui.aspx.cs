@@ -30,7 +30,7 @@ namespace WebPortal
                         {
                             switch (WaitPageProcessorCtl.GetProcessState())
                             {
-                                case WaitPageProcessorCtl.ProcessState.StateNone:
+                                case WaitPageProcessorCtl.ProcessState.Setup:
                                     if (WaitPageProcessorCtl.RunWaitProcess(Session.SessionID))
                                     {
                                         SendJSONResponse(CodeOK, "Process started");
@@ -40,11 +40,11 @@ namespace WebPortal
                                         SendJSONResponse(CodeError, "Can't start wait process");
                                     }
                                     break;
-                                case WaitPageProcessorCtl.ProcessState.StateProcessing:
+                                case WaitPageProcessorCtl.ProcessState.Running:
                                     WaitPageProcessorCtl.CheckProcessDone(Session.SessionID);
                                     SendJSONResponse(CodeOK, "Process running");
                                     break;
-                                case WaitPageProcessorCtl.ProcessState.StateSuccess:
+                                case WaitPageProcessorCtl.ProcessState.Done:
                                     if (WaitPageProcessorCtl.FinalizeWaitProcess(Session.SessionID, false))
                                     {
                                         PortalData data = PortalDataManager.GetPortalData();
@@ -55,10 +55,10 @@ namespace WebPortal
                                         SendJSONResponse(CodeError, "Can not finalize process");
                                     }
                                     break;
-                                case WaitPageProcessorCtl.ProcessState.StatePrepared:
+                                case WaitPageProcessorCtl.ProcessState.None:
                                     SendJSONResponse(CodeOK, "Process not setup yet");
                                     break;
-                                case WaitPageProcessorCtl.ProcessState.StateCancelled:
+                                case WaitPageProcessorCtl.ProcessState.Canceled:
                                     SendJSONResponse(CodeError, "Process was cancelled");
                                     break;
                                 default:

@@ -11,7 +11,7 @@ namespace TreeBrowserTable
             if (this.Rows.Count > 0)
             {
                 this.Rows[0].TableSection = TableRowSection.TableHeader;
-                System.Reflection.FieldInfo fi = typeof(System.Web.UI.WebControls.WebControl).GetField("tagKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                System.Reflection.FieldInfo fi = typeof(System.Web.UI.WebControls.WebControl).GetField("tagKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) ?? typeof(System.Web.UI.WebControls.WebControl).GetField("tag", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic); // Mono names it "tag"
                 foreach (TableCell cell in this.Rows[0].Cells) fi.SetValue(cell, HtmlTextWriterTag.Th);
             }
             base.OnPreRender(e);

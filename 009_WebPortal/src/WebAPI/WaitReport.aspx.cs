@@ -23,7 +23,7 @@ namespace WebPortal.WebAPI
 
         protected void SetResultError(GenerateData data, String msg)
         {
-            data.result = Err.Error;
+            data.result = Err.System;
             data.resultData = msg;
         }
 
@@ -41,10 +41,10 @@ namespace WebPortal.WebAPI
 				time.SetFrom(data.DRStartTime);
 				time.SetTo(data.DRStopTime);
 
-                cmd.OpType = CmdGenTimeRep.OperationType.Manual;
-                cmd.m_nGenRequestSource = Report.GenRequestSource.WebClient;
-                cmd.m_FormatMask = (Report.FormatType)int.Parse(data.DRReportFormat);
-                cmd.m_TargetMask = (Report.TargetType)int.Parse(data.DRReportTarget);
+                cmd.OpType = CmdGenTimeRep.OperationType.TimeAbsolute;
+                cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.WEB;
+                cmd.m_FormatMask = (Nordemex.Report.FormatType)int.Parse(data.DRReportFormat);
+                cmd.m_TargetMask = (Nordemex.Report.TargetType)int.Parse(data.DRReportTarget);
                 cmd.m_strStartTime = time.ToStringFrom();
                 cmd.m_strEndTime = time.ToStringTo();
                 cmd.m_strRepName = data.DRReportName;
@@ -53,34 +53,34 @@ namespace WebPortal.WebAPI
                 cmd.UserName = data.DRUserName;
                                 
                 Nordemex.CommLib.Client dreamClient = client.GetClient();
-                if (dreamClient.ExecuteCommand(cmd, res) == Err.None)
+                if (dreamClient.ExecuteCommand(cmd, res) == Err.Ok)
                 {
                     CmdGetGenRqState stateCmd = new CmdGetGenRqState();
                     stateCmd.RqId = res.RqId;
                     ResultCmdGetGenRqState stateRes = new ResultCmdGetGenRqState();
                     while (true)
                     {
-                        if (dreamClient.ExecuteCommand(stateCmd, stateRes) == Err.None)
+                        if (dreamClient.ExecuteCommand(stateCmd, stateRes) == Err.Ok)
                         {
                             if (stateRes.RqState == RequestState.Complete)
                             {
-      							data.result = Err.None;
+      							data.result = Err.Ok;
 								
                                 CmdInfoRep infoCmd = new CmdInfoRep();
                                 if (data.DRInstanceName.Length == 0)
                                 {
-                                    infoCmd.m_iOperationType = CmdInfoRep.CommandTypes.GetAllReportFilesForReport;
+                                    infoCmd.m_iOperationType = CmdInfoRep.CommandTypes.ReportFileList;
                                 }
                                 else
                                 {
-                                    infoCmd.m_iOperationType = CmdInfoRep.CommandTypes.GetAllReportFilesForInstance;
+                                    infoCmd.m_iOperationType = CmdInfoRep.CommandTypes.InstanceFileList;
                                 }
                                 infoCmd.m_strReportName = data.DRReportName;
                                 infoCmd.m_strInstanceName = data.DRInstanceName;
                                 infoCmd.m_dtStartSearchTime = DateTime.Now - TimeSpan.FromDays(1);
                                 infoCmd.m_dtEndSearchTime = DateTime.Now;
                                 ResultInfoRep infoRes = new ResultInfoRep();
-                                if (dreamClient.ExecuteCommand(infoCmd, infoRes) == Err.None)
+                                if (dreamClient.ExecuteCommand(infoCmd, infoRes) == Err.Ok)
                                 {
                                     if (infoRes.m_ReportFileList.m_ResultList.Count() > 0)
                                     {
@@ -104,7 +104,7 @@ namespace WebPortal.WebAPI
                                 }
                                 break;
                             }
-                            else if (stateRes.RqState == RequestState.NotFound)
+                            else if (stateRes.RqState == RequestState.Invalid)
                             {
                                 SetResultError(data, "CmdGetGenRqState returns invalid state!");
                                 break;
@@ -207,7 +207,7 @@ namespace WebPortal.WebAPI
                     Session[rid] = null;
                 }
 
-                if (data.result == Err.None)
+                if (data.result == Err.Ok)
                 {
 					if(data.resultData.Length == 0)
 					{

@@ -19,7 +19,7 @@ namespace WebPortal.WebAPI
         public String DRReportFormat = "5";
         public String DRReportTarget = "0";
         public CmdVariableParams DRParameters = new CmdVariableParams();
-        public Err result = Err.CODE_MAIN_FWERR;
+        public Err result = Err.System;
         public String resultData = "";
         public String DRSessionId = "";
         public String DRUserName = "";

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="checkstate.aspx.cs" Inherits="WebPortal.checkstate" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" MasterPageFile="~/DRWeb.Master" AutoEventWireup="true" CodeBehind="drg.aspx.cs" Inherits="WebPortal.drg" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="htmltopdf.aspx.cs" Inherits="WebPortal.htmltopdf" %>

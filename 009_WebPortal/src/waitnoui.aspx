@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="waitnoui.aspx.cs" Inherits="WebPortal.waitnoui" %>

@@ -1,0 +1,132 @@
+// Serves a built ASP.NET site for tests: a temp copy of the site folder (plus one extra page of the
+// test's own) run by fastcgi-mono-server4 behind nginx on free loopback ports, with DefaultRtmServerAddress
+// pointed at an RTM stand-in and files/ served from the stand-in's reports folder.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace Nordemex.Tests
+{
+    public sealed class WebSite : IDisposable
+    {
+        public string BaseUrl { get; private set; }
+        /// <summary>The served copy of the site.</summary>
+        public string Dir { get; private set; }
+
+        readonly string root;
+        readonly StringBuilder log = new StringBuilder();
+        Process fastcgi, nginx;
+
+        /// <param name="firstPage">Path below BaseUrl requested until the site answers (defaults to the extra page).</param>
+        public WebSite(string siteDir, RtmStandIn rtm, string pageName = null, string pageContent = null, string firstPage = null)
+        {
+            root = Path.Combine(Path.GetTempPath(), "website-" + Guid.NewGuid().ToString("N"));
+            Dir = Path.Combine(root, "site");
+            CopyDir(siteDir, Dir);
+            if (pageName != null)
+                File.WriteAllText(Path.Combine(Dir, pageName), pageContent);
+            string config = Path.Combine(Dir, "Web.config");
+            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config),
+                "(key=\"DefaultRtmServerAddress\"\\s+value=\")[^\"]*", "${1}" + rtm.Address));
+
+            int httpPort = FreePort(), fcgiPort = FreePort();
+            Directory.CreateDirectory(Path.Combine(root, "tmp"));
+            File.WriteAllText(Path.Combine(root, "nginx.conf"), string.Format(@"
+daemon off; master_process off; worker_processes 1; pid {0}/nginx.pid; error_log {0}/error.log;
+events {{ worker_connections 64; }}
+http {{
+  include /etc/nginx/mime.types; access_log off;
+  client_body_temp_path {0}/tmp/b; fastcgi_temp_path {0}/tmp/f; proxy_temp_path {0}/tmp/p;
+  uwsgi_temp_path {0}/tmp/u; scgi_temp_path {0}/tmp/s;
+  server {{
+    listen 127.0.0.1:{1}; root {2}; index Default.aspx;
+    location ~ /(bin|obj)(/|$) {{ return 404; }}
+    location /files/ {{ alias {3}/; }}
+    location / {{
+      fastcgi_split_path_info ^(.+?\.(?:svc|asmx|aspx|ashx|axd))(/.*)$;
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param SCRIPT_FILENAME $document_root$fastcgi_script_name;
+      fastcgi_param PATH_INFO $fastcgi_path_info;
+      fastcgi_pass 127.0.0.1:{4};
+    }}
+  }}
+}}", root, httpPort, Dir, rtm.ReportsDir.TrimEnd('/'), fcgiPort));
+
+            fastcgi = Start("fastcgi-mono-server4", "--applications=/:" + Dir + " --socket=tcp:127.0.0.1:" + fcgiPort);
+            nginx = Start("nginx", "-p " + root + " -c " + root + "/nginx.conf");
+            BaseUrl = "http://127.0.0.1:" + httpPort + "/";
+            WaitForPage(firstPage ?? pageName ?? "");
+        }
+
+        void WaitForPage(string path)
+        {
+            DateTime end = DateTime.Now.AddSeconds(120);
+            while (true)
+            {
+                try
+                {
+                    var rq = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
+                    rq.Timeout = 60000;
+                    rq.AllowAutoRedirect = false;
+                    using (rq.GetResponse()) return;
+                }
+                catch (WebException e)
+                {
+                    var rs = e.Response as HttpWebResponse;
+                    if (rs != null && (int)rs.StatusCode < 500) return;
+                    if (DateTime.Now > end || fastcgi.HasExited || nginx.HasExited)
+                    {
+                        Dispose();
+                        throw new InvalidOperationException("site did not start: " + e.Message + "\n" + log);
+                    }
+                    Thread.Sleep(500);
+                }
+            }
+        }
+
+        Process Start(string file, string args)
+        {
+            var p = new Process { StartInfo = new ProcessStartInfo(file, args)
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            p.OutputDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static void CopyDir(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string f in Directory.GetFiles(from))
+                File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (string d in Directory.GetDirectories(from))
+                if (Path.GetFileName(d) != "obj")
+                    CopyDir(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        public void Dispose()
+        {
+            foreach (Process p in new[] { nginx, fastcgi })
+            {
+                try { if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch (InvalidOperationException) { }
+            }
+            try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace Nordemex.Tests
+{
+    /// <summary>
+    /// One user of a served WebForms site: a session cookie, redirects followed within the site, and
+    /// postbacks that send back the page's hidden fields (__VIEWSTATE, __EVENTVALIDATION...).
+    /// </summary>
+    public sealed class Browser : IDisposable
+    {
+        readonly HttpClient http;
+        readonly Uri site;
+
+        public string Url { get; private set; }
+        public string Html { get; private set; }
+        /// <summary>Last redirect that left the site (not followed).</summary>
+        public string ExternalRedirect { get; private set; }
+
+        public Browser(string baseUrl)
+        {
+            site = new Uri(baseUrl);
+            http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false })
+                { Timeout = TimeSpan.FromSeconds(120) };
+        }
+
+        public string Get(string path)
+        {
+            return Send(HttpMethod.Get, new Uri(site, path), null);
+        }
+
+        /// <summary>Posts the current page's form: its hidden fields, then the given fields.</summary>
+        public string Post(params string[] nameValues)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
+                fields[Attr(m.Value, "name")] = WebUtility.HtmlDecode(Attr(m.Value, "value"));
+            for (int i = 0; i + 1 < nameValues.Length; i += 2)
+                fields[nameValues[i]] = nameValues[i + 1];
+            return Send(HttpMethod.Post, new Uri(Url), new FormUrlEncodedContent(fields));
+        }
+
+        /// <summary>A postback raised by a control such as a Timer or an AutoPostBack box.</summary>
+        public string Postback(string eventTarget, params string[] nameValues)
+        {
+            return Post(new[] { "__EVENTTARGET", eventTarget, "__EVENTARGUMENT", "" }.Concat(nameValues).ToArray());
+        }
+
+        string Send(HttpMethod method, Uri uri, HttpContent content)
+        {
+            for (int hops = 0; hops < 10; hops++)
+            {
+                using (var rq = new HttpRequestMessage(method, uri) { Content = content })
+                using (HttpResponseMessage rs = http.SendAsync(rq).Result)
+                {
+                    if ((int)rs.StatusCode / 100 == 3 && rs.Headers.Location != null)
+                    {
+                        Uri next = new Uri(uri, rs.Headers.Location);
+                        if (next.Authority != site.Authority)
+                        {
+                            ExternalRedirect = next.ToString();
+                            break;
+                        }
+                        uri = next;
+                        method = HttpMethod.Get;
+                        content = null;
+                        continue;
+                    }
+                    Url = uri.ToString();
+                    Html = rs.Content.ReadAsStringAsync().Result;
+                    if ((int)rs.StatusCode >= 500)
+                        throw new HttpRequestException(uri + ": " + (int)rs.StatusCode + "\n" + Html);
+                    return Html;
+                }
+            }
+            return Html;
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? m.Groups[1].Value : "";
+        }
+
+        public void Dispose()
+        {
+            http.Dispose();
+        }
+    }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Nordemex.Tests
+{
+    /// <summary>
+    /// The portal site served against the RTM stand-in, with one test page that admits its caller's
+    /// session the way the site admits a licensed one (the stand-in licenses no web client).
+    /// </summary>
+    public sealed class PortalFixture : IDisposable
+    {
+        public const string AdmitPage = "admit-test.aspx";
+        public const string PdfFile = "Daily_Production.20250102-030405.pdf";
+        public readonly RtmStandIn Rtm;
+        public readonly WebSite Site;
+
+        public PortalFixture()
+        {
+            Rtm = new RtmStandIn(null, false);
+            try
+            {
+                File.WriteAllText(Path.Combine(Rtm.ReportsDir, PdfFile), "%PDF-1.4 daily production");
+                Rtm.Start();
+                Site = new WebSite(SiteDir(), Rtm, AdmitPage,
+                    "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted");
+            }
+            catch
+            {
+                Rtm.Dispose();
+                throw;
+            }
+        }
+
+        static string SiteDir()
+        {
+            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "009_WebPortal", "src", "bin", "WebPortal.dll")))
+                    return Path.Combine(d.FullName, "009_WebPortal", "src");
+            throw new DirectoryNotFoundException("built 009_WebPortal/src");
+        }
+
+        public void Dispose()
+        {
+            Site.Dispose();
+            Rtm.Dispose();
+        }
+    }
+
+    public class PortalTests : IClassFixture<PortalFixture>
+    {
+        const string TooManyUsers = "Too many users";
+        readonly PortalFixture fx;
+
+        public PortalTests(PortalFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        Browser Open()
+        {
+            return new Browser(fx.Site.BaseUrl);
+        }
+
+        /// <summary>Start page, then its reload timer, which loads the portal data from the RTM.</summary>
+        static void Start(Browser b)
+        {
+            Assert.Contains("Please wait", b.Get("Default.aspx"));
+            b.Postback("ctl00$MainContent$ReloadTimer");
+        }
+
+        Browser AtLogin()
+        {
+            Browser b = Open();
+            b.Get(PortalFixture.AdmitPage);
+            Start(b);
+            return b;
+        }
+
+        static void Login(Browser b, string user, string password)
+        {
+            b.Post("ctl00$MainContent$Login", user, "ctl00$MainContent$Password", password, "ctl00$MainContent$BtnLogin", "Go");
+        }
+
+        /// <summary>Logged in as admin; the signed-in session is counted again by the licence check and admitted again.</summary>
+        Browser LoggedIn()
+        {
+            Browser b = AtLogin();
+            Login(b, "admin", "admin123");
+            b.Get(PortalFixture.AdmitPage);
+            b.Get("Default.aspx");
+            Assert.EndsWith("main.aspx", b.Url);
+            return b;
+        }
+
+        [Fact]
+        public void StartPageWithoutAdmissionShowsTooManyUsers()
+        {
+            using (Browser b = Open())
+            {
+                Start(b);
+                Assert.EndsWith("Default.aspx", b.Url);
+                Assert.Contains(TooManyUsers, b.Html);
+                b.Get("main.aspx");
+                Assert.Contains(TooManyUsers, b.Html);
+            }
+        }
+
+        [Fact]
+        public void StartPageLeadsToLogin()
+        {
+            using (Browser b = AtLogin())
+            {
+                Assert.EndsWith("login.aspx", b.Url);
+                Assert.Contains("ctl00$MainContent$Password", b.Html);
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordShowsMessage()
+        {
+            using (Browser b = AtLogin())
+            {
+                Login(b, "admin", "wrong");
+                Assert.EndsWith("login.aspx", b.Url);
+                Assert.Contains("Please enter a valid user name and password", b.Html);
+            }
+        }
+
+        [Fact]
+        public void LoginLeadsToMainWhenAdmitted()
+        {
+            using (Browser b = AtLogin())
+            {
+                Login(b, "admin", "admin123");
+                // the licence check counts the signed-in user: refused until admitted again
+                Assert.Contains(TooManyUsers, b.Html);
+                b.Get(PortalFixture.AdmitPage);
+                b.Get("Default.aspx");
+                Assert.EndsWith("main.aspx", b.Url);
+                Assert.Contains("Logged in as", b.Html);
+                Assert.Contains("admin", b.Html);
+            }
+        }
+
+        [Fact]
+        public void ReportTreeAtRootAndInSubFolder()
+        {
+            using (Browser b = LoggedIn())
+            {
+                Assert.Contains("href=\"main.aspx?Path=Production\"", b.Html);
+                Assert.Contains("href=\"main.aspx?Path=Operations\"", b.Html);
+                Assert.Contains("Shift Log", b.Html);
+                Assert.DoesNotContain("Daily Production", b.Html);
+
+                b.Get("main.aspx?Path=Production");
+                Assert.Contains("Daily Production", b.Html);
+                Assert.Contains("href=\"main.aspx?Path=Production/Energy\"", b.Html);
+                Assert.Contains("href=\"main.aspx?Path=\"", b.Html);
+                Assert.DoesNotContain("Shift Log", b.Html);
+                Assert.Matches("filereport.aspx\\?RepId=\\d+&amp;FormatType=0\">PDF \\(\\d+\\)", b.Html);
+            }
+        }
+
+        [Fact]
+        public void ReportInstancesOpenAndClose()
+        {
+            using (Browser b = LoggedIn())
+            {
+                b.Get("main.aspx?Path=Production");
+                Assert.Contains("OpenReport=Daily Production", b.Html);
+                Assert.DoesNotContain("Line A", b.Html);
+                b.Get("main.aspx?Path=Production&OpenReport=Daily Production");
+                Assert.Contains("Line A", b.Html);
+                Assert.Contains("Line B", b.Html);
+                Assert.Contains("CloseReport=Daily Production", b.Html);
+                b.Get("main.aspx?Path=Production");
+                Assert.Contains("Line A", b.Html);
+                b.Get("main.aspx?Path=Production&CloseReport=Daily Production");
+                Assert.DoesNotContain("Line A", b.Html);
+            }
+        }
+
+        [Fact]
+        public void FileReportShowsFileInFrameWithTrees()
+        {
+            using (Browser b = LoggedIn())
+            {
+                b.Get("main.aspx?Path=Production");
+                string link = Regex.Match(b.Html, "filereport.aspx\\?RepId=\\d+&amp;FormatType=0").Value.Replace("&amp;", "&");
+                b.Get(link);
+                Assert.Contains("<iframe id=\"ReportFrame\" src=\"files/" + PortalFixture.PdfFile + "#toolbar=0&navpanes=0\"", b.Html);
+                Assert.Contains("<title>\r\n\tDaily Production\r\n</title>".Replace("\r\n", "\n"), b.Html.Replace("\r\n", "\n"));
+                Assert.Contains("Produced units per line and day", b.Html);
+                // report tree (other reports, the current one selected) and file tree (by month)
+                Assert.Contains("Shift Log", b.Html);
+                Assert.Contains("<b class=\"selected\"><a href=\"filereport.aspx?RepId=", b.Html);
+                Assert.Contains("2025-01", b.Html);
+                Assert.Contains("PDF: " + PortalFixture.PdfFile, b.Html);
+                Assert.Equal("%PDF-1.4 daily production", b.Get("files/" + PortalFixture.PdfFile));
+            }
+        }
+
+        [Fact]
+        public void LogoutEndsTheSession()
+        {
+            using (Browser b = LoggedIn())
+            {
+                b.Get("logout.aspx");
+                Assert.Contains("\"loggedIn\":false", b.Get("checkstate.aspx"));
+                b.Get("main.aspx");
+                Assert.EndsWith("Default.aspx", b.Url);
+                Assert.DoesNotContain("Shift Log", b.Html);
+            }
+        }
+
+        [Fact]
+        public void CheckStateAnswersJsonBeforeAndAfterLogin()
+        {
+            using (Browser b = Open())
+            {
+                Assert.Equal("{\"dataLoaded\":false,\"loggedIn\":false,\"login\":\"\"}", b.Get("checkstate.aspx"));
+                b.Get(PortalFixture.AdmitPage);
+                Start(b);
+                Assert.Equal("{\"dataLoaded\":true,\"loggedIn\":false,\"login\":\"\"}", b.Get("checkstate.aspx"));
+            }
+            using (Browser b = LoggedIn())
+                Assert.Equal("{\"dataLoaded\":true,\"loggedIn\":true,\"login\":\"admin\"}", b.Get("checkstate.aspx"));
+        }
+
+        [Fact]
+        public void ErrorPageListsRuntimeErrors()
+        {
+            using (Browser b = LoggedIn())
+            {
+                b.Get("filereport.aspx?RepId=9999");
+                Assert.EndsWith("error.aspx", b.Url);
+                Assert.Contains("Invalid report id<br />", b.Html);
+                // the list is emptied once shown
+                b.Get("error.aspx");
+                Assert.EndsWith("main.aspx", b.Url);
+            }
+        }
+
+        [Fact]
+        public void WelcomeOffersTheStationsAndGoesToTheChosenOne()
+        {
+            using (Browser b = LoggedIn())
+            {
+                b.Get("welcome.aspx");
+                Assert.Contains(">Boiler House - http://127.0.0.1:8081/</option>", b.Html);
+                Assert.Contains(">Packing Hall - http://127.0.0.1:8082/</option>", b.Html);
+                b.Post("ctl00$MainContent$stationList", "Packing Hall - http://127.0.0.1:8082/", "ctl00$MainContent$Go", "Go");
+                Assert.Equal("http://127.0.0.1:8082/", b.ExternalRedirect);
+            }
+        }
+    }
+}
