@@ -23,11 +23,15 @@ REPORTS="$RUN/project/Reports"
 copy_site() { rm -rf "$2"; mkdir -p "$2"; tar -C "$1" --exclude=./obj -cf - . | tar -C "$2" -xf -; }
 copy_site "$ROOT/009_WebPortal/src" "$RUN/portal"
 sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/portal/Web.config"
+copy_site "$ROOT/002_MobilePortal/src" "$RUN/mobile"
+sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/mobile/Web.config"
+# the lexicon data source "DR Lexicon Web" for the sites: $RUN/odbc/LexiconWeb.db, exports ODBCINI
+. "$ROOT/scripts/lexicon-odbc.sh" "$RUN/odbc"
 
 # Applications served by fastcgi-mono-server4, as "virtual path:folder". Another site is a copy_site
 # line above and one more entry here (e.g. "/mobile:$RUN/mobile"): nginx passes every path but files/
 # to the server, which maps it to its application.
-APPS=("/:$RUN/portal")
+APPS=("/:$RUN/portal" "/mobile:$RUN/mobile")
 
 mkdir -p "$RUN/nginx/tmp"
 cat > "$RUN/nginx/nginx.conf" <<EOF
@@ -76,6 +80,7 @@ nginx -p "$RUN/nginx" -c "$RUN/nginx/nginx.conf" &
 PIDS+=($!)
 
 echo "portal: http://127.0.0.1:$HTTP_PORT/  (logs in $RUN; Ctrl-C stops)"
+echo "mobile services: http://127.0.0.1:$HTTP_PORT/mobile/WebAPI/<Global|Report|Session|WebCmd|Lexicon>.svc/<operation>"
 wait -n "${PIDS[@]}" || true
 echo "a server stopped; see the logs in $RUN" >&2
 exit 1

@@ -355,6 +355,7 @@ namespace WebPortal
                         PortalDataManager.AddErrorMessage("Parameter error. No BatchFrom or BatchTo specified.");
                         return false;
                     }
+                    genData.batchData.bSpecificBatchId = true;
 
                     break;
             }

@@ -58,6 +58,7 @@ namespace WebPortal
                 if (WebCore.PortalDataManager.IsDataLoaded())
                 {
                     DRReport = WebCore.PortalDataManager.GetPortalData().reports.GetReport(Request.QueryString["reportName"]);
+                    DRInstance = null;
                     if (DRReport != null)
                     {
                         DRReportPath = WebCore.PortalDataManager.GetQueryString("reportPath");

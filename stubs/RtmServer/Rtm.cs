@@ -51,6 +51,8 @@ namespace RtmServer
                 case Cmd.CmdType.ItemList: return new CmdGetItemList();
                 case Cmd.CmdType.WebRep: return new CmdWebRep();
                 case Cmd.CmdType.WebRepRqState: return new CmdGetWebRepRqState();
+                case Cmd.CmdType.GetRepObjVal: return new CmdGetRepObjVal();
+                case Cmd.CmdType.GetRepObjValRqState: return new CmdGetRepObjValRqState();
                 default: return null;
             }
         }
@@ -85,6 +87,8 @@ namespace RtmServer
                     case Cmd.CmdType.ItemList: result = ItemList((CmdGetItemList)cmd); return 0;
                     case Cmd.CmdType.WebRep: result = WebRep((CmdWebRep)cmd); return 0;
                     case Cmd.CmdType.WebRepRqState: result = WebRepState((CmdGetWebRepRqState)cmd); return 0;
+                    case Cmd.CmdType.GetRepObjVal: result = RepObjVal((CmdGetRepObjVal)cmd); return 0;
+                    case Cmd.CmdType.GetRepObjValRqState: result = RepObjValState((CmdGetRepObjValRqState)cmd); return 0;
                 }
                 return (int)Err.NotSupported;
             }

@@ -1,6 +1,7 @@
 // Serves a built ASP.NET site for tests: a temp copy of the site folder (plus one extra page of the
 // test's own) run by fastcgi-mono-server4 behind nginx on free loopback ports, with DefaultRtmServerAddress
-// pointed at an RTM stand-in and files/ served from the stand-in's reports folder.
+// pointed at an RTM stand-in and files/ served from the stand-in's reports folder. A stand-in given
+// before its Start is started here with the served copy as its web folder.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -23,11 +24,17 @@ namespace Nordemex.Tests
         Process fastcgi, nginx;
 
         /// <param name="firstPage">Path below BaseUrl requested until the site answers (defaults to the extra page).</param>
-        public WebSite(string siteDir, RtmStandIn rtm, string pageName = null, string pageContent = null, string firstPage = null)
+        /// <param name="odbcIni">ODBCINI for the server (unixODBC's data sources, see scripts/lexicon-odbc.sh); null keeps this process's.</param>
+        public WebSite(string siteDir, RtmStandIn rtm, string pageName = null, string pageContent = null, string firstPage = null, string odbcIni = null)
         {
             root = Path.Combine(Path.GetTempPath(), "website-" + Guid.NewGuid().ToString("N"));
             Dir = Path.Combine(root, "site");
             CopyDir(siteDir, Dir);
+            if (rtm.Port == 0) // not started yet: it writes its web reports into the served copy
+            {
+                rtm.WebDir = Dir;
+                rtm.Start();
+            }
             if (pageName != null)
                 File.WriteAllText(Path.Combine(Dir, pageName), pageContent);
             string config = Path.Combine(Dir, "Web.config");
@@ -57,7 +64,7 @@ http {{
   }}
 }}", root, httpPort, Dir, rtm.ReportsDir.TrimEnd('/'), fcgiPort));
 
-            fastcgi = Start("fastcgi-mono-server4", "--applications=/:" + Dir + " --socket=tcp:127.0.0.1:" + fcgiPort);
+            fastcgi = Start("fastcgi-mono-server4", "--applications=/:" + Dir + " --socket=tcp:127.0.0.1:" + fcgiPort, odbcIni);
             nginx = Start("nginx", "-p " + root + " -c " + root + "/nginx.conf");
             BaseUrl = "http://127.0.0.1:" + httpPort + "/";
             WaitForPage(firstPage ?? pageName ?? "");
@@ -89,10 +96,12 @@ http {{
             }
         }
 
-        Process Start(string file, string args)
+        Process Start(string file, string args, string odbcIni = null)
         {
             var p = new Process { StartInfo = new ProcessStartInfo(file, args)
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            if (odbcIni != null)
+                p.StartInfo.EnvironmentVariables["ODBCINI"] = odbcIni;
             p.OutputDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             p.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             p.Start();

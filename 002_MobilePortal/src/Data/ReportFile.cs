@@ -30,7 +30,7 @@ namespace MobilePortal.Data
 			format = FileFormat.Unset;
 			name = file.fileName;
 			genTime = file.fileTime.ToString();
-			format = file.Format;
+			format = (FileFormat)file.Format;
 		}
 	}
 }

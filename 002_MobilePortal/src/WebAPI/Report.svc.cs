@@ -241,7 +241,7 @@ namespace MobilePortal.WebAPI
                         (Nordemex.Core.Generation.ItemList)null,
                         ref rqId);
 
-                    if (errorValue == (int)Nordemex.Err.GEN_SUCCESS)
+                    if (errorValue == (int)Nordemex.Err.Ok)
                     {
                         return rqId.ToString();
                     }
@@ -278,18 +278,18 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdWebRep cmdWR = new CmdWebRep();
-                    cmdWR.OpType = CmdWebRep.OperationType.OP_SUBMIT_GEN_WEB_REQ;
+                    cmdWR.OpType = CmdWebRep.OperationType.GenRep;
                     cmdWR.ReportName = reportName;
                     cmdWR.InstanceName = instanceName;
                     cmdWR.UserName = Session.Instance.SessionAuthUser;
-                    cmdWR.TemplateType = Nordemex.Core.Data.WebTemplateType.MODERN;
+                    cmdWR.TemplateType = Nordemex.Core.Data.WebTemplateType.Mobile;
 
                     ResultCmdWebRep res = new ResultCmdWebRep();
                     Nordemex.CommLib.Client cmdCli = new Nordemex.CommLib.Client(RtmClient.DEFAULT_RTM_SRV_ADDRESS);
                     Nordemex.Err cmdResult = cmdCli.ExecuteCommand(cmdWR, res);
-                    if (cmdResult == Nordemex.Err.GEN_SUCCESS)
+                    if (cmdResult == Nordemex.Err.Ok)
                     {
-                        if (res.Rc == Nordemex.Err.GEN_SUCCESS)
+                        if (res.Rc == Nordemex.Err.Ok)
                         {
                             return res.RqId.ToString();
                         }
@@ -335,12 +335,12 @@ namespace MobilePortal.WebAPI
 
                     Guid rqId = new Guid(sRqId);
                     //get request result
-                    Nordemex.Core.Generation.RequestState reqState = Nordemex.Core.Generation.RequestState.WAIT;
+                    Nordemex.Core.Generation.RequestState reqState = Nordemex.Core.Generation.RequestState.WaitProcessing;
                     Data.ReportState repState = new Data.ReportState();
                     Nordemex.Core.Data.ReportFileStruct reportFileStruct = new Nordemex.Core.Data.ReportFileStruct();
                     int errorValue=-1;
                     Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rqId, ref errorValue, ref reqState,ref reportFileStruct);
-                    if (errorValue==(int)Nordemex.Err.GEN_SUCCESS)
+                    if (errorValue==(int)Nordemex.Err.Ok)
                     {
                          repState.reportName = reportFileStruct.m_strReportName;
                          repState.instanceName = reportFileStruct.m_strInstanceName;
@@ -392,10 +392,10 @@ namespace MobilePortal.WebAPI
 
                     Guid rqId = new Guid(sRqId);
                     //get request result
-                    Nordemex.Core.Generation.RequestState reqState = Nordemex.Core.Generation.RequestState.WAIT;
-                    Nordemex.Err errorValue = Nordemex.Err.WRONG_WEBGEN_RQ_ID;
+                    Nordemex.Core.Generation.RequestState reqState = Nordemex.Core.Generation.RequestState.WaitProcessing;
+                    Nordemex.Err errorValue = Nordemex.Err.NotFound;
                     Data.ReportState repState = new Data.ReportState();
-                    if (Nordemex.RtmCli.Api.GetGenWebRepRqState(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rqId, ref reqState, ref errorValue, ref repState.webPath) == Nordemex.Err.GEN_SUCCESS)
+                    if (Nordemex.RtmCli.Api.GetGenWebRepRqState(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rqId, ref reqState, ref errorValue, ref repState.webPath) == Nordemex.Err.Ok)
                     {
                         repState.result = (int)errorValue;
                         repState.state = (int)reqState;
@@ -450,17 +450,17 @@ namespace MobilePortal.WebAPI
         // ==================================================
         private string RunTimeRep(CmdGenTimeRep cmd)
         {
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.DTD_TIME_SELECTOR;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.PDF;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.Mobile;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Pdf;
             cmd.UserName = Session.Instance.SessionAuthUser;
             cmd.itemList = null;
             ResultCmdGenRep res = new ResultCmdGenRep();
             Client cmdCli = new Client(RtmClient.DEFAULT_RTM_SRV_ADDRESS);
             Nordemex.Err cmdResult = cmdCli.ExecuteCommand(cmd, res);
 
-            if (cmdResult == Nordemex.Err.GEN_SUCCESS)
+            if (cmdResult == Nordemex.Err.Ok)
             {
-                if (res.Rc == Nordemex.Err.GEN_SUCCESS)
+                if (res.Rc == Nordemex.Err.Ok)
                 {
                     return res.RqId.ToString();
                 }
@@ -488,7 +488,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenTimeRep cmdGR = new CmdGenTimeRep();
-                    cmdGR.OpType = CmdGenTimeRep.OperationType.OP_SUBMIT_TIME_APD2_GEN_REQ;
+                    cmdGR.OpType = CmdGenTimeRep.OperationType.TimeFixed;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strFixTimeDef = timeDef;
@@ -519,7 +519,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenTimeRep cmdGR = new CmdGenTimeRep();
-                    cmdGR.OpType = CmdGenTimeRep.OperationType.OP_SUBMIT_RELT_APD2_GEN_REQ;
+                    cmdGR.OpType = CmdGenTimeRep.OperationType.TimeRelative;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strStartTime = relTimeFrom;
@@ -551,7 +551,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenTimeRep cmdGR = new CmdGenTimeRep();
-                    cmdGR.OpType = CmdGenTimeRep.OperationType.OP_SUBMIT_ABS_APD2_GEN_REQ;
+                    cmdGR.OpType = CmdGenTimeRep.OperationType.TimeAbsolute;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strStartTime = timeFrom;
@@ -583,20 +583,20 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenRep cmdGR = new CmdGenRep();
-                    cmdGR.m_iOperationType = CmdGenRep.OperationType.OP_SUBMIT_HIST_GEN_REQ;
-                    cmdGR.m_nGenRequestSource = Nordemex.Report.GenRequestSource.ORIGINAL_REPORT;
+                    cmdGR.m_iOperationType = CmdGenRep.OperationType.GenRep;
+                    cmdGR.m_nGenRequestSource = Nordemex.Report.GenRequestSource.Mobile;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
-                    cmdGR.m_FormatMask = Nordemex.Report.FormatType.PDF;
+                    cmdGR.m_FormatMask = Nordemex.Report.FormatType.Pdf;
                     cmdGR.UserName =Session.Instance.SessionAuthUser;
                     cmdGR.currTime = origTime;
                     ResultCmdGenRep res = new ResultCmdGenRep();
                     Client cmdCli = new Client(RtmClient.DEFAULT_RTM_SRV_ADDRESS);
                     Nordemex.Err cmdResult = cmdCli.ExecuteCommand(cmdGR, res);
 
-                    if (cmdResult == Nordemex.Err.GEN_SUCCESS)
+                    if (cmdResult == Nordemex.Err.Ok)
                     {
-                        if (res.Rc == Nordemex.Err.GEN_SUCCESS)
+                        if (res.Rc == Nordemex.Err.Ok)
                         {
                             return res.RqId.ToString();
                         }
@@ -630,17 +630,17 @@ namespace MobilePortal.WebAPI
         // ==================================================
         private string RunBatchRep(CmdGenBatchRep cmd )
         {
-            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.DTD_TIME_SELECTOR;
-            cmd.m_FormatMask = Nordemex.Report.FormatType.PDF;
+            cmd.m_nGenRequestSource = Nordemex.Report.GenRequestSource.Mobile;
+            cmd.m_FormatMask = Nordemex.Report.FormatType.Pdf;
             cmd.UserName = Session.Instance.SessionAuthUser;
             cmd.itemList = null;
             ResultCmdGenRep res = new ResultCmdGenRep();
             Client cmdCli = new Client(RtmClient.DEFAULT_RTM_SRV_ADDRESS);
             Nordemex.Err cmdResult = cmdCli.ExecuteCommand(cmd, res);
 
-            if (cmdResult == Nordemex.Err.GEN_SUCCESS)
+            if (cmdResult == Nordemex.Err.Ok)
             {
-                if (res.Rc == Nordemex.Err.GEN_SUCCESS)
+                if (res.Rc == Nordemex.Err.Ok)
                 {
                     return res.RqId.ToString();
                 }
@@ -665,7 +665,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenBatchRep cmdGR = new CmdGenBatchRep();
-                    cmdGR.OpType = CmdGenBatchRep.OperationType.OP_SUBMIT_BATCH_LIMIT_REL_GEN_REQ;
+                    cmdGR.OpType = CmdGenBatchRep.OperationType.BatchRelative;
                     cmdGR.m_strRelBatchDef = "last";
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
@@ -694,7 +694,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenBatchRep cmdGR = new CmdGenBatchRep();
-                    cmdGR.OpType = CmdGenBatchRep.OperationType.OP_SUBMIT_BATCH_LIMIT_REL_GEN_REQ;
+                    cmdGR.OpType = CmdGenBatchRep.OperationType.BatchRelative;
                     cmdGR.m_strRelBatchDef = "current";
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
@@ -724,7 +724,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenBatchRep cmdGR = new CmdGenBatchRep();
-                    cmdGR.OpType = CmdGenBatchRep.OperationType.OP_SUBMIT_BATCH_GOLD_GEN_REQ;
+                    cmdGR.OpType = CmdGenBatchRep.OperationType.BatchGolden;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strBatchDefName = batchName;
@@ -751,7 +751,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenBatchRep cmdGR = new CmdGenBatchRep();
-                    cmdGR.OpType = CmdGenBatchRep.OperationType.OP_SUBMIT_BATCH_INTERVAL_GEN_REQ;
+                    cmdGR.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strBatchDefName = batchName;
@@ -781,7 +781,7 @@ namespace MobilePortal.WebAPI
                 if (IsAuthReport(reportName))
                 {
                     CmdGenBatchRep cmdGR = new CmdGenBatchRep();
-                    cmdGR.OpType = CmdGenBatchRep.OperationType.OP_SUBMIT_BATCH_INTERVAL_GEN_REQ;
+                    cmdGR.OpType = CmdGenBatchRep.OperationType.BatchAbsolute;
                     cmdGR.m_strRepName = reportName;
                     cmdGR.m_strInstName = instanceName;
                     cmdGR.m_strBatchDefName = batchName;
@@ -936,9 +936,9 @@ namespace MobilePortal.WebAPI
         public class ReportState
         {
             [DataMember]
-            public int state = (int)Nordemex.Core.Generation.RequestState.WAIT;
+            public int state = (int)Nordemex.Core.Generation.RequestState.WaitProcessing;
             [DataMember]
-            public int result = (int)Nordemex.Err.WRONG_GEN;
+            public int result = (int)Nordemex.Err.Undefined;
             [DataMember]
             public String rqId = "";
             [DataMember]
@@ -963,7 +963,7 @@ namespace MobilePortal.WebAPI
         {
             public RequestResult()
             {
-                resultId = Nordemex.Err.WRONG_GEN;
+                resultId = Nordemex.Err.Undefined;
                 rqId = Guid.Empty;
             }
             public Nordemex.Err resultId ;

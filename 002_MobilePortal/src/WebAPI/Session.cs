@@ -13,10 +13,8 @@ using Nordemex.Core;
 using Nordemex.Core.Data;
 using Nordemex.CommLib;
 using Nordemex.RemoteCommand;
-using Nordemex.RemoteCommand.WebStationsList;
-using Nordemex.Control;
+using static Nordemex.RemoteCommand.WebStationsList;
 using Nordemex.Report;
-using Nordemex.Config;
 
 using WebCore;
 
@@ -43,13 +41,13 @@ namespace MobilePortal.WebAPI
             get
             {
                 RtmClient rtm = new RtmClient();
-                ArrayList enabledViews;
+                ArrayList enabledViews = null;
                 bool bWebAccessEnabled = false;
-                bool bWebAccessDemo;
-                bool bWebNeedAuth;
-                int iWebMaxUsers;
+                bool bWebAccessDemo = false;
+                bool bWebNeedAuth = false;
+                int iWebMaxUsers = 0;
 
-                if (rtm.GetInfoProjWeb(out bWebAccessEnabled, out iWebMaxUsers, out bWebAccessDemo, out bWebNeedAuth, out enabledViews) && bWebAccessEnabled)
+                if (rtm.GetInfoProjWeb(ref bWebAccessEnabled, ref iWebMaxUsers, ref bWebAccessDemo, ref bWebNeedAuth, ref enabledViews) && bWebAccessEnabled)
                     return iWebMaxUsers;
 
                 return 0;
@@ -175,16 +173,16 @@ namespace MobilePortal.WebAPI
         public bool NeedAuth()
         {
             RtmClient rtm = new RtmClient();
-            ArrayList enabledViews;
+            ArrayList enabledViews = null;
             bool bWebAccessEnabled = false;
-            bool bWebAccessDemo;
+            bool bWebAccessDemo = false;
             // The default of true only matters if the call leaves the value unassigned; any
             // failure or disabled web access returns true below, so the service errs towards
             // requiring a login.
             bool bWebNeedAuth = true;
-            int iWebMaxUsers;
+            int iWebMaxUsers = 0;
 
-            if (rtm.GetInfoProjWeb(out bWebAccessEnabled, out iWebMaxUsers, out bWebAccessDemo, out bWebNeedAuth, out enabledViews) && bWebAccessEnabled)
+            if (rtm.GetInfoProjWeb(ref bWebAccessEnabled, ref iWebMaxUsers, ref bWebAccessDemo, ref bWebNeedAuth, ref enabledViews) && bWebAccessEnabled)
                 return bWebNeedAuth;
 
             return true;
@@ -194,13 +192,13 @@ namespace MobilePortal.WebAPI
         public bool WebAccessEnabled()
         {
             RtmClient rtm = new RtmClient();
-            ArrayList enabledViews;
+            ArrayList enabledViews = null;
             bool bWebAccessEnabled = false;
-            bool bWebAccessDemo;
-            bool bWebNeedAuth;
-            int iWebMaxUsers;
+            bool bWebAccessDemo = false;
+            bool bWebNeedAuth = false;
+            int iWebMaxUsers = 0;
 
-            if (rtm.GetInfoProjWeb(out bWebAccessEnabled, out iWebMaxUsers, out bWebAccessDemo, out bWebNeedAuth, out enabledViews))
+            if (rtm.GetInfoProjWeb(ref bWebAccessEnabled, ref iWebMaxUsers, ref bWebAccessDemo, ref bWebNeedAuth, ref enabledViews))
                 return bWebAccessEnabled;
 
             return false;
@@ -229,11 +227,11 @@ namespace MobilePortal.WebAPI
                     AccesMask iWebAccessMask = 0;
                     RtmClient rtmClient = new RtmClient();
                     string sLdapGroup = "";
-                    bool bAuth = rtmClient.AuthUser(username, password, out iWebAccessMask, out sLdapGroup);
+                    bool bAuth = rtmClient.AuthUser(username, password, ref iWebAccessMask, ref sLdapGroup);
                     if (bAuth)
                     {
                         // check webaccessmask right 
-                        if ((iWebAccessMask & AccesMask.WebUser) == AccesMask.WebUser)
+                        if ((iWebAccessMask & AccesMask.ACCESS_WEB) == AccesMask.ACCESS_WEB)
                         {
                             SessionAuthorized = true;
                             SessionAuthUser = username;
@@ -242,7 +240,7 @@ namespace MobilePortal.WebAPI
                         else
                             SignOff();
 
-                        // A mask without WebUser is still returned, so the caller gets the user's
+                        // A mask without ACCESS_WEB is still returned, so the caller gets the user's
                         // rights even though the session was signed off; 0 means bad credentials
                         // or disabled web access.
                         return (int)iWebAccessMask;

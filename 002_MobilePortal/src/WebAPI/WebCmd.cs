@@ -13,10 +13,8 @@ using Nordemex.Core;
 using Nordemex.Core.Data;
 using Nordemex.CommLib;
 using Nordemex.RemoteCommand;
-using Nordemex.RemoteCommand.WebStationsList;
-using Nordemex.Control;
+using static Nordemex.RemoteCommand.WebStationsList;
 using Nordemex.Report;
-using Nordemex.Config;
 
 using WebCore;
 
@@ -34,7 +32,7 @@ namespace MobilePortal.WebAPI
         }
 
         /// <summary>
-        /// A transport failure becomes InternalError; otherwise the server's own result code is
+        /// A transport failure becomes System; otherwise the server's own result code is
         /// passed through unchanged.
         /// </summary>
         protected Err RunCmdWebSync(CmdWebRep cmd)
@@ -43,10 +41,10 @@ namespace MobilePortal.WebAPI
             Client client = CreateRTMClient();
             Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmd, result)) == Err.NoErr)
+            if ((cmdResult = client.ExecuteCommand(cmd, result)) == Err.Ok)
                 return result.Rc;
 
-            return Err.InternalError;
+            return Err.System;
         }
 
         [OperationContract]
@@ -55,11 +53,11 @@ namespace MobilePortal.WebAPI
             try
             {
                 // Each report operation first checks access to the named report and returns
-                // PermissionDenied before any command is built.
+                // AccessDenied before any command is built.
                 if (Report.IsAuthReport(reportName))
                 {
                     CmdWebRep cmdValidate = new CmdWebRep();
-                    cmdValidate.OpType = CmdWebRep.OperationType.Validate;
+                    cmdValidate.OpType = CmdWebRep.OperationType.ValidateData;
                     // Validation works on one element and has no transfer, so the id is fixed at
                     // 0.
                     cmdValidate.TransferId = 0;
@@ -73,15 +71,15 @@ namespace MobilePortal.WebAPI
                     // signed in.
                     cmdValidate.UserName = Session.Instance.SessionAuthUser;
                     cmdValidate.SerializedState = state;
-                    cmdValidate.TemplateType = WebTemplateType.ReportView;
+                    cmdValidate.TemplateType = WebTemplateType.Mobile;
 
                     return RunCmdWebSync(cmdValidate);
                 }
-                return Err.PermissionDenied;
+                return Err.AccessDenied;
             }
             catch (Exception e)
             {
-                return Err.InternalError;
+                return Err.System;
             }
         }
 
@@ -93,9 +91,9 @@ namespace MobilePortal.WebAPI
                 if (Report.IsAuthReport(reportName))
                 {
                     CmdWebRep cmdSubmitCorrection = new CmdWebRep();
-                    cmdSubmitCorrection.OpType = CmdWebRep.OperationType.SubmitCorr;
+                    cmdSubmitCorrection.OpType = CmdWebRep.OperationType.SubmitCorrection;
                     // The trigger element's string value carries the transfer id; text that is not
-                    // an integer throws and ends up as InternalError.
+                    // an integer throws and ends up as System.
                     cmdSubmitCorrection.TransferId = Int32.Parse(elem.Value.StrVal);
                     cmdSubmitCorrection.WebElements = new WebElementList(elements);
                     cmdSubmitCorrection.ReportName = reportName;
@@ -103,14 +101,14 @@ namespace MobilePortal.WebAPI
                     cmdSubmitCorrection.TriggerId = triggerId;
                     cmdSubmitCorrection.UserName = Session.Instance.SessionAuthUser;
                     cmdSubmitCorrection.SerializedState = state;
-                    cmdSubmitCorrection.TemplateType = WebTemplateType.ReportView;
+                    cmdSubmitCorrection.TemplateType = WebTemplateType.Mobile;
                     return RunCmdWebSync(cmdSubmitCorrection);
                 }
-                return Err.PermissionDenied;
+                return Err.AccessDenied;
             }
             catch (Exception e)
             {
-                return Err.InternalError;
+                return Err.System;
             }
         }
 
@@ -124,7 +122,7 @@ namespace MobilePortal.WebAPI
                     CmdWebRep cmdSubmitData = new CmdWebRep();
                     cmdSubmitData.OpType = CmdWebRep.OperationType.SubmitData;
                     cmdSubmitData.WebElements = new WebElementList(elements);
-                    cmdSubmitData.TemplateType = WebTemplateType.ReportView;
+                    cmdSubmitData.TemplateType = WebTemplateType.Mobile;
                     cmdSubmitData.ReportName = reportName;
                     cmdSubmitData.InstanceName = instanceName;
                     cmdSubmitData.TriggerId = triggerId;
@@ -132,17 +130,17 @@ namespace MobilePortal.WebAPI
                     cmdSubmitData.SerializedState = state;
                     return RunCmdWebSync(cmdSubmitData);
                 }
-                return Err.PermissionDenied;
+                return Err.AccessDenied;
             }
             catch (Exception e)
             {
-                return Err.InternalError;
+                return Err.System;
             }
         }
 
         /// <summary>
         /// Shared by refresh, reset and generate. The command is queued on the server, and a
-        /// request id is returned only when both the transport and the server report NoErr.
+        /// request id is returned only when both the transport and the server report Ok.
         /// </summary>
         private RequestResult PerformWebReportAction(string triggerId, WebElement[] elements, string reportName, string instanceName, string state, CmdWebRep.OperationType action)
         {
@@ -161,24 +159,24 @@ namespace MobilePortal.WebAPI
                     cmdRefreshReport.InstanceName = instanceName;
                     cmdRefreshReport.TriggerId = triggerId;
                     cmdRefreshReport.UserName = Session.Instance.SessionAuthUser;
-                    cmdRefreshReport.TemplateType = WebTemplateType.ReportView;
+                    cmdRefreshReport.TemplateType = WebTemplateType.Mobile;
                     cmdRefreshReport.SerializedState = state;
 
                     ResultCmdWebRep result = new ResultCmdWebRep();
                     Client client = CreateRTMClient();
                     Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdRefreshReport, result)) == Err.NoErr)
+                    if ((cmdResult = client.ExecuteCommand(cmdRefreshReport, result)) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
-                        if (result.Rc == Err.NoErr)
+                        if (result.Rc == Err.Ok)
                             reqAsyncRes.rqId = result.RqId;
                     }
                     else
-                        reqAsyncRes.resultId = Err.InternalError;
+                        reqAsyncRes.resultId = Err.System;
                 }
                 else
-                    reqAsyncRes.resultId = Err.PermissionDenied;
+                    reqAsyncRes.resultId = Err.AccessDenied;
 
                  return reqAsyncRes;
             }
@@ -191,7 +189,7 @@ namespace MobilePortal.WebAPI
         [OperationContract]
         public RequestResult PerformRefreshReport(string triggerId, WebElement[] elements, string reportName, string instanceName, string state)
         {
-            return PerformWebReportAction(triggerId, elements, reportName, instanceName, state, CmdWebRep.OperationType.AsynchRefresh);
+            return PerformWebReportAction(triggerId, elements, reportName, instanceName, state, CmdWebRep.OperationType.GenRep);
         }
 
         [OperationContract]
@@ -204,7 +202,7 @@ namespace MobilePortal.WebAPI
         public RequestResult PerformGenerateWebReport(string triggerId, WebElement[] elements, string reportName, string instanceName, string state)
         {
             // Builds the same asynchronous refresh command as PerformRefreshReport.
-            return PerformWebReportAction(triggerId, elements, reportName, instanceName, state, CmdWebRep.OperationType.AsynchRefresh);
+            return PerformWebReportAction(triggerId, elements, reportName, instanceName, state, CmdWebRep.OperationType.GenRep);
         }
         
         [OperationContract]
@@ -219,8 +217,8 @@ namespace MobilePortal.WebAPI
                     CmdGenRep cmdGenRep = new CmdGenRep();
                     // File generation uses the separate report-generation command, tagged as
                     // coming from a web user, with the requested output format.
-                    cmdGenRep.m_iOperationType = CmdGenRep.OperationType.AsynchGen;
-                    cmdGenRep.m_nGenRequestSource = GenRequestSource.GenFromWebUser;
+                    cmdGenRep.m_iOperationType = CmdGenRep.OperationType.GenRep;
+                    cmdGenRep.m_nGenRequestSource = GenRequestSource.Mobile;
                     cmdGenRep.m_strRepName = reportName;
                     cmdGenRep.m_strInstName = instanceName;
                     cmdGenRep.m_FormatMask = format;
@@ -233,17 +231,17 @@ namespace MobilePortal.WebAPI
                     Client client = CreateRTMClient();
                     Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdGenRep, result)) == Err.NoErr)
+                    if ((cmdResult = client.ExecuteCommand(cmdGenRep, result)) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
-                        if (result.Rc == Err.NoErr)
+                        if (result.Rc == Err.Ok)
                             reqAsyncRes.rqId = result.RqId;
                     }
                     else
-                        reqAsyncRes.resultId = Err.InternalError;
+                        reqAsyncRes.resultId = Err.System;
                 }
                 else
-                    reqAsyncRes.resultId = Err.PermissionDenied;
+                    reqAsyncRes.resultId = Err.AccessDenied;
 
                 return reqAsyncRes;
             }
@@ -265,7 +263,7 @@ namespace MobilePortal.WebAPI
             Client client = CreateRTMClient();
             Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmdInfoProjWeb, result)) == Err.NoErr)
+            if ((cmdResult = client.ExecuteCommand(cmdInfoProjWeb, result)) == Err.Ok)
             {
                 List<StationEntry> stationsList = new List<StationEntry>();
                 foreach (WebStationStruct element in result.WebStnList.GetWebStationsList())
@@ -289,7 +287,7 @@ namespace MobilePortal.WebAPI
                 ArrayList batchList = new ArrayList();
                 RtmClient rtm = new RtmClient();
 
-                if (rtm.GetBatchDefList(out batchList))
+                if (rtm.GetBatchDefList(ref batchList))
                 {
                    string[] sBatchList = new string[batchList.Count];
                    for (int i = 0; i < batchList.Count; i++)
@@ -319,7 +317,7 @@ namespace MobilePortal.WebAPI
 
                 // Null means either the caller is not authorized or the server call failed; an
                 // empty array means the call succeeded but found no batch runs.
-                if (rtm.GetBatchIdInfoList(batchName, start, end, out sBatchInfo))
+                if (rtm.GetBatchIdInfoList(batchName, start, end, ref sBatchInfo))
                     return sBatchInfo.ToArray();
             }
             return null;

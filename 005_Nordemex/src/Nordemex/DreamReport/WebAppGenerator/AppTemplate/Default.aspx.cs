@@ -101,7 +101,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         public CmdWebRep.OperationType DROPType;
         protected Client CreateRTMClient()
         {
-            Client rtmclient = new Client("localhost:10777");
+            Client rtmclient = new RtmClient().GetClient();
 
             return rtmclient;
         }
@@ -182,8 +182,8 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
 
             switch (type)
             {
-                case CmdWebRep.OperationType.REPORT_LOAD://This is result of loading web report
-                case CmdWebRep.OperationType.REPORT_RESET://This is result of loading web report
+                case CmdWebRep.OperationType.GenRep://This is result of loading web report
+                case CmdWebRep.OperationType.Reset://This is result of loading web report
                     RefreshResult.Result = true;
                     RefreshResult.WebPath = resRqState.WebPath;
                     RefreshResult.ReportName = cmd.ReportName;
@@ -205,16 +205,16 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             Err err = rc;
             switch (err)
             {
-                case Err.OK:
+                case Err.Ok:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_SUCCESS", false);
                     break;
-                case Err.ERR_DUPLICATE:
+                case Err.DuplicateErr:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_FAILED_DUPLICATE", false);
                     break;
-                case Err.ERR_SYSTEM:
+                case Err.System:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_FAILED_SYSTEM", false);
                     break;
-                case Err.ERR_UNDEFINED:
+                case Err.Undefined:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_FAILED_UNDEFINED", false);
                     break;
                 // Codes not listed fall back to the generic failure text.
@@ -229,14 +229,14 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             ResultCmdWebRep resRqId = new ResultCmdWebRep();
             Client rtmclient = CreateRTMClient();
             Err err = rtmclient.ExecuteCommand(cmd, resRqId);
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
                 // The transport call succeeded, so the runtime's own return code decides the
                 // message. Any transport failure is shown as ERR_SYSTEM.
                 ShowResultMessage(resRqId.Rc);
             }
             else
-                ShowResultMessage(Err.ERR_SYSTEM);
+                ShowResultMessage(Err.System);
         }
 
         protected void RunCmdWebRepRqState(CmdWebRep cmd)
@@ -245,11 +245,11 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             try
             {
                 ResultCmdWebRep resRqId = new ResultCmdWebRep();
-                Client rtmclient = new Client("localhost:10777");
+                Client rtmclient = CreateRTMClient();
                 Err err;
 
                 err = rtmclient.ExecuteCommand(cmd, resRqId);
-                if (err == Err.OK)
+                if (err == Err.Ok)
                 {
                     //create a command to ask for state, start it and sleep till done
                     CmdGetWebRepRqState cmdGetWebRepRqState = new CmdGetWebRepRqState();
@@ -260,19 +260,19 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                     int respTimeout = 0;
                     // The loop ends only through a return inside the switch. The while condition
                     // is checked against the state left by the previous poll.
-                    while (resRqState.RqState != RequestState.COMPLETED)
+                    while (resRqState.RqState != RequestState.Complete)
                     {
                         err = rtmclient.ExecuteCommand(cmdGetWebRepRqState, resRqState);
 
-                        if (err == Err.OK)
+                        if (err == Err.Ok)
                         {
                             switch (resRqState.RqState)
                             {
-                                case RequestState.UNDEFINED:
+                                case RequestState.Invalid:
                                     LogError("ExecuteCommand(CmdGetWebRepRqState) has returned Invalid state");
                                     RefreshResult.Result = false;
                                     return;
-                                case RequestState.COMPLETED:
+                                case RequestState.Complete:
                                     LogMessage("Got result: "+resRqState.ToString());
                                     // PerformCmdAction fills RefreshResult. OnDone reads it once
                                     // IsDone sees the thread has finished.
@@ -282,7 +282,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                                         LogError(string.Format("PerformCmdAction failed for CmdWebRep operation {0}", cmd.OpType.ToString()));
                                     }
                                     return;
-                                case RequestState.PROCESSING:
+                                case RequestState.InProgress:
                                     // Each PROCESSING poll sleeps 1 s. The post-increment lets
                                     // counts 0 through 600 pass, so the request is abandoned after
                                     // about 601 seconds and the log reports 602.
@@ -380,7 +380,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             // later through OnStart on this page.
             if (WaitPageProcessorCtl.SetupWaitProcess(this))
             {
-                DROPType = CmdWebRep.OperationType.REPORT_LOAD;
+                DROPType = CmdWebRep.OperationType.GenRep;
                 DRTriggerId = triggerId;
             }
             else
@@ -390,7 +390,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         {
             if (WaitPageProcessorCtl.SetupWaitProcess(this))
             {
-                DROPType = CmdWebRep.OperationType.REPORT_RESET;
+                DROPType = CmdWebRep.OperationType.Reset;
                 DRTriggerId = triggerId;
             }
             else
@@ -406,7 +406,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 if (inst != null)
                 {
                     CmdWebRep cmd = new CmdWebRep();
-                    cmd.OpType = CmdWebRep.OperationType.SUBMIT_CORR;
+                    cmd.OpType = CmdWebRep.OperationType.SubmitCorrection;
                     // TransferId comes from the element's string value. A non-numeric value throws
                     // FormatException, which the catch below reports.
                     cmd.TransferId = int.Parse(inst.Value.StrVal);
@@ -438,7 +438,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             try
             {
                 CmdWebRep cmd = new CmdWebRep();
-                cmd.OpType = CmdWebRep.OperationType.SUBMIT_DATA;
+                cmd.OpType = CmdWebRep.OperationType.SubmitData;
                 cmd.WebElements = GetWebElementList();
                 cmd.ReportName = DRReportName;
                 cmd.InstanceName = DRInstanceName;
@@ -462,7 +462,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 if (elem != null)
                 {
                     CmdWebRep cmd = new CmdWebRep();
-                    cmd.OpType = CmdWebRep.OperationType.SUBMIT_VALIDATE;
+                    cmd.OpType = CmdWebRep.OperationType.ValidateData;
                     cmd.TransferId = 0;//not used
                     // Validation sends only the one element named by uuid, not the whole form.
                     WebElementList wel = new WebElementList();
@@ -511,7 +511,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                         return;
                     }
                     fuCtl.UploadedFile.SaveAs(savePath);
-                    ShowResultMessage(Err.OK);
+                    ShowResultMessage(Err.Ok);
                 }
                 else
                 {
@@ -563,9 +563,9 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             Client rtmclient = CreateRTMClient();
             Err err = rtmclient.ExecuteCommand(cmd, resRqId);
 
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
-                if (resRqId.Rc == Err.OK)
+                if (resRqId.Rc == Err.Ok)
                 {
                     //create a command to ask for state, start it and sleep till done
                     CmdGetRepObjValRqState cmdGetRepObjValRqState = new CmdGetRepObjValRqState();
@@ -578,26 +578,26 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                     {
                         err = rtmclient.ExecuteCommand(cmdGetRepObjValRqState, resRqState);
 
-                        if (err == Err.OK)
+                        if (err == Err.Ok)
                         {
                             switch (resRqState.RqState)
                             {
-                                case RequestState.UNDEFINED:
-                                    ShowResultMessage(Err.ERR_SYSTEM);
+                                case RequestState.Invalid:
+                                    ShowResultMessage(Err.System);
                                     return;
-                                case RequestState.COMPLETED:
+                                case RequestState.Complete:
                                     // Elements are applied in order. A mismatch stops the loop,
                                     // and controls already updated keep their new items.
                                     UpdateObjectsVal(resRqState.WebElements);
                                     return;
-                                case RequestState.PROCESSING:
+                                case RequestState.InProgress:
                                     Thread.Sleep(1000);
                                     break;
                             }
                         }
                         else
                         {
-                            ShowResultMessage(Err.ERR_SYSTEM);
+                            ShowResultMessage(Err.System);
                             return;
                         }
                     }
@@ -610,7 +610,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             }
             else
             {
-                ShowResultMessage(Err.ERR_SYSTEM);
+                ShowResultMessage(Err.System);
             }
         }
 
@@ -631,7 +631,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 {
                     if (webCtl is ListControl)
                     {
-                        if (webEl.Value.ValueType == Nordemex.Core.Data.ValueType.ARRAY)
+                        if (webEl.Value.ValueType == Nordemex.Core.Data.ValueType.Array)
                         {
                             UpdateListControlObj(webCtl as ListControl, webEl.Value);
                             updated++;
@@ -661,7 +661,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             // Items are cleared first, so any previous selection in the list is lost.
             listCtl.Items.Clear();
 
-            NetValue[] items = element.ToArray(); //array at net value exposes as- is
+            List<NetValue> items = element.ToArray(); //array at net value exposes as- is
 
             foreach (NetValue nv in items)
             {
@@ -842,7 +842,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                     {
                         webEl.id = new Guid(GetUuidByCtl(name));
                         webEl.Time = GetDateTimeByRefObj(webCtl);
-                        webEl.Qt = Nordemex.Core.Data.Quality.GOOD;
+                        webEl.Qt = Nordemex.Core.Data.Quality.Good;
                         webEl.Tag = GetWebControlTag(webCtl);
                         webEl.Name = name;
 
@@ -1113,13 +1113,13 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                     switch (dhType)
                     {
                         case "Local":
-                            tl.dhType = Nordemex.Core.Data.DataHistoryType.LOCAL;
+                            tl.dhType = Nordemex.Core.Data.DataHistoryType.Local;
                             break;
                         case "External":
-                            tl.dhType = Nordemex.Core.Data.DataHistoryType.EXTERNAL;
+                            tl.dhType = Nordemex.Core.Data.DataHistoryType.External;
                             break;
                         default:
-                            tl.dhType = Nordemex.Core.Data.DataHistoryType.UNDEFINED;
+                            tl.dhType = Nordemex.Core.Data.DataHistoryType.Invalid;
                             break;
                     }
 
@@ -1198,27 +1198,27 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             cmd.Address = string.Empty;
             cmd.DsName = dsname;
             cmd.DhType = hdType;
-            // LOCAL history maps to EDB sources, EXTERNAL to RDB, and anything else is sent as
-            // UNDEFINED.
+            // Local history is logged from the real-time items, external history comes from the
+            // historical items, and anything else is sent as Invalid.
             switch (hdType)
             {
-                case Nordemex.Core.Data.DataHistoryType.LOCAL:
-                    cmd.DsType = Nordemex.Core.Data.DataSourceType.EDB;
+                case Nordemex.Core.Data.DataHistoryType.Local:
+                    cmd.DsType = Nordemex.Core.Data.DataSourceType.RtItem;
                     break;
-                case Nordemex.Core.Data.DataHistoryType.EXTERNAL:
-                    cmd.DsType = Nordemex.Core.Data.DataSourceType.RDB;
+                case Nordemex.Core.Data.DataHistoryType.External:
+                    cmd.DsType = Nordemex.Core.Data.DataSourceType.HdaItem;
                     break;
                 default:
-                    cmd.DsType = Nordemex.Core.Data.DataSourceType.UNDEFINED;
+                    cmd.DsType = Nordemex.Core.Data.DataSourceType.Invalid;
                     break;
             }
             cmd.FlatBrowse = true;
             ResultCmdGetItemList resRqItemList = new ResultCmdGetItemList();
             Err err = rtmclient.ExecuteCommand(cmd, resRqItemList);
 
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
-                if (resRqItemList.Rc == Err.OK)
+                if (resRqItemList.Rc == Err.Ok)
                 {
                     foreach (BrowseItem def in resRqItemList.itemList)
                     {
@@ -1255,9 +1255,9 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             cmd.TimeEnd = new DateTime(); //not supported yet
 
             Err err = rtmClient.ExecuteCommand(cmd, resRqItemList);
-            if (err == Err.OK)
+            if (err == Err.Ok)
             {
-                if (resRqItemList.Rc == Err.OK)
+                if (resRqItemList.Rc == Err.Ok)
                 {
                     foreach (BatchIdInfo idInfo in resRqItemList.IdList)
                     {
