@@ -24,7 +24,7 @@ namespace Nordemex.Tests
         Process fastcgi, nginx;
 
         /// <param name="firstPage">Path below BaseUrl requested until the site answers (defaults to the extra page).</param>
-        /// <param name="odbcIni">ODBCINI for the server (unixODBC's data sources, see scripts/lexicon-odbc.sh); null keeps this process's.</param>
+        /// <param name="odbcIni">ODBCINI for the server (unixODBC's data sources, see scripts/lexicon-odbc.sh); null gives it none.</param>
         public WebSite(string siteDir, RtmStandIn rtm, string pageName = null, string pageContent = null, string firstPage = null, string odbcIni = null)
         {
             root = Path.Combine(Path.GetTempPath(), "website-" + Guid.NewGuid().ToString("N"));
@@ -64,7 +64,7 @@ http {{
   }}
 }}", root, httpPort, Dir, rtm.ReportsDir.TrimEnd('/'), fcgiPort));
 
-            fastcgi = Start("fastcgi-mono-server4", "--applications=/:" + Dir + " --socket=tcp:127.0.0.1:" + fcgiPort, odbcIni);
+            fastcgi = Start("fastcgi-mono-server4", "--applications=/:" + Dir + " --socket=tcp:127.0.0.1:" + fcgiPort, odbcIni ?? Path.Combine(root, "odbc.ini"));
             nginx = Start("nginx", "-p " + root + " -c " + root + "/nginx.conf");
             BaseUrl = "http://127.0.0.1:" + httpPort + "/";
             WaitForPage(firstPage ?? pageName ?? "");
