@@ -58,7 +58,6 @@ namespace WebPortal
                 if (WebCore.PortalDataManager.IsDataLoaded())
                 {
                     DRReport = WebCore.PortalDataManager.GetPortalData().reports.GetReport(Request.QueryString["reportName"]);
-                    DRInstance = null;
                     if (DRReport != null)
                     {
                         DRReportPath = WebCore.PortalDataManager.GetQueryString("reportPath");

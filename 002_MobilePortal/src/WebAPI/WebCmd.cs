@@ -218,7 +218,7 @@ namespace MobilePortal.WebAPI
                     // File generation uses the separate report-generation command, tagged as
                     // coming from a web user, with the requested output format.
                     cmdGenRep.m_iOperationType = CmdGenRep.OperationType.GenRep;
-                    cmdGenRep.m_nGenRequestSource = GenRequestSource.Mobile;
+                    cmdGenRep.m_nGenRequestSource = GenRequestSource.WEB;
                     cmdGenRep.m_strRepName = reportName;
                     cmdGenRep.m_strInstName = instanceName;
                     cmdGenRep.m_FormatMask = format;

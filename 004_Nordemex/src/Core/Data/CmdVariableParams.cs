@@ -13,8 +13,6 @@ namespace Nordemex.Core.Data
 
         public void Add(string name, NetValue value) { items.Add(new KeyValuePair<string, NetValue>(name, value)); }
 
-        public List<KeyValuePair<string, NetValue>> Items { get { return items; } }
-
         public int GetStreamSize()
         {
             int size = 4;
