@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace Nordemex.Tests
@@ -196,18 +194,12 @@ namespace Nordemex.Tests
         }
 
         [Fact]
-        public async Task FileUploadLandsInTheControlsFolder()
+        public void FileUploadLandsInTheControlsFolder()
         {
             using (Browser b = AtReport())
-            using (var http = new HttpClient())
-            using (var form = new MultipartFormDataContent())
             {
-                foreach (Match m in Regex.Matches(b.Html, "<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
-                    form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
-                form.Add(new StringContent("Upload"), Upload + "$UploadBtn");
-                form.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("lab sheet")), Upload + "$FileToUpload", "sheet.txt");
-                string html = await (await http.PostAsync(b.Url, form)).Content.ReadAsStringAsync();
-                Assert.Equal(Success, Hidden(html, "DRAlertMessageValue"));
+                b.PostMultipart(Upload + "$FileToUpload", "sheet.txt", Encoding.ASCII.GetBytes("lab sheet"), Upload + "$UploadBtn", "Upload");
+                Assert.Equal(Success, Hidden(b.Html, "DRAlertMessageValue"));
                 Assert.Equal("lab sheet", File.ReadAllText(Path.Combine(fx.Rtm.ProjectDir, "Uploads", "Operator_Entry", "sheet.txt")));
             }
         }

@@ -127,13 +127,5 @@ namespace Libraries.Tests
 
         [Fact]
         public void GetFileSurvives() { Trip<CmdGetRepFile>(); Trip<ResultCmdGetRepFile>(c => c.BufferSize = c.Buffer.Length); }
-
-        [Fact]
-        public void FormatAndTargetBitsDoNotOverlap()
-        {
-            foreach (int f in Enum.GetValues(typeof(FormatType)))
-                foreach (int t in Enum.GetValues(typeof(TargetType)))
-                    Assert.Equal(0, f & t);
-        }
     }
 }

@@ -237,10 +237,14 @@ namespace Nordemex.Tests
         public void WebCmdOperations_AreAcceptedForTheWebForm()
         {
             Device d = Open("admin");
-            var el = new { Name = "Moisture", Tag = "Lab.Moisture", Value = new { ValueType = 3, StrVal = "7" }, id = Guid.NewGuid(), Time = DateTime.UtcNow, Qt = 0 };
+            // the form's moisture box (range 0..100); 120 is out of range: Err.OutOfRange (12)
+            var el = new { Name = "Moisture", Tag = "Lab.Moisture", Value = new { ValueType = 3, StrVal = "7" }, id = new Guid("0e000000-0000-4000-8000-000000000002"), Time = DateTime.UtcNow, Qt = 0 };
+            var bad = new { el.Name, el.Tag, Value = new { ValueType = 3, StrVal = "120" }, el.id, el.Time, el.Qt };
             var els = new[] { el };
             Assert.Equal(0, d.Call("WebCmd", "PerformValidation", new { triggerId = "", elem = el, reportName = Entry, instanceName = "", state = "" }));
+            Assert.Equal(12, d.Call("WebCmd", "PerformValidation", new { triggerId = "", elem = bad, reportName = Entry, instanceName = "", state = "" }));
             Assert.Equal(0, d.Call("WebCmd", "PerformSubmitData", new { triggerId = "", elements = els, reportName = Entry, instanceName = "", state = "" }));
+            Assert.Equal(12, d.Call("WebCmd", "PerformSubmitData", new { triggerId = "", elements = new[] { bad }, reportName = Entry, instanceName = "", state = "" }));
             Assert.Equal(0, d.Call("WebCmd", "PerformSubmitCorrection", new { triggerId = Guid.NewGuid().ToString(), elem = el, elements = els, reportName = Entry, instanceName = "", state = "s" }));
             foreach (string op in new[] { "PerformRefreshReport", "PerformResetReport" })
             {

@@ -14,15 +14,29 @@ using Xunit;
 
 namespace Nordemex.RtmCli.Tests
 {
+    /// <summary>The stand-in with a Dryer batch still running, so that "last" and "current" differ.</summary>
+    public sealed class RunningBatchRtm : IDisposable
+    {
+        public readonly RtmStandIn Rtm = new RtmStandIn(null, false);
+
+        public RunningBatchRtm()
+        {
+            File.AppendAllText(Path.Combine(Rtm.ProjectDir, "batches.ini"), "id = DR-0503 | 2024-03-06 07:00:00 | 2099-12-31 00:00:00\n");
+            Rtm.Start();
+        }
+
+        public void Dispose() { Rtm.Dispose(); }
+    }
+
     /// <summary>The RtmCli Api jobs against the RTM stand-in and its sample project.</summary>
-    public class ApiTests : IClassFixture<RtmStandIn>
+    public class ApiTests : IClassFixture<RunningBatchRtm>
     {
         readonly RtmStandIn rtm;
         string H { get { return rtm.Address; } }
 
-        public ApiTests(RtmStandIn rtm)
+        public ApiTests(RunningBatchRtm fx)
         {
-            this.rtm = rtm;
+            rtm = fx.Rtm;
         }
 
         [Fact]
@@ -110,16 +124,16 @@ namespace Nordemex.RtmCli.Tests
         }
 
         [Theory]
-        [InlineData("static")]
-        [InlineData("original")]
-        [InlineData("fixed")]
-        [InlineData("absolute")]
-        [InlineData("relative")]
-        [InlineData("batch last")]
-        [InlineData("batch current")]
-        [InlineData("batch id")]
-        [InlineData("batch interval")]
-        public void GenerationCompletesAndItsFileIsListed(string kind)
+        [InlineData("static", "Period: current period \\(static report\\)")]
+        [InlineData("original", "Period: original time 2024-03-04 06:00:00")]
+        [InlineData("fixed", "Period: fixed 'last 2 day': ")]
+        [InlineData("absolute", "Period: absolute: 2024-03-01 00:00:00 - 2024-03-02 00:00:00")]
+        [InlineData("relative", "Period: relative '-2-00:00:00' to '-1-00:00:00': ")]
+        [InlineData("batch last", "Period: batch Dryer: DR-0502 ")]
+        [InlineData("batch current", "Period: batch Dryer: DR-0503 ")]
+        [InlineData("batch id", "Period: batch Dryer: DR-0501 ")]
+        [InlineData("batch interval", "Period: batch Dryer: DR-0501, DR-0502, DR-0503 ")]
+        public void GenerationCompletesAndItsFileIsListed(string kind, string period)
         {
             DateTime before = DateTime.Now.AddSeconds(-1);
             Guid rqId = Guid.Empty;
@@ -142,6 +156,7 @@ namespace Nordemex.RtmCli.Tests
                     TimePeriodStruct.SFixed fix = new TimePeriodStruct.SFixed();
                     fix.Init();
                     fix.m_Period = TimePeriodStruct.SFixed.EPeriod.days;
+                    fix.m_iCount = 2;
                     rc = Api.GenerateFixedReport(H, rep, inst, "operator", pdf, none, fix, null, ref rqId);
                     break;
                 case "absolute":
@@ -156,12 +171,12 @@ namespace Nordemex.RtmCli.Tests
                 default:
                     TimePeriodStruct.SBatchBased b = new TimePeriodStruct.SBatchBased();
                     b.Init();
-                    b.m_strBatchName = "Mixer";
+                    b.m_strBatchName = "Dryer";
                     b.m_Mode = kind == "batch last" ? TimePeriodStruct.SBatchBased.EMode.Last : kind == "batch current" ? TimePeriodStruct.SBatchBased.EMode.Current : TimePeriodStruct.SBatchBased.EMode.AbsoluteBatchID;
-                    b.m_strAbsBatchId = "MX-1002";
+                    b.m_strAbsBatchId = "DR-0501";
                     b.m_bTimeInterval = kind == "batch interval";
-                    b.m_TimeInterval.m_strBatchFrom = "MX-1001";
-                    b.m_TimeInterval.m_strBatchTo = "MX-1003";
+                    b.m_TimeInterval.m_strBatchFrom = "DR-0501";
+                    b.m_TimeInterval.m_strBatchTo = "DR-0503";
                     rc = Api.GenerateBatchReport(H, rep, inst, "operator", pdf, none, b, null, ref rqId);
                     break;
             }
@@ -173,6 +188,7 @@ namespace Nordemex.RtmCli.Tests
             string text = File.ReadAllText(Path.Combine(rtm.ReportsDir, done.m_strPdfFile));
             Assert.Contains("Report: " + rep, text);
             Assert.Contains("User: operator", text);
+            Assert.Contains(period, text);
             List<ReportFileStruct> files = null;
             Assert.Equal(0, Api.ReportFileList(H, rep, inst, before, DateTime.Now.AddSeconds(1), ref files));
             Assert.Contains(done.m_strPdfFile, files.Select(f => f.m_strPdfFile));

@@ -11,15 +11,30 @@ using Xunit;
 
 namespace WebCore.Tests
 {
+    /// <summary>The stand-in with a Dryer batch still running, so that "last" and "current" differ,
+    /// and DR-0501 as Dryer's golden batch.</summary>
+    public sealed class RunningBatchRtm : IDisposable
+    {
+        public readonly RtmStandIn Rtm = new RtmStandIn(null, false);
+
+        public RunningBatchRtm()
+        {
+            File.AppendAllText(Path.Combine(Rtm.ProjectDir, "batches.ini"), "id = DR-0503 | 2024-03-06 07:00:00 | 2099-12-31 00:00:00\ngolden = DR-0501\n");
+            Rtm.Start();
+        }
+
+        public void Dispose() { Rtm.Dispose(); }
+    }
+
     /// <summary>PortalData and Generate against the RTM stand-in and its sample project.</summary>
-    public class PortalDataTests : IClassFixture<RtmStandIn>
+    public class PortalDataTests : IClassFixture<RunningBatchRtm>
     {
         readonly RtmStandIn rtm;
         readonly PortalData data;
 
-        public PortalDataTests(RtmStandIn rtm)
+        public PortalDataTests(RunningBatchRtm fx)
         {
-            this.rtm = rtm;
+            rtm = fx.Rtm;
             // RtmClient and Generate take the server from this static field (appSettings
             // DefaultRtmServerAddress); the stand-in's port is known only now.
             RtmClient.DEFAULT_RTM_SRV_ADDRESS = rtm.Address;
@@ -132,23 +147,23 @@ namespace WebCore.Tests
         }
 
         [Theory]
-        [InlineData("static")]
-        [InlineData("fixed")]
-        [InlineData("relative")]
-        [InlineData("absolute")]
-        [InlineData("origtime")]
-        [InlineData("last")]
-        [InlineData("current")]
-        [InlineData("golden_batch")]
-        [InlineData("abs_batch_id")]
-        [InlineData("interval")]
-        [InlineData("web")]
-        public void GenerateRunsEachKindToItsEnd(string kind)
+        [InlineData("static", "Period: current period \\(static report\\)")]
+        [InlineData("fixed", "Period: fixed 'last 2 day': ")]
+        [InlineData("relative", "Period: relative '1-6:0:0' to '0-6:0:0': ")]
+        [InlineData("absolute", "Period: absolute: 2024-03-04 06:00:00 - 2024-03-05 06:00:00")]
+        [InlineData("origtime", "Period: original time 2024-03-04 12:00:00")]
+        [InlineData("last", "Period: batch Dryer: DR-0501, DR-0502 ")]
+        [InlineData("current", "Period: batch Dryer: DR-0502, DR-0503 ")]
+        [InlineData("golden_batch", "Period: batch Dryer: DR-0501 ")]
+        [InlineData("abs_batch_id", "Period: batch Dryer: DR-0502 ")]
+        [InlineData("interval", "Period: batch Dryer: DR-0501, DR-0502, DR-0503 ")]
+        [InlineData("web", "")]
+        public void GenerateRunsEachKindToItsEnd(string kind, string period)
         {
             Generate gen = new Generate { data = data, reportName = "Daily Production", instanceName = "Line A", authUserName = "admin" };
-            BatchBased batch = new BatchBased { strBatchName = "Mixer", strMode = kind, iCount = 2, strAbsoluteName = "MX-1002" };
-            batch.specificBatchId.strBatchIdInvervalFrom = "MX-1001";
-            batch.specificBatchId.strBatchIdIntervalTo = "MX-1003";
+            BatchBased batch = new BatchBased { strBatchName = "Dryer", strMode = kind, iCount = 2, strAbsoluteName = "DR-0502" };
+            batch.specificBatchId.strBatchIdInvervalFrom = "DR-0501";
+            batch.specificBatchId.strBatchIdIntervalTo = "DR-0503";
             Absolute abs = new Absolute();
             abs.SetFrom(new DateTime(2024, 3, 4, 6, 0, 0));
             abs.SetTo(new DateTime(2024, 3, 5, 6, 0, 0));
@@ -177,7 +192,7 @@ namespace WebCore.Tests
             Assert.True(done);
             Assert.Equal(gen.reportName, gen.RunResult.reportName);
             Assert.StartsWith(gen.reportName.Replace(' ', '_') + (gen.instanceName == "" ? "." : ".Line_A."), gen.RunResult.pdfName);
-            Assert.True(File.Exists(Path.Combine(rtm.ReportsDir, gen.RunResult.pdfName)));
+            Assert.Contains(period, File.ReadAllText(Path.Combine(rtm.ReportsDir, gen.RunResult.pdfName)));
             Assert.True(File.Exists(Path.Combine(rtm.ReportsDir, gen.RunResult.xlsName)));
         }
 

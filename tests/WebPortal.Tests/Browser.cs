@@ -36,12 +36,27 @@ namespace Nordemex.Tests
         /// <summary>Posts the current page's form: its hidden fields, then the given fields.</summary>
         public string Post(params string[] nameValues)
         {
+            return Send(HttpMethod.Post, new Uri(Url), new FormUrlEncodedContent(Fields(nameValues)));
+        }
+
+        /// <summary>Posts the current page's form as multipart/form-data with one file.</summary>
+        public string PostMultipart(string fileField, string fileName, byte[] file, params string[] nameValues)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var f in Fields(nameValues).Where(f => f.Key != ""))
+                form.Add(new StringContent(f.Value), f.Key);
+            form.Add(new ByteArrayContent(file), fileField, fileName);
+            return Send(HttpMethod.Post, new Uri(Url), form);
+        }
+
+        Dictionary<string, string> Fields(string[] nameValues)
+        {
             var fields = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
                 fields[Attr(m.Value, "name")] = WebUtility.HtmlDecode(Attr(m.Value, "value"));
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
                 fields[nameValues[i]] = nameValues[i + 1];
-            return Send(HttpMethod.Post, new Uri(Url), new FormUrlEncodedContent(fields));
+            return fields;
         }
 
         /// <summary>A postback raised by a control such as a Timer or an AutoPostBack box.</summary>
