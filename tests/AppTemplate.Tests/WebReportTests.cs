@@ -9,43 +9,11 @@ using Xunit;
 
 namespace Nordemex.Tests
 {
-    /// <summary>
-    /// The portal served with the RTM stand-in writing its web reports into the served copy, and
-    /// one test page that admits its caller's session the way the site admits a licensed one.
-    /// </summary>
-    public sealed class WebReportFixture : IDisposable
+    /// <summary>The portal (built with AppTemplate.dll) served with the RTM stand-in writing its web reports into the served copy.</summary>
+    public sealed class WebReportFixture : PortalSite
     {
-        public const string AdmitPage = "admit-test.aspx";
-        public readonly RtmStandIn Rtm;
-        public readonly WebSite Site;
-
-        public WebReportFixture()
+        public WebReportFixture() : base("AppTemplate.dll", null)
         {
-            Rtm = new RtmStandIn(null, false);
-            try
-            {
-                Site = new WebSite(SiteDir(), Rtm, AdmitPage,
-                    "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted");
-            }
-            catch
-            {
-                Rtm.Dispose();
-                throw;
-            }
-        }
-
-        static string SiteDir()
-        {
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "009_WebPortal", "src", "bin", "AppTemplate.dll")))
-                    return Path.Combine(d.FullName, "009_WebPortal", "src");
-            throw new DirectoryNotFoundException("built 009_WebPortal/src with AppTemplate.dll");
-        }
-
-        public void Dispose()
-        {
-            Site.Dispose();
-            Rtm.Dispose();
         }
     }
 
@@ -64,20 +32,6 @@ namespace Nordemex.Tests
             this.fx = fx;
         }
 
-        /// <summary>Signed in as admin, admitted again after the login (the licence check counts the user).</summary>
-        Browser LoggedIn()
-        {
-            Browser b = new Browser(fx.Site.BaseUrl);
-            b.Get(WebReportFixture.AdmitPage);
-            b.Get("Default.aspx");
-            b.Postback("ctl00$MainContent$ReloadTimer");
-            b.Post("ctl00$MainContent$Login", "admin", "ctl00$MainContent$Password", "admin123", "ctl00$MainContent$BtnLogin", "Go");
-            b.Get(WebReportFixture.AdmitPage);
-            b.Get("Default.aspx");
-            Assert.EndsWith("main.aspx", b.Url);
-            return b;
-        }
-
         /// <summary>generate.aspx with the query, then wait.aspx's timer until it leaves.</summary>
         static void Generate(Browser b, string query)
         {
@@ -92,7 +46,7 @@ namespace Nordemex.Tests
         /// <summary>The web report generated from the portal and its page opened (as its frame).</summary>
         Browser AtReport()
         {
-            Browser b = LoggedIn();
+            Browser b = fx.LoggedIn();
             Generate(b, "typeRep=7&RepName=" + Uri.EscapeDataString(Report));
             b.Get(Page + "?contextmenu=1");
             return b;
@@ -133,7 +87,7 @@ namespace Nordemex.Tests
         [Fact]
         public void WebReportFromThePortalOpensItsPageInWebReport()
         {
-            using (Browser b = LoggedIn())
+            using (Browser b = fx.LoggedIn())
             {
                 Generate(b, "typeRep=7&RepName=" + Uri.EscapeDataString(Report));
                 Assert.Contains("webreport.aspx?reportPath=Operator_Entry&reportName=Operator+Entry", b.Url);

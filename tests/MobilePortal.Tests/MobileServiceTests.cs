@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -19,46 +18,13 @@ namespace Nordemex.Tests
     /// Session.Authorize admits a licensed login (the stand-in licenses no web client): the session
     /// in Global.authSessions, authorized, with its user.
     /// </summary>
-    public sealed class MobileFixture : IDisposable
+    public sealed class MobileFixture : AdmittedSite
     {
-        public const string AdmitPage = "admit-test.aspx";
-        public readonly RtmStandIn Rtm;
-        public readonly WebSite Site;
-        readonly string odbcDir = Path.Combine(Path.GetTempPath(), "lexicon-" + Guid.NewGuid().ToString("N"));
-
-        public MobileFixture()
+        public MobileFixture() : base(Built("002_MobilePortal/src", "bin/MobilePortal.dll"), "<%@ Page Language=\"C#\" %><%"
+            + " MobilePortal.Global.authSessions[Session.SessionID] = Session.SessionID;"
+            + " Session[\"WebAPIAuthorized\"] = true; Session[\"WebAPIAuthUser\"] = Request.QueryString[\"user\"];"
+            + " Session[\"WebAPIAccessMask\"] = 0x22; %>admitted", rtm => rtm.Start(), true)
         {
-            string root = RepoRoot();
-            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(root, "scripts", "lexicon-odbc.sh") + "\" \"" + odbcDir + "\"") { UseShellExecute = false }))
-                p.WaitForExit();
-            Rtm = new RtmStandIn();
-            try
-            {
-                Site = new WebSite(Path.Combine(root, "002_MobilePortal", "src"), Rtm, AdmitPage, "<%@ Page Language=\"C#\" %><%"
-                    + " MobilePortal.Global.authSessions[Session.SessionID] = Session.SessionID;"
-                    + " Session[\"WebAPIAuthorized\"] = true; Session[\"WebAPIAuthUser\"] = Request.QueryString[\"user\"];"
-                    + " Session[\"WebAPIAccessMask\"] = 0x22; %>admitted", odbcIni: Path.Combine(odbcDir, "odbc.ini"));
-            }
-            catch
-            {
-                Rtm.Dispose();
-                throw;
-            }
-        }
-
-        static string RepoRoot()
-        {
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "002_MobilePortal", "src", "bin", "MobilePortal.dll")))
-                    return d.FullName;
-            throw new DirectoryNotFoundException("built 002_MobilePortal/src");
-        }
-
-        public void Dispose()
-        {
-            Site.Dispose();
-            Rtm.Dispose();
-            try { Directory.Delete(odbcDir, true); } catch (IOException) { }
         }
     }
 

@@ -81,7 +81,7 @@ namespace Nordemex.Tests
             try { Directory.Delete(ProjectDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -90,21 +90,24 @@ namespace Nordemex.Tests
             return port;
         }
 
-        static string RepoRoot()
+        /// <summary>The nearest folder above the test's bin that holds the given file or folder.</summary>
+        internal static string RepoRoot(string holding = "stubs/RtmServer")
         {
             for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-                if (Directory.Exists(Path.Combine(d.FullName, "stubs", "RtmServer")))
+                if (Directory.Exists(Path.Combine(d.FullName, holding)) || File.Exists(Path.Combine(d.FullName, holding)))
                     return d.FullName;
-            throw new DirectoryNotFoundException("stubs/RtmServer above " + AppDomain.CurrentDomain.BaseDirectory);
+            throw new DirectoryNotFoundException(holding + " above " + AppDomain.CurrentDomain.BaseDirectory);
         }
 
-        static void Copy(string from, string to)
+        /// <summary>Copies a folder without its obj folders.</summary>
+        internal static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string f in Directory.GetFiles(from))
                 File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
             foreach (string d in Directory.GetDirectories(from))
-                Copy(d, Path.Combine(to, Path.GetFileName(d)));
+                if (Path.GetFileName(d) != "obj")
+                    Copy(d, Path.Combine(to, Path.GetFileName(d)));
         }
     }
 }

@@ -1,15 +1,15 @@
 // Serves a built ASP.NET site for tests: a temp copy of the site folder (plus one extra page of the
 // test's own) run by fastcgi-mono-server4 behind nginx on free loopback ports, with DefaultRtmServerAddress
 // pointed at an RTM stand-in and files/ served from the stand-in's reports folder. A stand-in given
-// before its Start is started here with the served copy as its web folder.
+// before its Start is started here with the served copy as its web folder. Link it with RtmStandIn.cs.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Xunit;
 
 namespace Nordemex.Tests
 {
@@ -29,7 +29,7 @@ namespace Nordemex.Tests
         {
             root = Path.Combine(Path.GetTempPath(), "website-" + Guid.NewGuid().ToString("N"));
             Dir = Path.Combine(root, "site");
-            CopyDir(siteDir, Dir);
+            RtmStandIn.Copy(siteDir, Dir);
             if (rtm.Port == 0) // not started yet: it writes its web reports into the served copy
             {
                 rtm.WebDir = Dir;
@@ -41,7 +41,7 @@ namespace Nordemex.Tests
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config),
                 "(key=\"DefaultRtmServerAddress\"\\s+value=\")[^\"]*", "${1}" + rtm.Address));
 
-            int httpPort = FreePort(), fcgiPort = FreePort();
+            int httpPort = RtmStandIn.FreePort(), fcgiPort = RtmStandIn.FreePort();
             Directory.CreateDirectory(Path.Combine(root, "tmp"));
             File.WriteAllText(Path.Combine(root, "nginx.conf"), string.Format(@"
 daemon off; master_process off; worker_processes 1; pid {0}/nginx.pid; error_log {0}/error.log;
@@ -110,25 +110,6 @@ http {{
             return p;
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        static void CopyDir(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string f in Directory.GetFiles(from))
-                File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-            foreach (string d in Directory.GetDirectories(from))
-                if (Path.GetFileName(d) != "obj")
-                    CopyDir(d, Path.Combine(to, Path.GetFileName(d)));
-        }
-
         public void Dispose()
         {
             foreach (Process p in new[] { nginx, fastcgi })
@@ -136,6 +117,67 @@ http {{
                 try { if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch (InvalidOperationException) { }
             }
             try { Directory.Delete(root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+    }
+
+    /// <summary>
+    /// A class fixture: the RTM stand-in and a site served against it with one test page (AdmitPage) that
+    /// admits its caller's session the way the site admits a licensed one (the stand-in licenses no web
+    /// client), and with the lexicon data source that scripts/lexicon-odbc.sh builds if asked.
+    /// </summary>
+    public abstract class AdmittedSite : IDisposable
+    {
+        public const string AdmitPage = "admit-test.aspx";
+        public readonly RtmStandIn Rtm;
+        public readonly WebSite Site;
+        readonly string odbcDir;
+
+        /// <param name="start">Prepares and starts the stand-in before the site; null: the site starts it with the served copy as its web folder.</param>
+        protected AdmittedSite(string siteDir, string admitPage, Action<RtmStandIn> start, bool lexicon = false)
+        {
+            if (lexicon)
+            {
+                odbcDir = Path.Combine(Path.GetTempPath(), "lexicon-" + Guid.NewGuid().ToString("N"));
+                Run("bash", "\"" + Path.Combine(RtmStandIn.RepoRoot(), "scripts", "lexicon-odbc.sh") + "\" \"" + odbcDir + "\"");
+            }
+            Rtm = new RtmStandIn(null, false);
+            try
+            {
+                if (start != null)
+                    start(Rtm);
+                Site = new WebSite(siteDir, Rtm, AdmitPage, admitPage, odbcIni: lexicon ? Path.Combine(odbcDir, "odbc.ini") : null);
+            }
+            catch
+            {
+                Rtm.Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>The built site folder dir (below the repository root) that holds the given file.</summary>
+        protected static string Built(string dir, string file)
+        {
+            return Path.Combine(RtmStandIn.RepoRoot(Path.Combine(dir, file)), dir);
+        }
+
+        public static string Run(string file, string args)
+        {
+            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.True(p.ExitCode == 0, file + " " + args + ": " + output);
+                return output;
+            }
+        }
+
+        public void Dispose()
+        {
+            Site.Dispose();
+            Rtm.Dispose();
+            if (odbcDir != null)
+                try { Directory.Delete(odbcDir, true); } catch (IOException) { }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using Xunit;
 
 namespace Nordemex.Tests
 {
@@ -104,6 +105,36 @@ namespace Nordemex.Tests
         public void Dispose()
         {
             http.Dispose();
+        }
+    }
+
+    /// <summary>The portal (009_WebPortal, built with the given dll) as an AdmittedSite, admitting through PortalDataManager.AllowSession.</summary>
+    public abstract class PortalSite : AdmittedSite
+    {
+        protected PortalSite(string builtDll, Action<RtmStandIn> start, bool lexicon = false)
+            : base(Built("009_WebPortal/src", "bin/" + builtDll), "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted", start, lexicon)
+        {
+        }
+
+        /// <summary>A new user, admitted, after the start page's reload timer, which loads the portal data from the RTM.</summary>
+        public Browser AtLogin()
+        {
+            var b = new Browser(Site.BaseUrl);
+            b.Get(AdmitPage);
+            b.Get("Default.aspx");
+            b.Postback("ctl00$MainContent$ReloadTimer");
+            return b;
+        }
+
+        /// <summary>Logged in as admin (from the given login page or a new one); the signed-in session is counted again by the licence check and admitted again.</summary>
+        public Browser LoggedIn(Browser atLogin = null)
+        {
+            Browser b = atLogin ?? AtLogin();
+            b.Post("ctl00$MainContent$Login", "admin", "ctl00$MainContent$Password", "admin123", "ctl00$MainContent$BtnLogin", "Go");
+            b.Get(AdmitPage);
+            b.Get("Default.aspx");
+            Assert.EndsWith("main.aspx", b.Url);
+            return b;
         }
     }
 }

@@ -20,20 +20,6 @@ namespace Nordemex.Tests
             this.fx = fx;
         }
 
-        /// <summary>Admitted, portal data loaded, logged in as admin and admitted again.</summary>
-        Browser LoggedIn()
-        {
-            Browser b = new Browser(fx.Site.BaseUrl);
-            b.Get(PortalFixture.AdmitPage);
-            b.Get("Default.aspx");
-            b.Postback("ctl00$MainContent$ReloadTimer");
-            b.Post("ctl00$MainContent$Login", "admin", "ctl00$MainContent$Password", "admin123", "ctl00$MainContent$BtnLogin", "Go");
-            b.Get(PortalFixture.AdmitPage);
-            b.Get("Default.aspx");
-            Assert.EndsWith("main.aspx", b.Url);
-            return b;
-        }
-
         /// <summary>Raises the page's timer until the page is left.</summary>
         static void TickUntilLeft(Browser b, string page, string timer)
         {
@@ -58,7 +44,7 @@ namespace Nordemex.Tests
         [InlineData("typeRep=7&RepName=Operator Entry", "src=\"http://127.0.0.1:{0}/Operator_Entry/Default.aspx?contextmenu=0\"")]
         public void GenerateLeadsThroughWaitToTheNewReport(string query, string expected)
         {
-            using (Browser b = LoggedIn())
+            using (Browser b = fx.LoggedIn())
             {
                 b.Get("generate.aspx?" + query);
                 Assert.EndsWith("wait.aspx", b.Url);
@@ -83,7 +69,7 @@ namespace Nordemex.Tests
         [InlineData("typeRep=1&RepName=No Such Report", "Parameter error. Can't find report by name.")]
         public void MissingParameterShowsItsError(string query, string error)
         {
-            using (Browser b = LoggedIn())
+            using (Browser b = fx.LoggedIn())
             {
                 b.Get("generate.aspx?" + query);
                 Assert.EndsWith("error.aspx", b.Url);
@@ -94,7 +80,7 @@ namespace Nordemex.Tests
         [Fact]
         public void CancelOnWaitReturnsToMainAndWaitNoUiAnswersJson()
         {
-            using (Browser b = LoggedIn())
+            using (Browser b = fx.LoggedIn())
             {
                 Assert.Equal("{\"code\":\"OK\",\"data\":\"Process not setup yet\"}", b.Get("waitnoui.aspx"));
                 b.Get("generate.aspx?typeRep=1&RepName=Daily Production");
@@ -111,7 +97,7 @@ namespace Nordemex.Tests
         [Fact]
         public void DrgListsBatchDefinitionsAndBatchIds()
         {
-            using (Browser b = LoggedIn())
+            using (Browser b = fx.LoggedIn())
             {
                 b.Get("main.aspx?Path=Production/Quality");
                 b.Get(Regex.Match(b.Html, "drg.aspx\\?RepId=\\d+").Value);

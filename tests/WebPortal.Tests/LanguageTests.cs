@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -12,56 +11,10 @@ namespace Nordemex.Tests
     /// The portal served against the RTM stand-in with the lexicon data source that
     /// scripts/lexicon-odbc.sh builds (or, with <c>lexicon</c> false, with no such data source).
     /// </summary>
-    public abstract class LexiconSiteFixture : IDisposable
+    public abstract class LexiconSiteFixture : PortalSite
     {
-        public readonly RtmStandIn Rtm;
-        public readonly WebSite Site;
-        readonly string odbcDir = Path.Combine(Path.GetTempPath(), "lexicon-" + Guid.NewGuid().ToString("N"));
-
-        protected LexiconSiteFixture(bool lexicon)
+        protected LexiconSiteFixture(bool lexicon) : base("WebPortal.dll", rtm => rtm.Start(), lexicon)
         {
-            string root = RepoRoot();
-            if (lexicon)
-                Run("bash", "\"" + Path.Combine(root, "scripts", "lexicon-odbc.sh") + "\" \"" + odbcDir + "\"");
-            Rtm = new RtmStandIn();
-            try
-            {
-                Site = new WebSite(Path.Combine(root, "009_WebPortal", "src"), Rtm, PortalFixture.AdmitPage,
-                    "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted",
-                    odbcIni: Path.Combine(odbcDir, "odbc.ini"));
-            }
-            catch
-            {
-                Rtm.Dispose();
-                throw;
-            }
-        }
-
-        static string RepoRoot()
-        {
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "scripts", "lexicon-odbc.sh")))
-                    return d.FullName;
-            throw new DirectoryNotFoundException("scripts/lexicon-odbc.sh");
-        }
-
-        public static string Run(string file, string args)
-        {
-            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (Process p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, file + " " + args + ": " + output);
-                return output;
-            }
-        }
-
-        public void Dispose()
-        {
-            Site.Dispose();
-            Rtm.Dispose();
-            try { Directory.Delete(odbcDir, true); } catch (IOException) { }
         }
     }
 
@@ -80,10 +33,7 @@ namespace Nordemex.Tests
         /// <summary>The admitted session at the login page (portal data loaded from the RTM), in the language chosen.</summary>
         Browser AtLoginIn(string language)
         {
-            var b = new Browser(fx.Site.BaseUrl);
-            b.Get(PortalFixture.AdmitPage);
-            b.Get("Default.aspx");
-            b.Postback("ctl00$MainContent$ReloadTimer");
+            Browser b = fx.AtLogin();
             Assert.EndsWith("login.aspx", b.Url);
             Assert.Contains("<option selected=\"selected\" value=\"English\">English</option>", b.Html);
             Assert.Contains("<td>Password</td>", b.Html);
@@ -180,11 +130,8 @@ namespace Nordemex.Tests
         [Fact]
         public void SelectorIsHiddenAndTextsComeFromTheResources()
         {
-            using (var b = new Browser(fx.Site.BaseUrl))
+            using (Browser b = fx.AtLogin())
             {
-                b.Get(PortalFixture.AdmitPage);
-                b.Get("Default.aspx");
-                b.Postback("ctl00$MainContent$ReloadTimer");
                 Assert.EndsWith("login.aspx", b.Url);
                 Assert.DoesNotContain("LangBox", b.Html);
                 Assert.Contains("<p>Please enter your user name and password, then press Go</p>", b.Html);

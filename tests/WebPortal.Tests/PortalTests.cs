@@ -1,50 +1,20 @@
-using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Nordemex.Tests
 {
-    /// <summary>
-    /// The portal site served against the RTM stand-in, with one test page that admits its caller's
-    /// session the way the site admits a licensed one (the stand-in licenses no web client).
-    /// </summary>
-    public sealed class PortalFixture : IDisposable
+    /// <summary>The portal served against the RTM stand-in, which has one PDF of its own in its reports.</summary>
+    public sealed class PortalFixture : PortalSite
     {
-        public const string AdmitPage = "admit-test.aspx";
         public const string PdfFile = "Daily_Production.20250102-030405.pdf";
-        public readonly RtmStandIn Rtm;
-        public readonly WebSite Site;
 
-        public PortalFixture()
+        public PortalFixture() : base("WebPortal.dll", rtm =>
         {
-            Rtm = new RtmStandIn(null, false);
-            try
-            {
-                File.WriteAllText(Path.Combine(Rtm.ReportsDir, PdfFile), "%PDF-1.4 daily production");
-                Rtm.Start();
-                Site = new WebSite(SiteDir(), Rtm, AdmitPage,
-                    "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted");
-            }
-            catch
-            {
-                Rtm.Dispose();
-                throw;
-            }
-        }
-
-        static string SiteDir()
+            File.WriteAllText(Path.Combine(rtm.ReportsDir, PdfFile), "%PDF-1.4 daily production");
+            rtm.Start();
+        })
         {
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "009_WebPortal", "src", "bin", "WebPortal.dll")))
-                    return Path.Combine(d.FullName, "009_WebPortal", "src");
-            throw new DirectoryNotFoundException("built 009_WebPortal/src");
-        }
-
-        public void Dispose()
-        {
-            Site.Dispose();
-            Rtm.Dispose();
         }
     }
 
@@ -83,15 +53,9 @@ namespace Nordemex.Tests
             b.Post("ctl00$MainContent$Login", user, "ctl00$MainContent$Password", password, "ctl00$MainContent$BtnLogin", "Go");
         }
 
-        /// <summary>Logged in as admin; the signed-in session is counted again by the licence check and admitted again.</summary>
         Browser LoggedIn()
         {
-            Browser b = AtLogin();
-            Login(b, "admin", "admin123");
-            b.Get(PortalFixture.AdmitPage);
-            b.Get("Default.aspx");
-            Assert.EndsWith("main.aspx", b.Url);
-            return b;
+            return fx.LoggedIn(AtLogin());
         }
 
         [Fact]
