@@ -14,20 +14,6 @@ using Xunit;
 
 namespace Nordemex.RtmCli.Tests
 {
-    /// <summary>The stand-in with a Dryer batch still running, so that "last" and "current" differ.</summary>
-    public sealed class RunningBatchRtm : IDisposable
-    {
-        public readonly RtmStandIn Rtm = new RtmStandIn(null, false);
-
-        public RunningBatchRtm()
-        {
-            File.AppendAllText(Path.Combine(Rtm.ProjectDir, "batches.ini"), "id = DR-0503 | 2024-03-06 07:00:00 | 2099-12-31 00:00:00\n");
-            Rtm.Start();
-        }
-
-        public void Dispose() { Rtm.Dispose(); }
-    }
-
     /// <summary>The RtmCli Api jobs against the RTM stand-in and its sample project.</summary>
     public class ApiTests : IClassFixture<RunningBatchRtm>
     {
