@@ -14,7 +14,7 @@ RTM_PORT=${RTM_PORT:-10777}
 GEN_PORT=${GEN_PORT:-10779}
 
 RTM_EXE=$(find "$ROOT/stubs/RtmServer/bin" -name RtmServer.exe 2>/dev/null | head -n 1)
-[ -n "$RTM_EXE" ] && [ -f "$ROOT/009_WebPortal/src/bin/WebPortal.dll" ] || { echo "build first: dotnet build Nordemex.sln" >&2; exit 1; }
+[ -n "$RTM_EXE" ] && [ -f "$ROOT/009_WebPortal/src/bin/WebPortal.dll" ] || { echo "build first: dotnet build Nordemex.sln && dotnet test Nordemex.sln --no-build" >&2; exit 1; }
 
 # Working copies: the project the stand-in serves (kept between runs) and the sites (fresh each run;
 # the stand-in writes generated web reports into the portal's folder).
