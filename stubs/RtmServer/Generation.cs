@@ -1,5 +1,6 @@
-// Stand-in for the report server's generator: each accepted request gets a request id, goes from
-// waiting to in progress to complete and then writes one file per format into the reports folder
+// Stand-in for the report server's generator: a request it can refuse at once gets an error code in
+// its answer and no request id; each accepted request gets a request id, goes from waiting to in
+// progress to complete and then writes one file per format into the reports folder
 // (a small PDF and a plain SpreadsheetML file stating what was asked; no report is rendered).
 using System;
 using System.Collections.Generic;
@@ -51,9 +52,20 @@ namespace RtmServer
             }
             ResultCmdGenRep r = new ResultCmdGenRep();
             ReportDef def = Project.Report(rep);
-            if (def == null)
+            // Only the PDF and XLS bits make files: the requested ones the report has, else the
+            // report's own.
+            FormatType own = def == null ? 0 : def.Formats & (FormatType.Pdf | FormatType.Excel);
+            FormatType wanted = formats & own;
+            if (wanted == 0)
+                wanted = own;
+            // What can be told at once is refused in the answer, with no request id.
+            string period = "";
+            int rc = def == null || (inst ?? "") != "" && def.Instance(inst) == null ? (int)Err.NotFound
+                : wanted == 0 ? (int)Err.NotSupported
+                : Period(cmd, out period);
+            if (rc != 0)
             {
-                r.Rc = Err.NotFound;
+                r.Rc = (Err)rc;
                 return r;
             }
             GenRequest g = new GenRequest();
@@ -63,14 +75,6 @@ namespace RtmServer
             r.RqId = Guid.NewGuid();
             genRequests[r.RqId] = g;
 
-            // Only the PDF and XLS bits make files; without them the report's own formats apply.
-            FormatType wanted = formats & (FormatType.Pdf | FormatType.Excel);
-            if (wanted == 0)
-                wanted = def.Formats & (FormatType.Pdf | FormatType.Excel);
-            string period = "";
-            int rc = (inst ?? "") != "" && def.Instance(inst) == null ? (int)Err.NotFound
-                : wanted == 0 ? (int)Err.NotSupported
-                : Period(cmd, out period);
             Project project = Project;
             new Thread(() =>
             {
@@ -80,9 +84,7 @@ namespace RtmServer
                 Thread.Sleep(WorkMs);
                 lock (sync)
                 {
-                    if (rc == 0)
-                        rc = Write(project, def, g.Files, wanted, period, user);
-                    g.GenRc = rc;
+                    g.GenRc = Write(project, def, g.Files, wanted, period, user);
                     g.State = RequestState.Complete;
                 }
             }) { IsBackground = true }.Start();

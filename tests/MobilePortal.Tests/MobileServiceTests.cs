@@ -188,6 +188,14 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void RefusedGeneration_AnswersNullAndGetLastErrorTellsTheError()
+        {
+            Device d = Open("admin");
+            Assert.Null(d.Call("Report", "GenerateAbsoluteReport", new { reportName = Daily, instanceName = "Line A", timeFrom = "02/03/2024 00:00:00", timeTo = "01/03/2024 00:00:00" }));
+            Assert.Equal("Error generating request result=BadParam", d.Call("Global", "GetLastError"));
+        }
+
+        [Fact]
         public void GenerateWebReport_ThenGetWebRequestStateGivesTheFolder()
         {
             Device d = Open("admin");
@@ -218,8 +226,9 @@ namespace Nordemex.Tests
                 Assert.Equal(0, rs["result"]);
                 Assert.EndsWith("Operator_Entry", (string)d.WaitDone("GetWebRequestState", rs["resuestId"])["webPath"]);
             }
-            var file = (Dictionary<string, object>)d.Call("WebCmd", "PerformGenerateFileReport", new { triggerId = "", elements = els, reportName = Entry, instanceName = "", state = "", format = 1 });
-            Assert.Contains("Report: " + Entry, Generated(d.WaitDone("GetRequestState", file["resuestId"])));
+            // the form's "Daily production PDF" button (the web report itself has no file format)
+            var file = (Dictionary<string, object>)d.Call("WebCmd", "PerformGenerateFileReport", new { triggerId = "", elements = els, reportName = Daily, instanceName = "Line A", state = "", format = 1 });
+            Assert.Contains("Report: " + Daily, Generated(d.WaitDone("GetRequestState", file["resuestId"])));
         }
 
         [Fact]

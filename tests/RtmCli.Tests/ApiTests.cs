@@ -181,18 +181,15 @@ namespace Nordemex.RtmCli.Tests
         }
 
         [Fact]
-        public void FailedGenerationStillNamesTheReport()
+        public void RefusedGenerationGetsItsErrorAndNoRequestId()
         {
             TimePeriodStruct.SFixed fix = new TimePeriodStruct.SFixed();
             fix.Init();
             fix.m_Type = (TimePeriodStruct.SFixed.EType)7; // sent as "wrong type ..."
             Guid rqId = Guid.Empty;
-            Assert.Equal(0, Api.GenerateFixedReport(H, "Shift Log", "", "operator", FormatType.Excel, TargetType.Unset, fix, null, ref rqId));
-            int genRc;
-            ReportFileStruct done = WaitDone(rqId, out genRc);
-            Assert.Equal((int)Err.BadParam, genRc);
-            Assert.Equal("Shift Log", done.m_strReportName);
-            Assert.Equal("", done.m_strXlsFile);
+            Assert.Equal((int)Err.BadParam, Api.GenerateFixedReport(H, "Shift Log", "", "operator", FormatType.Excel, TargetType.Unset, fix, null, ref rqId));
+            Assert.Equal(Guid.Empty, rqId);
+            int genRc = 0;
             RequestState state = RequestState.Invalid;
             Assert.Equal((int)Err.NotFound, Api.GetGenerationRequestState(H, Guid.NewGuid(), ref genRc, ref state));
         }

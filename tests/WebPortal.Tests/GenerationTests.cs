@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -59,6 +60,24 @@ namespace Nordemex.Tests
                 Assert.Contains("filereport.aspx?RepId=", b.Url);
                 string file = Regex.Match(b.Html, "src=\"files/([^\"#]+)").Groups[1].Value;
                 Assert.Contains(expected, b.Get("files/" + file));
+            }
+        }
+
+        [Fact]
+        public void RefusedPeriodShowsTheGenerationErrorAndXlsOnlyReportGetsNoPdf()
+        {
+            using (Browser b = fx.LoggedIn())
+            {
+                b.Get("generate.aspx?typeRep=4&RepName=Daily Production&UTCTime=0&ADateFrom=02/03/2024&ATimeFromH=6&ATimeFromM=0&ATimeFromS=0&ADateTo=01/03/2024&ATimeToH=6&ATimeToM=0&ATimeToS=0");
+                TickUntilLeft(b, "wait.aspx", WaitTimer);
+                Assert.EndsWith("error.aspx", b.Url);
+                Assert.Contains("Report generation was completed with error.<br />", b.Html);
+
+                b.Get("generate.aspx?typeRep=1&RepName=Shift Log");
+                TickUntilLeft(b, "wait.aspx", WaitTimer);
+                string file = Regex.Match(b.Html, "src=\"files/([^\"#]+)").Groups[1].Value;
+                Assert.Matches("^Shift_Log\\.\\d{8}-\\d{6,9}\\.xls$", file);
+                Assert.False(File.Exists(Path.Combine(fx.Rtm.ReportsDir, Path.ChangeExtension(file, ".pdf"))));
             }
         }
 
@@ -128,6 +147,11 @@ namespace Nordemex.Tests
                 TickUntilLeft(b, "WaitReport.aspx", "WaitTimer");
                 Assert.Matches("/files/Daily_Production\\.\\d{8}-\\d{6,9}\\.pdf$", b.Url);
                 Assert.Contains("Period: absolute: 2024-03-01 06:00:00 - 2024-03-02 06:00:00", b.Html);
+
+                b.Get("WebAPI/genreport.aspx?report=Daily Production&start=2024-03-02 06:00:00&stop=2024-03-01 06:00:00&ptype=abs&format=1");
+                for (int i = 0; i < 20 && !b.Html.Contains("Generation failed: "); i++, Thread.Sleep(500))
+                    b.Postback("WaitTimer");
+                Assert.Contains("Generation failed: CmdGetGenRqState returns invalid state!", b.Html);
             }
         }
     }
