@@ -50,6 +50,8 @@ namespace WebPortal
 
         protected void Application_BeginRequest(Object sender, EventArgs e)
         {
+            // Mono names no charset in Content-Type until one is set; globalization's responseEncoding alone does not
+            Response.Charset = "utf-8";
         }
 
         protected void Application_AuthenticateRequest(Object sender, EventArgs e)
