@@ -69,7 +69,7 @@ namespace WebCore
 
         /// <summary>
         /// Loads the reports with their instances and files. With user management on, only the
-        /// reports the given login may use are kept.
+        /// reports and instances the given login may use are kept.
         /// </summary>
         public void CreateReportList(String login, String password)
         {
@@ -84,6 +84,17 @@ namespace WebCore
             {
                 List<SInstance> instances = null;
                 rtmClient.GetInstances(rep, ref instances);
+                if (this.bUmDef)
+                {
+                    ArrayList userInstances = null;
+                    rtmClient.GetInstancesUser(login, password, rep.strNameReport, ref userInstances);
+                    instances.RemoveAll(inst => !userInstances.Contains(inst.strNameInstance));
+                    // links and lookups take an instance's index as its position in the list
+                    for (int i = 0; i < instances.Count; i++)
+                    {
+                        instances[i].index = i;
+                    }
+                }
                 rep.ArInstances = instances;
             }
             this.reports.SetReports(list);
