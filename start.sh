@@ -43,6 +43,8 @@ events { worker_connections 256; }
 http {
     include /etc/nginx/mime.types;
     access_log $RUN/nginx/access.log;
+    # as large as the portal accepts (httpRuntime maxRequestLength, Mono's default 4096 KB)
+    client_max_body_size 4m;
     client_body_temp_path $RUN/nginx/tmp/body;
     fastcgi_temp_path $RUN/nginx/tmp/fastcgi;
     proxy_temp_path $RUN/nginx/tmp/proxy;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -66,9 +67,16 @@ protected override void LoadViewState(object state)
 
 	object[]	ownerStates = states[0] as object[];
 
-	// Only a one-element owner array restores the report file; any other length leaves it null.
-	if(ownerStates.Length == 1)
-	reportFile = ownerStates[0] as SReportFile;
+	// The file is found again by its report, instance and name in the session's report list.
+	if(ownerStates.Length == 3 && PortalDataManager.IsDataLoaded())
+	{
+	Report		reports = PortalDataManager.GetPortalData().reports;
+	SReport		rep = reports.GetReport(ownerStates[0] as string);
+	SInstance	inst = rep != null && ownerStates[1] != null ? reports.GetInstance(rep.id, ownerStates[1] as string) : null;
+	List<SReportFile>	files = inst != null ? inst.ArInstanceFiles : rep != null ? rep.ArReportFiles : null;
+		if(files != null)
+		reportFile = files.Find(f => f.fileName == (ownerStates[2] as string));
+	}
 
 	base.LoadViewState(states[1]);
 }
@@ -78,9 +86,10 @@ protected override object SaveViewState()
 {
 	object[]	states = new object[2];
 
-	// The report file is saved with the node so it survives postbacks; SReportFile must therefore
-	// be serializable into view state.
-	object[]	ownerStates = { reportFile };
+	// Only the names are kept, not the file with its report, instances and their files.
+	SInstance	inst = reportFile != null ? reportFile.parentInstance : null;
+	SReport		rep = inst != null ? inst.parentReport : reportFile != null ? reportFile.parentReport : null;
+	object[]	ownerStates = { rep != null ? rep.strNameReport : null, inst != null ? inst.strNameInstance : null, reportFile != null ? reportFile.fileName : null };
 
 	states[0] = ownerStates;
 	states[1] = base.SaveViewState();

@@ -122,11 +122,16 @@ protected override void LoadViewState(object state)
 
 	object[]	ownerStates = states[0] as object[];
 
-	if(ownerStates.Length == 3)
+	// The report and instance are found again by name in the session's report list.
+	if(ownerStates.Length == 3 && PortalDataManager.IsDataLoaded())
 	{
-	m_report = ownerStates[0] as SReport;
-	m_instance = ownerStates[1] as SInstance;
+	Report	reports = PortalDataManager.GetPortalData().reports;
+	SReport	rep = reports.GetReport(ownerStates[0] as String);
 	nodeType = (NodeType) ownerStates[2];
+		if(nodeType == NodeType.Report)
+		m_report = rep;
+		else if(nodeType == NodeType.Instance && rep != null)
+		m_instance = reports.GetInstance(rep.id, ownerStates[1] as String);
 	}
 
 	base.LoadViewState(states[1]);
@@ -137,8 +142,9 @@ protected override object SaveViewState()
 {
 	object[]	states = new object[2];
 
-	// SReport and SInstance are serializable, so they survive postbacks with the node.
-	object[]	ownerStates = { m_report, m_instance, nodeType };
+	// Only the names are kept, not the report with its instances and files.
+	SReport		rep = m_instance != null ? m_instance.parentReport : m_report;
+	object[]	ownerStates = { rep != null ? rep.strNameReport : null, m_instance != null ? m_instance.strNameInstance : null, nodeType };
 
 	states[0] = ownerStates;
 	states[1] = base.SaveViewState();
