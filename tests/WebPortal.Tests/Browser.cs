@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -19,6 +20,8 @@ namespace Nordemex.Tests
 
         public string Url { get; private set; }
         public string Html { get; private set; }
+        /// <summary>Charset of the last page's Content-Type.</summary>
+        public string Charset { get; private set; }
         /// <summary>Last redirect that left the site (not followed).</summary>
         public string ExternalRedirect { get; private set; }
 
@@ -37,7 +40,9 @@ namespace Nordemex.Tests
         /// <summary>Posts the current page's form: its hidden fields, then the given fields.</summary>
         public string Post(params string[] nameValues)
         {
-            return Send(HttpMethod.Post, new Uri(Url), new FormUrlEncodedContent(Fields(nameValues)));
+            // not FormUrlEncodedContent: its Uri.EscapeDataString refuses a value (a view state) over 64K characters
+            string body = string.Join("&", Fields(nameValues).Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+            return Send(HttpMethod.Post, new Uri(Url), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"));
         }
 
         /// <summary>Posts the current page's form as multipart/form-data with one file.</summary>
@@ -88,6 +93,7 @@ namespace Nordemex.Tests
                     }
                     Url = uri.ToString();
                     Html = rs.Content.ReadAsStringAsync().Result;
+                    Charset = rs.Content.Headers.ContentType?.CharSet;
                     if ((int)rs.StatusCode >= 500)
                         throw new HttpRequestException(uri + ": " + (int)rs.StatusCode + "\n" + Html);
                     return Html;

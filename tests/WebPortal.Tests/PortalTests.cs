@@ -82,6 +82,13 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void PagesDeclareUtf8()
+        {
+            using (Browser b = AtLogin())
+                Assert.Equal("utf-8", b.Charset);
+        }
+
+        [Fact]
         public void WrongPasswordShowsMessage()
         {
             using (Browser b = AtLogin())
@@ -143,6 +150,34 @@ namespace Nordemex.Tests
                 Assert.Contains("Line A", b.Html);
                 b.Get("main.aspx?Path=Production&CloseReport=Daily Production");
                 Assert.DoesNotContain("Line A", b.Html);
+            }
+        }
+
+        [Fact]
+        public void TreeOffersOnlyTheLoginsInstances()
+        {
+            using (Browser b = AtLogin())
+            {
+                Login(b, "viewer", "view123");
+                b.Get(PortalFixture.AdmitPage);
+                b.Get("main.aspx?Path=Production/Energy&OpenReport=Energy Summary");
+                Assert.Contains("Boiler", b.Html);
+                Assert.DoesNotContain("Compressor", b.Html);
+            }
+        }
+
+        [Fact]
+        public void FileReportPostbackListsHundredsOfFiles()
+        {
+            for (int i = 0; i < 300; i++)
+                File.WriteAllText(Path.Combine(fx.Rtm.ReportsDir, "Batch_Quality." + new System.DateTime(2023, 1, 1).AddHours(i).ToString("yyyyMMdd-HHmmss") + ".pdf"), "%PDF-1.4");
+            using (Browser b = LoggedIn())
+            {
+                b.Get("main.aspx?Path=Production/Quality");
+                b.Get(Regex.Match(b.Html, "filereport.aspx\\?RepId=\\d+&amp;FormatType=0").Value.Replace("&amp;", "&"));
+                b.Postback("ctl00$MainContent$radioRepTimestamp", "ctl00$MainContent$ShowFilesAs", "radioRepTimestamp");
+                // the sample's own PDF and the 300, now by time
+                Assert.Equal(301, Regex.Matches(b.Html, ">PDF: \\d").Count);
             }
         }
 
