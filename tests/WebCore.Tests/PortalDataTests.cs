@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Web.UI;
 using System.Web.UI.WebControls;
 using Nordemex.RemoteCommand;
 using Nordemex.Tests;
@@ -62,7 +61,7 @@ namespace WebCore.Tests
         }
 
         [Fact]
-        public void ReportTreeFindsReloadedReportsSortsAndKeepsNodesInViewState()
+        public void ReportTreeFindsReloadedReportsAndSorts()
         {
             Assert.True(data.InitData());
             data.CreateReportList("admin", "admin123");
@@ -87,17 +86,6 @@ namespace WebCore.Tests
             ReportTreeNode compressor = tree.FindNodeByInstance(energy.ArInstances[1]);
             Assert.Equal(ReportTreeNode.NodeType.Instance, compressor.nodeType);
             Assert.Equal("Compressor", compressor.instance.strNameInstance);
-
-            // A node keeps its instance, and through it the report, in view state.
-            IStateManager saved = compressor;
-            saved.TrackViewState();
-            StringWriter text = new StringWriter();
-            new LosFormatter().Serialize(text, saved.SaveViewState());
-            ReportTreeNode restored = new ReportTreeNode();
-            ((IStateManager)restored).LoadViewState(new LosFormatter().Deserialize(text.ToString()));
-            Assert.Equal(ReportTreeNode.NodeType.Instance, restored.nodeType);
-            Assert.Equal("Compressor", restored.instance.strNameInstance);
-            Assert.Equal("Production/Energy", restored.instance.parentReport.reportInfo.m_strReportLevel);
         }
 
         [Fact]

@@ -84,20 +84,29 @@ namespace WebCore
             {
                 List<SInstance> instances = null;
                 rtmClient.GetInstances(rep, ref instances);
-                if (this.bUmDef)
-                {
-                    ArrayList userInstances = null;
-                    rtmClient.GetInstancesUser(login, password, rep.strNameReport, ref userInstances);
-                    instances.RemoveAll(inst => !userInstances.Contains(inst.strNameInstance));
-                    // links and lookups take an instance's index as its position in the list
-                    for (int i = 0; i < instances.Count; i++)
-                    {
-                        instances[i].index = i;
-                    }
-                }
+                this.KeepUserInstances(login, password, rep, instances);
                 rep.ArInstances = instances;
             }
             this.reports.SetReports(list);
+        }
+
+        /// <summary>
+        /// With user management on, keeps only the instances of the report the login may use.
+        /// </summary>
+        private void KeepUserInstances(String login, String password, SReport rep, List<SInstance> instances)
+        {
+            if (!this.bUmDef)
+            {
+                return;
+            }
+            ArrayList userInstances = null;
+            rtmClient.GetInstancesUser(login, password, rep.strNameReport, ref userInstances);
+            instances.RemoveAll(inst => !userInstances.Contains(inst.strNameInstance));
+            // links and lookups take an instance's index as its position in the list
+            for (int i = 0; i < instances.Count; i++)
+            {
+                instances[i].index = i;
+            }
         }
 
         public bool GetProjectState(ref CmdInfoProj.ProjectState state)
@@ -116,6 +125,7 @@ namespace WebCore
                 return false;
             }
             bool result = rtmClient.GetInstances(this.reports.GetReport(reportId), ref instances);
+            this.KeepUserInstances(this.AuthLogin, this.AuthPassword, this.reports.GetReport(reportId), instances);
             this.reports.SetInstanceList(reportId, instances);
             return result;
         }
