@@ -59,47 +59,6 @@ public ReportTreeNode(System.Web.UI.WebControls.TreeView owner, bool isRoot):bas
 #region StoreAndRecall
 
 /// <summary>
-/// Reports match by name and instances by report and instance name, so nodes of a reloaded
-/// report list are found as well.
-/// </summary>
-public ReportTreeNode FindNodeByReport(SReport rep)
-{
-ReportTreeNode	n;
-
-	if(nodeType == NodeType.Report && m_report.strNameReport == rep.strNameReport)
-	return this;
-
-	foreach(ReportTreeNode node in ChildNodes)
-	{
-	n = node.FindNodeByReport(rep);
-		if(n != null)
-		return n;
-	}
-
-	return null;
-}
-
-
-public ReportTreeNode FindNodeByInstance(SInstance inst)
-{
-ReportTreeNode	n;
-
-	if(nodeType == NodeType.Instance && m_instance.strNameInstance == inst.strNameInstance
-		&& m_instance.parentReport.strNameReport == inst.parentReport.strNameReport)
-	return this;
-
-	foreach(ReportTreeNode node in ChildNodes)
-	{
-	n = node.FindNodeByInstance(inst);
-		if(n != null)
-		return n;
-	}
-
-	return null;
-}
-
-
-/// <summary>
 /// Folders come first, then reports, then instances, each by name.
 /// </summary>
 public string SortKey()
@@ -174,34 +133,42 @@ protected override System.Web.UI.WebControls.TreeNode CreateNode()
 
 
 
+/// <summary>
+/// Reports match by name and instances by report and instance name, so nodes of a reloaded
+/// report list are found as well.
+/// </summary>
 public ReportTreeNode FindNodeByReport(SReport rep)
 {
-ReportTreeNode	n;
-
-	foreach(ReportTreeNode node in Nodes)
-	{
-	n = node.FindNodeByReport(rep);
-		 if(n != null)
-			return n;
-	}
-
- return null;
+	return FindNode(Nodes, n => n.nodeType == ReportTreeNode.NodeType.Report && n.report.strNameReport == rep.strNameReport);
 }
 
 
 
 public ReportTreeNode FindNodeByInstance(SInstance inst)
 {
+	return FindNode(Nodes, n => n.nodeType == ReportTreeNode.NodeType.Instance && n.instance.strNameInstance == inst.strNameInstance
+		&& n.instance.parentReport.strNameReport == inst.parentReport.strNameReport);
+}
+
+
+
+/// <summary>
+/// Depth-first: a node is checked before its children.
+/// </summary>
+protected static ReportTreeNode FindNode(TreeNodeCollection nodes, Predicate<ReportTreeNode> match)
+{
 ReportTreeNode	n;
 
-	foreach(ReportTreeNode node in Nodes)
+	foreach(ReportTreeNode node in nodes)
 	{
-	n = node.FindNodeByInstance(inst);
-		 if(n != null)
-			return n;
+		if(match(node))
+		return node;
+	n = FindNode(node.ChildNodes, match);
+		if(n != null)
+		return n;
 	}
 
- return null;
+	return null;
 }
 
 
