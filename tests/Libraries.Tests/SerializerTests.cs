@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Text;
 using Nordemex;
 using Nordemex.CommLib;
@@ -76,6 +77,21 @@ namespace Libraries.Tests
             Serializer.GuidFromStream(ref viaReader, new BinaryReader(new MemoryStream(b)));
             Assert.Equal(g, viaStream);
             Assert.Equal(g, viaReader);
+        }
+
+        [Fact]
+        public void WebElementSurvivesTheDataContractSerializer()
+        {
+            WebElement sent = new WebElement { Name = "Moisture", Tag = "Lab.Moisture", Value = new NetValue("7"), Qt = Quality.Uncertain };
+            sent.Value.ValueType = Nordemex.Core.Data.ValueType.Number;
+            DataContractSerializer dcs = new DataContractSerializer(typeof(WebElement));
+            MemoryStream s = new MemoryStream();
+            dcs.WriteObject(s, sent);
+            s.Position = 0;
+            WebElement read = (WebElement)dcs.ReadObject(s);
+            Assert.Equal(Quality.Uncertain, read.Qt);
+            Assert.Equal(Nordemex.Core.Data.ValueType.Number, read.Value.ValueType);
+            Assert.Equal("7", read.Value.StrVal);
         }
 
         [Fact]

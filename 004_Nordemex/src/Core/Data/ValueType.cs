@@ -6,10 +6,10 @@ namespace Nordemex.Core.Data
     [DataContract()]
     public enum Quality
     {
-        Good = 0,
-        Bad = 1,
-        Uncertain = 2,
-        Corrected = 3
+        [EnumMember()] Good = 0,
+        [EnumMember()] Bad = 1,
+        [EnumMember()] Uncertain = 2,
+        [EnumMember()] Corrected = 3
     }
 
     [DataContract()]
@@ -18,11 +18,11 @@ namespace Nordemex.Core.Data
         /// <summary>
         /// String follows Any, so String, Number, Boolean and Array are 2 to 5.
         /// </summary>
-        Empty = 0,
-        Any = 1,
-        String,
-        Number,
-        Boolean,
-        Array
+        [EnumMember()] Empty = 0,
+        [EnumMember()] Any = 1,
+        [EnumMember()] String,
+        [EnumMember()] Number,
+        [EnumMember()] Boolean,
+        [EnumMember()] Array
     }
 }
