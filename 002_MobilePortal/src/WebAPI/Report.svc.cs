@@ -818,17 +818,17 @@ namespace MobilePortal.WebAPI
         {
             [DataContract]
             public  enum EntryType{
-                Unknown = 0,
-                Path = 1,
-                Report = 2,
-                Instance = 3
+                [EnumMember] Unknown = 0,
+                [EnumMember] Path = 1,
+                [EnumMember] Report = 2,
+                [EnumMember] Instance = 3
             }
             [DataContract]
             public enum ReportFormat{
-             Unknown=0,
-             Pdf         = 0x1,
-             Excel       = 0x4,
-             Web         = 0x8
+             [EnumMember] Unknown=0,
+             [EnumMember] Pdf         = 0x1,
+             [EnumMember] Excel       = 0x4,
+             [EnumMember] Web         = 0x8
             }
             
             [DataMember]
