@@ -362,6 +362,7 @@ namespace MobilePortal.WebAPI
                     }
                     else
                     {
+                        Globals.LastErrorMessage = "Can't get request state result=" + errorValue;
                         return null;
                     }
             
