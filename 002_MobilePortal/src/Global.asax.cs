@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Web;
 using System.Web.Security;
 using System.Web.SessionState;
@@ -13,14 +14,15 @@ namespace MobilePortal
         protected void Application_Start(object sender, EventArgs e)
         {
             sessions = 0;
-            authSessions.Clear();
+            lock (authSessions)
+                authSessions.Clear();
             
         }
 
         protected void Session_Start(object sender, EventArgs e)
         {
             Session.Timeout = 1;
-            sessions++;
+            Interlocked.Increment(ref sessions);
         }
 
         protected void Application_BeginRequest(object sender, EventArgs e)
@@ -40,8 +42,9 @@ namespace MobilePortal
 
         protected void Session_End(object sender, EventArgs e)
         {
-            sessions--;
-            authSessions.Remove(Session.SessionID);
+            Interlocked.Decrement(ref sessions);
+            lock (authSessions)
+                authSessions.Remove(Session.SessionID);
 
         }
 
