@@ -824,7 +824,7 @@ namespace MobilePortal.WebAPI
                 [EnumMember] Report = 2,
                 [EnumMember] Instance = 3
             }
-            [DataContract]
+            [DataContract, Flags]
             public enum ReportFormat{
              [EnumMember] Unknown=0,
              [EnumMember] Pdf         = 0x1,
