@@ -36,9 +36,8 @@ namespace Nordemex.CommLib
                     {
                         if (cmdResult.CompletionState != Proto.ANSWER.STATE_COMPLETE)
                         {
-                            // FetchAnswer's return code is dropped, so a failure while polling
-                            // still returns 0 from this first answer.
-                            FetchAnswer(pm, ipcRq, endpoint, cmd, cmdResult);
+                            // A failure while polling is returned in place of this first answer's 0.
+                            nRc = FetchAnswer(pm, ipcRq, endpoint, cmd, cmdResult);
                         }
                     }
                 }
