@@ -102,10 +102,9 @@ namespace Nordemex.RtmCli
             ResultCmdGetRepFile resGetRepFile = new ResultCmdGetRepFile();
 
             // Keeps the host up to and including the first colon and swaps in the generator port,
-            // so "srv:5000" becomes "srv:10779". With no colon, IndexOf gives -1 and only the port
-            // string is left.
+            // so "srv:5000" becomes "srv:10779"; a host with no colon gets one, so "srv" does too.
             int i = host.IndexOf(":");
-            host = host.Substring(0, (i + 1));
+            host = (i < 0) ? host + ":" : host.Substring(0, (i + 1));
             host += GeneratorPort;
 
             Int32 rc = ExecuteCommand(host, cmdRepFile, resGetRepFile);
