@@ -110,8 +110,8 @@ namespace Nordemex.Lexicon
                 if (strCurLanguage.Length == 0)
                     strCurLanguage = m_DefaultLanguage;
 
-                // A failure to open throws out of Init, leaving m_Inited false; a second Init call
-                // then throws "Already opened" because the connection stays set.
+                // A failure to open throws out of Init, leaving m_Inited false and no connection,
+                // so Init can be called again.
                 OpenDB(System.IO.Path.Combine(path, "..", "Database", "Lexicon.mdb"));
                 try {
                     // Setting the property loads the cache and fires OnChangeLanguage, so
@@ -120,9 +120,11 @@ namespace Nordemex.Lexicon
                 } catch (Exception) {
                     try {
                         // Fallback when the configured language column cannot be loaded; if
-                        // English also fails, Init returns false with the connection left open.
+                        // English also fails, Init closes the connection and returns false, so
+                        // a later Init can open it again.
                         m_CurrentLanguage = m_DefaultLanguage;
                     } catch (Exception) {
+                        CloseDB();
                         return m_Inited; // return false
                     }
                 }
@@ -139,15 +141,16 @@ namespace Nordemex.Lexicon
             if (m_AccessConn != null) {
                 try {
                     string[] restrictionValues = new string[4];
-                    // The fourth restriction is the table type, so only user tables are listed,
-                    // not system tables or queries.
-                    restrictionValues[3] = "Table";
+                    // The third restriction is the table name: each language is a column of the
+                    // Lexicon table, beside the Str_Code column of the codes.
+                    restrictionValues[2] = "Lexicon";
 
-                    DataTable objTables = m_AccessConn.GetSchema("Tables", restrictionValues);
+                    DataTable objTables = m_AccessConn.GetSchema("Columns", restrictionValues);
 
                     List<string> rtn = new List<string>();
                     foreach (DataRow row in objTables.Rows)
-                        rtn.Add(row[2].ToString());
+                        if (row["COLUMN_NAME"].ToString() != "Str_Code")
+                            rtn.Add(row["COLUMN_NAME"].ToString());
 
                     return rtn;
                 } catch (Exception e) {
@@ -214,8 +217,8 @@ namespace Nordemex.Lexicon
                 try {
                     // The language is spliced into the SQL as a bracketed column name, since it
                     // cannot be a parameter; the code itself goes in as a positional OLE DB
-                    // parameter.
-                    string sql = String.Format("SELECT Str_Code, [{0}] FROM Lexicon WHERE Str_Code=?", lang);
+                    // parameter. A code with no text in this language is not found, as if missing.
+                    string sql = String.Format("SELECT Str_Code, [{0}] FROM Lexicon WHERE Str_Code=? AND [{0}] IS NOT NULL", lang);
                     OleDbCommand objCommand = new OleDbCommand(sql, m_AccessConn);
                     objCommand.Parameters.AddWithValue("@Str_Code", id);
 
@@ -253,8 +256,9 @@ namespace Nordemex.Lexicon
                     m_LangCache.Remove(lang);
                 }
                 try {
-                    // load in this language
-                    string sql = String.Format("SELECT Str_Code, [{0}] FROM Lexicon", lang);
+                    // load in this language; codes with no text in it are left out, so lookups
+                    // fall back to the default language
+                    string sql = String.Format("SELECT Str_Code, [{0}] FROM Lexicon WHERE [{0}] IS NOT NULL", lang);
                     OleDbCommand objCommand = new OleDbCommand(sql, m_AccessConn);
 
                     OleDbDataAdapter objAdapter = new OleDbDataAdapter(objCommand);
