@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Nordemex.Core.Data;
 using Nordemex.Core.Generation;
@@ -192,6 +194,21 @@ namespace Nordemex.RtmCli.Tests
             int genRc = 0;
             RequestState state = RequestState.Invalid;
             Assert.Equal((int)Err.NotFound, Api.GetGenerationRequestState(H, Guid.NewGuid(), ref genRc, ref state));
+        }
+
+        [Fact]
+        public void GenerationWithNoRtmAtTheAddressGetsTheConnectError()
+        {
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            string host = "127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Guid rqId = Guid.Empty;
+            int genRc = 0;
+            RequestState state = RequestState.Invalid;
+            // -2: the connection was refused
+            Assert.Equal(-2, Api.GenerateStaticReport(host, "Daily Production", "Line A", "operator", new DateTime(1970, 2, 1), FormatType.Pdf, TargetType.Unset, null, ref rqId));
+            Assert.Equal(-2, Api.GetGenerationRequestState(host, Guid.NewGuid(), ref genRc, ref state));
         }
 
         ReportFileStruct WaitDone(Guid rqId, out int genRc)

@@ -15,8 +15,8 @@ namespace Nordemex.RtmCli
     /// <summary>
     /// Static wrappers that each build one remote command, send it to the server at host and copy
     /// fields out of the typed result. Most methods return the transport code and fill their ref
-    /// outputs only when it is zero. The generation methods instead return the code the server put
-    /// in the result.
+    /// outputs only when it is zero. The generation methods return it when it is not zero, and
+    /// otherwise the code the server put in the result.
     /// </summary>
     class ApiImpl
     {
@@ -482,16 +482,16 @@ namespace Nordemex.RtmCli
 
             ResultCmdGenRep result = new ResultCmdGenRep();
 
-            // The transport code is discarded. rqId and the return value come from the result
-            // object whether or not the call went through.
-            ExecuteCommand(host, cmd, result);
+            // rqId comes from the result object; a failed call returns its transport or server
+            // code, a call that went through the code in the result.
+            Int32 rc = ExecuteCommand(host, cmd, result);
             rqId = result.RqId;
-            return (Int32)result.Rc;
+            return (rc != 0) ? rc : (Int32)result.Rc;
         }
 
         /// <summary>
-        /// Copies genRc and state only when the transport call succeeded, but always returns the
-        /// code from the result object, not the transport code.
+        /// Copies genRc and state only when the transport call succeeded, and then returns the
+        /// code from the result object; a failed call returns its own code.
         /// </summary>
         static public int GetGenerationRequestState(string address, Guid rqId, ref int genRc, ref RequestState state)
         {
@@ -508,7 +508,7 @@ namespace Nordemex.RtmCli
                 state = result.RqState;
             }
              
-            return result.Rc;
+            return (rc != 0) ? rc : result.Rc;
         }
 
         /// <summary>
@@ -552,9 +552,9 @@ namespace Nordemex.RtmCli
 
             ResultCmdGenRep result = new ResultCmdGenRep();
 
-            ExecuteCommand(host, cmd, result);
+            Int32 rc = ExecuteCommand(host, cmd, result);
             rqId = result.RqId;
-            return (Int32)result.Rc;
+            return (rc != 0) ? rc : (Int32)result.Rc;
         }
         static public int GenerateAbsRelReport(string host, string reportName, string instanceName, string userName, FormatType formatMask, TargetType targetMask,
             TimePeriodStruct.SAbsoluteRelative data, Int32 iAbsRelType, ItemList itemList, ref Guid rqId)
@@ -585,9 +585,9 @@ namespace Nordemex.RtmCli
 
             ResultCmdGenRep result = new ResultCmdGenRep();
 
-            ExecuteCommand(host, cmd, result);
+            Int32 rc = ExecuteCommand(host, cmd, result);
             rqId = result.RqId;
-            return (Int32)result.Rc;
+            return (rc != 0) ? rc : (Int32)result.Rc;
         }
 
         static public int GenerateFixedReport(string host, string reportName, string instanceName, string userName, FormatType formatMask, TargetType targetMask,
@@ -632,9 +632,9 @@ namespace Nordemex.RtmCli
 
             ResultCmdGenRep result = new ResultCmdGenRep();
 
-            ExecuteCommand(host, cmd, result);
+            Int32 rc = ExecuteCommand(host, cmd, result);
             rqId = result.RqId;
-            return (Int32)result.Rc;
+            return (rc != 0) ? rc : (Int32)result.Rc;
         }
 
         static public int GenerateBatchReport(string host, string reportName, string instanceName, string userName, FormatType formatMask, TargetType targetMask,
@@ -703,9 +703,9 @@ namespace Nordemex.RtmCli
 
             ResultCmdGenRep result = new ResultCmdGenRep();
 
-            ExecuteCommand(host, cmd, result);
+            Int32 rc = ExecuteCommand(host, cmd, result);
             rqId = result.RqId;
-            return (Int32)result.Rc;
+            return (rc != 0) ? rc : (Int32)result.Rc;
         }
 
         static public Err DoGenerateWebRepRq(string host, string repName, string instName, string userName, string webTriggerId, WebElementList elements, ref Guid rqId)
