@@ -103,7 +103,15 @@ namespace Nordemex.CommLib
                 ns.Write(buffer, 0, buffer.Length);
 
                 //--------------- Получение ответного заголовка ---------------------
-                ns.Read(hdr, 0, hdr.Length);
+                // Like the body below, the header may arrive in parts; 0 means the peer closed early.
+                for (Int32 nHdr = 0, nPart; nHdr < hdr.Length; nHdr += nPart)
+                {
+                    nPart = ns.Read(hdr, nHdr, hdr.Length - nHdr);
+                    if (nPart <= 0)
+                    {
+                        return -1;
+                    }
+                }
                 PutBufferToHdr(ref header, hdr);
 
                 // Only the upper bound is checked; a negative size throws on allocation and is
