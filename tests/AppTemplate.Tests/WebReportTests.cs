@@ -104,7 +104,7 @@ namespace Nordemex.Tests
         {
             using (Browser b = AtReport())
             {
-                Assert.Contains("{\"code\":\"DONE\",\"data\":\"/webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry\"}", Regenerate(b, "refresh"));
+                Assert.Contains("{\"code\":\"DONE\",\"data\":\"" + fx.Site.BaseUrl + "webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry\"}", Regenerate(b, "refresh"));
                 Assert.Contains("value=\"42.5\"", b.Get(Page));
                 Assert.Contains("\"DONE\"", Regenerate(b, "reset"));
                 Assert.DoesNotContain("value=\"42.5\"", b.Get(Page));
@@ -132,6 +132,9 @@ namespace Nordemex.Tests
                 Assert.Equal(Success, Hidden(b.Html, "DRAlertMessageValue"));
                 b.Post(Moisture, "21", Transfer, "0", Correct, "Correct");
                 Assert.Equal(Failed, Hidden(b.Html, "DRAlertMessageValue"));
+                // an unreadable transfer id is also recorded for the portal's error page
+                b.Post(Moisture, "21", Transfer, "x", Correct, "Correct");
+                Assert.Contains("PerformSubmitCorrection", b.Get("error.aspx"));
             }
         }
 
@@ -166,8 +169,8 @@ namespace Nordemex.Tests
                 int before = Directory.GetFiles(fx.Rtm.ReportsDir, "Daily_Production.*.pdf").Length;
                 b.Post(Moisture, "30", Pdf, "Daily production PDF");
                 string url = Hidden(b.Html, "DRParentRedirectURL");
-                Assert.Equal("/generate.aspx?typeRep=1&RepName=Daily%20Production", url);
-                Generate(b, url.Substring("/generate.aspx?".Length));
+                Assert.Equal(fx.Site.BaseUrl + "generate.aspx?typeRep=1&RepName=Daily%20Production", url);
+                Generate(b, url.Substring(url.IndexOf('?') + 1));
                 Assert.Contains("filereport.aspx", b.Url);
                 Assert.Equal(before + 1, Directory.GetFiles(fx.Rtm.ReportsDir, "Daily_Production.*.pdf").Length);
             }

@@ -142,6 +142,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         {
             if (IsPostBack)
             {
+                // The handlers below and the refresh started here build their URLs on the portal
+                // base and record errors in the session's portal data, so both are read first.
+                DRRedirectBase = Session["RedirectBase"] as string ?? DRRedirectBase;
+                LocalPortalData = PortalDataManager.GetPortalData(Session.SessionID);
                 /* Eventual parameter will be passed as param so it can be forwarded to IPostBackEventHandler virtual function*/
                 RaisePostBackEvent(this.Request.Params[postEventArgumentID]);
                 return;
