@@ -104,7 +104,7 @@ namespace Nordemex.Tests
         {
             using (Browser b = AtReport())
             {
-                Assert.Contains("{\"code\":\"DONE\",\"data\":\"" + fx.Site.BaseUrl + "webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry\"}", Regenerate(b, "refresh"));
+                Assert.Contains("{\"code\":\"DONE\",\"data\":\"" + fx.Site.BaseUrl + "webreport.aspx?reportPath=Operator_Entry&reportName=Operator%20Entry\"}", Regenerate(b, "refresh"));
                 Assert.Contains("value=\"42.5\"", b.Get(Page));
                 Assert.Contains("\"DONE\"", Regenerate(b, "reset"));
                 Assert.DoesNotContain("value=\"42.5\"", b.Get(Page));

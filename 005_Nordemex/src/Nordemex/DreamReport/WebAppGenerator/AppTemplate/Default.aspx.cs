@@ -350,12 +350,11 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 portalData.WebRequestData.TriggerId = triggerId;
                 portalData.WebRequestData.WebElementList =  GetWebElementList() ;
                 redirectURL += "?typeRep=" + typeRep;
-                // EscapeUriString leaves characters such as '&' and '#' unescaped, so a name
-                // containing them changes the query.
-                redirectURL += "&RepName=" + Uri.EscapeUriString(repName);
+                // Names are escaped as query data, so '&' or '#' in a name stays part of it.
+                redirectURL += "&RepName=" + Uri.EscapeDataString(repName);
                 // instName must not be null. An empty name leaves InstName out of the query.
                 if (instName.Length > 0)
-                    redirectURL += "&InstName=" + Uri.EscapeUriString(instName);
+                    redirectURL += "&InstName=" + Uri.EscapeDataString(instName);
                 // Redirection is done in the browser: the hidden field's value is read on the
                 // client side after the postback.
                 DRParentRedirectURL.Value = redirectURL;
@@ -1025,7 +1024,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             if (RefreshResult.Result)
             {
                 /*hm what's the point in that monsters, just use webRedirectURI property of portal data object - ah I see, it is used in master redirect func later if all webrequest data has been set in portal data object          */
-                string redirectURL = string.Format("{0}webreport.aspx?reportPath={1}&reportName={2}", DRRedirectBase, Path.GetFileName(RefreshResult.WebPath), Path.GetFileName(RefreshResult.ReportName));
+                string redirectURL = string.Format("{0}webreport.aspx?reportPath={1}&reportName={2}", DRRedirectBase, Path.GetFileName(RefreshResult.WebPath), Uri.EscapeDataString(Path.GetFileName(RefreshResult.ReportName)));
                 PortalData portalData = PortalDataManager.GetPortalData(sessionId);
                 if (portalData != null)
                     portalData.WebRequestData.WebPath = redirectURL;
