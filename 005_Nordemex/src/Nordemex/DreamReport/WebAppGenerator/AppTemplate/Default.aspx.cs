@@ -142,6 +142,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         {
             if (IsPostBack)
             {
+                // The handlers below and the refresh started here build their URLs on the portal
+                // base and record errors in the session's portal data, so both are read first.
+                DRRedirectBase = Session["RedirectBase"] as string ?? DRRedirectBase;
+                LocalPortalData = PortalDataManager.GetPortalData(Session.SessionID);
                 /* Eventual parameter will be passed as param so it can be forwarded to IPostBackEventHandler virtual function*/
                 RaisePostBackEvent(this.Request.Params[postEventArgumentID]);
                 return;
@@ -346,12 +350,11 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 portalData.WebRequestData.TriggerId = triggerId;
                 portalData.WebRequestData.WebElementList =  GetWebElementList() ;
                 redirectURL += "?typeRep=" + typeRep;
-                // EscapeUriString leaves characters such as '&' and '#' unescaped, so a name
-                // containing them changes the query.
-                redirectURL += "&RepName=" + Uri.EscapeUriString(repName);
+                // Names are escaped as query data, so '&' or '#' in a name stays part of it.
+                redirectURL += "&RepName=" + Uri.EscapeDataString(repName);
                 // instName must not be null. An empty name leaves InstName out of the query.
                 if (instName.Length > 0)
-                    redirectURL += "&InstName=" + Uri.EscapeUriString(instName);
+                    redirectURL += "&InstName=" + Uri.EscapeDataString(instName);
                 // Redirection is done in the browser: the hidden field's value is read on the
                 // client side after the postback.
                 DRParentRedirectURL.Value = redirectURL;
@@ -1021,7 +1024,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             if (RefreshResult.Result)
             {
                 /*hm what's the point in that monsters, just use webRedirectURI property of portal data object - ah I see, it is used in master redirect func later if all webrequest data has been set in portal data object          */
-                string redirectURL = string.Format("{0}webreport.aspx?reportPath={1}&reportName={2}", DRRedirectBase, Path.GetFileName(RefreshResult.WebPath), Path.GetFileName(RefreshResult.ReportName));
+                string redirectURL = string.Format("{0}webreport.aspx?reportPath={1}&reportName={2}", DRRedirectBase, Path.GetFileName(RefreshResult.WebPath), Uri.EscapeDataString(Path.GetFileName(RefreshResult.ReportName)));
                 PortalData portalData = PortalDataManager.GetPortalData(sessionId);
                 if (portalData != null)
                     portalData.WebRequestData.WebPath = redirectURL;
