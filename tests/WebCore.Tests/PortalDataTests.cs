@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web.UI.WebControls;
 using Nordemex.RemoteCommand;
 using Nordemex.Tests;
@@ -174,6 +176,22 @@ namespace WebCore.Tests
         {
             Generate gen = new Generate { data = data, reportName = "No Such Report", instanceName = "" };
             Assert.False(gen.GenerateDynFixedReport(new Fixed { strPeriod = "last", iValue = 1, strType = "day" }));
+        }
+
+        [Fact]
+        public void RtmClientGivesTheServersAnswer()
+        {
+            RtmClient cli = new RtmClient();
+            Task<bool> unknown = Task.Run(() => cli.GetReportGenStatus(Guid.NewGuid()));
+            Assert.True(unknown.Wait(10000), "polling a request the server does not know ends");
+            Assert.False(unknown.Result);
+            Guid rqId;
+            Assert.True(data.GenDynFixedReport("Daily Production", "Line A", "admin", "last 1 day", null, out rqId));
+            Assert.True(cli.GetReportGenStatus(rqId));
+
+            ArrayList values = new ArrayList { new SMveData { Name = "Lab.Moisture", DblVal = 12.5 } };
+            Assert.True(cli.MveUpdateDb("Lab Entry", values));
+            Assert.False(cli.MveUpdateDb("Lab Entry", new ArrayList { new SMveData { Name = "Lab.Colour", DblVal = 3 } }));
         }
     }
 }

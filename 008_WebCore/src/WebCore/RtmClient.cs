@@ -155,11 +155,8 @@ namespace     WebCore
 					
             // create result
             ResultCmd    res = new     ResultMveData();
-            // execute command
-            cli.ExecuteCommand(cmd, res);
-            // The server error code is discarded, so this always returns true whether or not the
-            // update reached the database.
-            return true;
+            // execute command; true only when the server took the values (no error, zero result)
+            return cli.ExecuteCommand(cmd, res) == Err.Ok && ((ResultMveData)res).m_iResult == 0;
         }
 
         /**
@@ -543,7 +540,7 @@ namespace     WebCore
         /**
         * waits until the request previously launched to
         * the generator is done
-        * @return false
+        * @return true if it is done without error, false if it failed or could not be polled
         */
         public bool     GetReportGenStatus(Guid rqid)
         {
@@ -553,14 +550,17 @@ namespace     WebCore
 		
 		    int errCode = 0;
             RequestState st = RequestState.Invalid;
-            // Loops with no delay and no limit until the request reports done. errCode is not
-            // checked, so a request that never reaches done keeps this thread busy forever.
+            // Polls once a second until the request reports done. A poll that fails, or brings
+            // no state because the server did not answer, ends it with false.
             do{
-                Api.GetGenerationRequestState(DEFAULT_RTM_SRV_ADDRESS,rqid, ref errCode, ref st);
+                if(st != RequestState.Invalid) System.Threading.Thread.Sleep(1000);
+                st = RequestState.Invalid;
+                if(Api.GetGenerationRequestState(DEFAULT_RTM_SRV_ADDRESS,rqid, ref errCode, ref st) != 0 || st == RequestState.Invalid)
+                    return false;
             }while(st != RequestState.Complete);
 	
-            // This always returns false, even after the request has completed.
-            return false;
+            // errCode is the generation's own result; a request done with an error gives false.
+            return errCode == 0;
         }
 
         /**
