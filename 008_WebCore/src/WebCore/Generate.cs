@@ -213,8 +213,9 @@ namespace WebCore
         #endregion
         #region GetReportGenStatus Method
         /// <summary>
-        /// Polls once a second until Done with no timeout; a failed poll ends with result false. If
-        /// the server never reaches Done this blocks the request thread forever.
+        /// Polls once a second until Done with no timeout; a failed poll, or a request done with an
+        /// error code, ends with result false. If the server never reaches Done this blocks the
+        /// request thread forever.
         /// </summary>
         public void GetReportGenStatus(ref ReportGenStatusData rdata)
         {
@@ -236,7 +237,7 @@ namespace WebCore
             rdata.instanceName = name.m_strInstanceName;
             rdata.pdfName = name.m_strPdfFile;
             rdata.xlsName = name.m_strXlsFile;
-            rdata.result = true;
+            rdata.result = indexWithin == 0;
         }
         #endregion
         #region GenerateWebReport Method
