@@ -83,8 +83,12 @@ namespace WebCore
                 return null;
             }
 
-            // ArInstances is not null-checked here, unlike GetInstanceIdByName; a report with no
-            // instance list throws.
+            // A report with no instance list has no such instance, as in GetInstanceIdByName.
+            if (GetReport(IndReport).ArInstances == null)
+            {
+                return null;
+            }
+
             foreach (SInstance instance in GetReport(IndReport).ArInstances)
             {
                 if (instance.strNameInstance == instanceName)
@@ -196,10 +200,14 @@ namespace WebCore
         #region report id
 
         /// <summary>
-        /// Throws when the list was never set, unlike IsOperationReport, which returns false.
+        /// Returns -1 when the list was never set, as IsOperationReport returns false.
         /// </summary>
         public int ReportIdByName(String name)
         {
+            if (listReports == null)
+            {
+                return -1;
+            }
             foreach (SReport report in listReports)
             {
                 if (report.strNameReport == name)
