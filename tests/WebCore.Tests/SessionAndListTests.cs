@@ -23,5 +23,21 @@ namespace WebCore.Tests
             rep.SetReports(new List<SReport> { new SReport(new ReportInfoStruct { m_strNameReport = "Shift Log" }, 3) });
             Assert.Null(rep.GetInstance(3, "Line A"));
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void SetOnStationLeft(ArrayList list)
+        {
+            new Station().SetList(list);
+        }
+
+        [Fact]
+        public void AStationLeftBehindKeepsTheListItWasGiven()
+        {
+            ArrayList list = new ArrayList { new SStation { Name = "Boiler House" } };
+            SetOnStationLeft(list);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Single(list);
+        }
     }
 }

@@ -19,11 +19,11 @@ listStations = null;
 
 ~Station()
 {
-	// Clearing the list in the finalizer also empties it for any other holder, because SetList
-	// keeps the caller's reference rather than a copy.
+	// Only the reference is dropped: SetList keeps the caller's list rather than a copy, so
+	// clearing it would empty it for any other holder.
 	if(listStations != null)
 	{
-	listStations.Clear();
+	listStations = null;
 	}
 }
 
