@@ -39,5 +39,35 @@ namespace WebCore.Tests
             GC.WaitForPendingFinalizers();
             Assert.Single(list);
         }
+
+        [Fact]
+        public void PortalDataOfSessionsStoredAtOnceIsAllKept()
+        {
+            // made outside a request: RtmClient reads its settings once, from the process's configuration
+            PortalData data = new PortalData();
+            List<Exception> errors = new List<Exception>();
+            Thread[] threads = Enumerable.Range(0, 8).Select(t => new Thread(() =>
+            {
+                try
+                {
+                    for (int i = 0; i < 2000; i++)
+                    {
+                        HttpContext ctx = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+                        SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s" + t + "-" + i, new SessionStateItemCollection(),
+                            new HttpStaticObjectsCollection(), 2, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                        HttpContext.Current = ctx;
+                        PortalDataManager.SetPortalData(data);
+                    }
+                }
+                catch (Exception e)
+                {
+                    lock (errors) errors.Add(e);
+                }
+            }) { IsBackground = true }).ToArray();
+            foreach (Thread th in threads) th.Start();
+            Assert.All(threads, th => Assert.True(th.Join(30000)));
+            Assert.Empty(errors);
+            Assert.All(Enumerable.Range(0, 8 * 2000), n => Assert.NotNull(PortalDataManager.GetPortalData("s" + n / 2000 + "-" + n % 2000)));
+        }
     }
 }

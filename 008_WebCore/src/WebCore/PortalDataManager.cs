@@ -53,13 +53,16 @@ namespace WebCore
         {
             if (HttpContext.Current != null)
             {
-                if (portalDataDict.Keys.Contains(HttpContext.Current.Session.SessionID))
+                lock (portalDataDict)
                 {
-                    return portalDataDict[HttpContext.Current.Session.SessionID];
-                }
-                else
-                {
-                    return null;
+                    if (portalDataDict.Keys.Contains(HttpContext.Current.Session.SessionID))
+                    {
+                        return portalDataDict[HttpContext.Current.Session.SessionID];
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
             }
             return null;
@@ -67,13 +70,16 @@ namespace WebCore
 
         public static PortalData GetPortalData(string sessionId)
         {
-            if (portalDataDict.Keys.Contains(sessionId))
+            lock (portalDataDict)
             {
-                return portalDataDict[sessionId];
-            }
-            else
-            {
-                return null;
+                if (portalDataDict.Keys.Contains(sessionId))
+                {
+                    return portalDataDict[sessionId];
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
@@ -83,7 +89,10 @@ namespace WebCore
         /// </summary>
         public static void SetPortalData(PortalData data)
         {
-            portalDataDict[HttpContext.Current.Session.SessionID] = data;
+            lock (portalDataDict)
+            {
+                portalDataDict[HttpContext.Current.Session.SessionID] = data;
+            }
         }
 
         /// <summary>
@@ -92,15 +101,18 @@ namespace WebCore
         /// </summary>
         public static void SetPortalData(string sessionId, PortalData data)
         {
-            if (portalDataDict.Keys.Contains(sessionId))
+            lock (portalDataDict)
             {
-                if (data != null)
+                if (portalDataDict.Keys.Contains(sessionId))
                 {
-                    portalDataDict[sessionId] = data;
-                }
-                else
-                {
-                    portalDataDict.Remove(sessionId);
+                    if (data != null)
+                    {
+                        portalDataDict[sessionId] = data;
+                    }
+                    else
+                    {
+                        portalDataDict.Remove(sessionId);
+                    }
                 }
             }
         }
