@@ -128,7 +128,9 @@ public static ProcessState CheckProcessDone(string sessionId)
 				SetProcessState(ProcessState.Done);
 			}
 		}else {
-			// Running with no processor in the session is treated as lost and reset to None.
+			// Running with no processor in the session is treated as lost and reset to None; the
+			// state leaves Running first, as ResetWaitProcess refuses a running process.
+			SetProcessState(ProcessState.None);
 			ResetWaitProcess(sessionId);
 		}
 	}
