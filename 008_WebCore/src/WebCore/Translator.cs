@@ -88,7 +88,8 @@ bool			validLang;
 			{
 			dbreader = odbccmd.ExecuteReader();
 
-			if(dbreader.Read())			
+			// A null translation reads as none, so no exception skips the Close below.
+			if(dbreader.Read() && !dbreader.IsDBNull(0))			
 			{
 			resultString = dbreader.GetString(0);
 			}
