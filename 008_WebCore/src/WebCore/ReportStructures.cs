@@ -217,8 +217,10 @@ namespace WebCore {
 
         ~SReport()
         {
-            if (ArReportFiles != null) ArReportFiles.Clear();
-            if (ArInstances != null) ArInstances.Clear();
+            // Only the references are dropped: the lists may be the caller's (Report.SetInstanceList,
+            // PortalData), and clearing them would empty them for every other holder.
+            ArReportFiles = null;
+            ArInstances = null;
         }
 
         public string strNameReport
