@@ -561,8 +561,9 @@ namespace WebPortal
 
         protected void CheckLoginCredentials()
         {
-            string login = this.Request.QueryString["login"];
-            string pass = this.Request.QueryString["pass"];
+            // taken from a posted form only: in a query string they would stay in logs, history and referrers
+            string login = this.Request.Form["login"];
+            string pass = this.Request.Form["pass"];
 
             if (login != null && pass != null)
             {

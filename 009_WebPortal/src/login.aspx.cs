@@ -40,7 +40,7 @@ namespace WebPortal
 
                     WebCore.PortalDataManager.ResetDelayedCredentials();
 
-                    TryAuthorize(Server.HtmlEncode(login), Server.HtmlEncode(passwd));
+                    TryAuthorize(Server.HtmlEncode(login), passwd);
                 }
             }
         }
@@ -48,7 +48,7 @@ namespace WebPortal
         protected void BtnLogin_Click(object sender, EventArgs e)
         {
             string login    = Server.HtmlEncode(Login.Text);
-            string passwd   = Server.HtmlEncode(Password.Text);
+            string passwd   = Password.Text;
 
             TryAuthorize(login, passwd);
         }

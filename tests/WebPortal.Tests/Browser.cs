@@ -17,6 +17,7 @@ namespace Nordemex.Tests
     {
         readonly HttpClient http;
         readonly Uri site;
+        readonly CookieContainer cookies;
 
         public string Url { get; private set; }
         public string Html { get; private set; }
@@ -25,11 +26,22 @@ namespace Nordemex.Tests
         /// <summary>Last redirect that left the site (not followed).</summary>
         public string ExternalRedirect { get; private set; }
 
-        public Browser(string baseUrl)
+        public Browser(string baseUrl) : this(baseUrl, new CookieContainer())
+        {
+        }
+
+        Browser(string baseUrl, CookieContainer cookies)
         {
             site = new Uri(baseUrl);
-            http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false })
+            this.cookies = cookies;
+            http = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = false })
                 { Timeout = TimeSpan.FromSeconds(120) };
+        }
+
+        /// <summary>Another tab of the same user: the same session cookie, a page of its own.</summary>
+        public Browser NewTab()
+        {
+            return new Browser(site.ToString(), cookies);
         }
 
         public string Get(string path)
@@ -43,6 +55,13 @@ namespace Nordemex.Tests
             // not FormUrlEncodedContent: its Uri.EscapeDataString refuses a value (a view state) over 64K characters
             string body = string.Join("&", Fields(nameValues).Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
             return Send(HttpMethod.Post, new Uri(Url), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"));
+        }
+
+        /// <summary>Posts just the given fields to a page of the site, as a form on another page would.</summary>
+        public string PostTo(string path, params string[] nameValues)
+        {
+            string body = string.Join("&", Enumerable.Range(0, nameValues.Length / 2).Select(i => WebUtility.UrlEncode(nameValues[2 * i]) + "=" + WebUtility.UrlEncode(nameValues[2 * i + 1])));
+            return Send(HttpMethod.Post, new Uri(site, path), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"));
         }
 
         /// <summary>Posts the current page's form as multipart/form-data with one file.</summary>

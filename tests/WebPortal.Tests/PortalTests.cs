@@ -8,10 +8,13 @@ namespace Nordemex.Tests
     public sealed class PortalFixture : PortalSite
     {
         public const string PdfFile = "Daily_Production.20250102-030405.pdf";
+        /// <summary>The password of the sample's extra user "guest".</summary>
+        public const string GuestPassword = "Fish&Chip's";
 
         public PortalFixture() : base("WebPortal.dll", rtm =>
         {
             File.WriteAllText(Path.Combine(rtm.ReportsDir, PdfFile), "%PDF-1.4 daily production");
+            File.AppendAllText(Path.Combine(rtm.ProjectDir, "users.ini"), "\n[user guest]\npassword = " + GuestPassword + "\nmask = OK WEB\nreport = Shift Log\n");
             rtm.Start();
         })
         {
@@ -112,6 +115,23 @@ namespace Nordemex.Tests
                 Assert.EndsWith("main.aspx", b.Url);
                 Assert.Contains("Logged in as", b.Html);
                 Assert.Contains("admin", b.Html);
+            }
+        }
+
+        [Fact]
+        public void LoginTakesPasswordsAsTypedAndCredentialsFromAFormNotFromTheUrl()
+        {
+            using (Browser b = AtLogin())
+            {
+                Login(b, "guest", PortalFixture.GuestPassword);
+                Assert.Contains("\"loggedIn\":true,\"login\":\"guest\"", b.Get("checkstate.aspx"));
+            }
+            using (Browser b = AtLogin())
+            {
+                b.Get("login.aspx?login=admin&pass=admin123");
+                Assert.Contains("\"loggedIn\":false", b.Get("checkstate.aspx"));
+                b.PostTo("login.aspx", "login", "admin", "pass", "admin123");
+                Assert.Contains("\"loggedIn\":true,\"login\":\"admin\"", b.Get("checkstate.aspx"));
             }
         }
 
