@@ -11,7 +11,12 @@ namespace WebPortal
     {
         static WebCore.AppSettingsProxy AppSettings = new WebCore.AppSettingsProxy();
         
-        public static string DRBodyAttrs {get; set;}
+        // kept per session: the page that sets it (drg.aspx) is one user's
+        public static string DRBodyAttrs
+        {
+            get { return redirector.Current.Session["DRBodyAttrs"] as string; }
+            set { redirector.Current.Session["DRBodyAttrs"] = value; }
+        }
 
         protected static string connStrLanguageDb
         {

@@ -136,6 +136,19 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void DrgBodyOnloadStaysOnTheDrgPage()
+        {
+            using (Browser drg = LoggedIn(), other = AtLogin())
+            {
+                drg.Get("main.aspx?Path=Production/Quality");
+                drg.Get(Regex.Match(drg.Html, "drg.aspx\\?RepId=\\d+").Value);
+                Assert.Contains("<body onload=\"SwitchMode()\">", drg.Html);
+                Login(other, "admin", "wrong");
+                Assert.DoesNotContain("SwitchMode", other.Html);
+            }
+        }
+
+        [Fact]
         public void ReportTreeAtRootAndInSubFolder()
         {
             using (Browser b = LoggedIn())
