@@ -12,8 +12,8 @@ namespace WebPortal
 {
     public partial class webreport : System.Web.UI.Page
     {
-        protected static WebCore.SReport DRReport;
-        protected static WebCore.SInstance DRInstance;
+        protected WebCore.SReport DRReport;
+        protected WebCore.SInstance DRInstance;
 
         protected string ShownName
         {

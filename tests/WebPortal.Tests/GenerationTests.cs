@@ -114,6 +114,21 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void WebReportShowsTheReportOrInstanceItWasOpenedFor()
+        {
+            using (Browser one = fx.LoggedIn(), other = fx.LoggedIn())
+            {
+                one.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Daily Production&instanceName=Line A");
+                Assert.Contains("<td>Filling line A</td>", one.Html);
+                other.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry");
+                Assert.Contains("<td>Operator Entry</td>", other.Html);
+                Assert.Contains("<td>Manual entries of the operators (web form)</td>", other.Html);
+                one.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry");
+                Assert.Contains("<td>Operator Entry</td>", one.Html);
+            }
+        }
+
+        [Fact]
         public void DrgListsBatchDefinitionsAndBatchIds()
         {
             using (Browser b = fx.LoggedIn())
