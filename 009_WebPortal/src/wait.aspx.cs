@@ -39,7 +39,7 @@ namespace WebPortal
                 string text = DRWeb.GetLangString("MSG_CONFIRM_WAIT_CANCEL");
                 if (text != null)
                 {
-                    text.Replace("\"", "\\\"");
+                    text = HttpUtility.JavaScriptStringEncode(text);
                 }
                 CancelButton.OnClientClick = string.Format("return confirm('{0}')", text);
 
@@ -80,6 +80,8 @@ namespace WebPortal
                 case WebCore.WaitPageProcessorCtl.ProcessState.Finished:
                     WaitTimer.Tick -= WaitTimer_Tick;
                     WaitTimer.Dispose();
+                    // e.g. canceled or finished from another tab: nothing left to wait for here
+                    DRWeb.RedirectDefault();
                     break;
                 case WebCore.WaitPageProcessorCtl.ProcessState.Running:
                     break;

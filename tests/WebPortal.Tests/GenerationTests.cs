@@ -114,6 +114,22 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void WaitPageInAnotherTabLeavesOnceTheGenerationIsCancelled()
+        {
+            using (Browser b = fx.LoggedIn())
+            using (Browser tab = b.NewTab())
+            {
+                b.Get("generate.aspx?typeRep=1&RepName=Daily Production");
+                tab.Get("wait.aspx");
+                Assert.EndsWith("wait.aspx", tab.Url);
+                b.Post("ctl00$MainContent$CancelButton", "Cancel");
+                Assert.EndsWith("main.aspx", b.Url);
+                tab.Postback(WaitTimer);
+                Assert.EndsWith("main.aspx", tab.Url);
+            }
+        }
+
+        [Fact]
         public void WebReportShowsTheReportOrInstanceItWasOpenedFor()
         {
             using (Browser one = fx.LoggedIn(), other = fx.LoggedIn())
