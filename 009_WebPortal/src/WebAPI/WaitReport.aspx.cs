@@ -130,7 +130,10 @@ namespace WebPortal.WebAPI
             {
                 SetResultError(data, e.Message);
             }
-            PrivateData[data.DRSessionId] = data;
+            lock (PrivateData)
+            {
+                PrivateData[data.DRSessionId] = data;
+            }
         }
 
         protected void RunRequest(GenerateData data)
@@ -195,10 +198,14 @@ namespace WebPortal.WebAPI
 
         protected void WaitTimer_Tick(object sender, EventArgs e)
         {
-            if(PrivateData.ContainsKey(Session.SessionID))
+            GenerateData data = null;
+            lock (PrivateData)
             {
-                GenerateData data = PrivateData[Session.SessionID];
-                PrivateData.Remove(Session.SessionID);
+                if (PrivateData.TryGetValue(Session.SessionID, out data))
+                    PrivateData.Remove(Session.SessionID);
+            }
+            if(data != null)
+            {
                 WaitImage.Visible = false;
                 WaitTimer.Dispose();
                 String rid = Request.QueryString["id"];
