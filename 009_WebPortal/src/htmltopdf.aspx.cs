@@ -35,9 +35,12 @@ namespace WebPortal
 
         protected String pdfId = "";
 
+        // this request's own copy of the template folder, beside any other request's
+        protected String tempId = "-" + Guid.NewGuid().ToString("N");
+
         protected void ResultError(String msg)
         {
-            Response.Write(String.Format(Properties.Snippets.PDFResultJSON, "false", "", msg));
+            Response.Write(String.Format(Properties.Snippets.PDFResultJSON, "false", "", HttpUtility.JavaScriptStringEncode(msg)));
         }
 
         protected void ResultOk(String pdfid)
@@ -70,7 +73,10 @@ namespace WebPortal
                         if (Request["pdfid"] != null)
                         {
                             pdfId = Request["pdfid"];
-                            return pdfIdFiles.ContainsKey(pdfId);
+                            lock (pdfIdFiles)
+                            {
+                                return pdfIdFiles.ContainsKey(pdfId);
+                            }
                         }
                         break;
                 }
@@ -84,7 +90,10 @@ namespace WebPortal
             Guid newId = Guid.NewGuid();
             String newIdStr = newId.ToString();
 
-            pdfIdFiles.Add(newIdStr, filename);
+            lock (pdfIdFiles)
+            {
+                pdfIdFiles.Add(newIdStr, filename);
+            }
 
             return newIdStr;
         }
@@ -122,7 +131,7 @@ namespace WebPortal
         protected Boolean CopySourceFiles()
         {
             String sourcePath = Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath) + Path.DirectorySeparatorChar + templatePath;
-            String destPath = Path.GetTempPath() + templatePath;
+            String destPath = Path.GetTempPath() + templatePath + tempId;
             try
             {
                 CopyDirectory(sourcePath, destPath);
@@ -146,7 +155,7 @@ namespace WebPortal
 
         protected void CreatePDF()
         {
-            String fwPath = Path.GetTempPath() + templatePath;
+            String fwPath = Path.GetTempPath() + templatePath + tempId;
             try
             {
                 if (CopySourceFiles())
@@ -170,7 +179,15 @@ namespace WebPortal
                     wkhtml2pdf.WaitForExit();
                     wkhtml2pdf.Close();
 
-                    ResultOk(StorePDFFile(targetPDF));
+                    if (File.Exists(targetPDF))
+                    {
+                        ResultOk(StorePDFFile(targetPDF));
+                    }
+                    else
+                    {
+                        SafeDeletePath(fwPath);
+                        ResultError("Can't convert the HTML to PDF.");
+                    }
                 }
                 else
                 {
@@ -187,10 +204,20 @@ namespace WebPortal
 
         protected void GetPDF()
         {
-            String filename = pdfIdFiles[pdfId];
+            String filename = null;
+            lock (pdfIdFiles)
+            {
+                // a get of the same id that came first has taken it
+                if (pdfIdFiles.TryGetValue(pdfId, out filename))
+                    pdfIdFiles.Remove(pdfId);
+            }
+            if (filename == null)
+            {
+                ResultError("invalid parameters");
+                return;
+            }
             String filenameNoPath = Path.GetFileName(filename);
             String fwPath = Path.GetDirectoryName(filename);
-            pdfIdFiles.Remove(pdfId);
 
             Response.ContentType = "application/pdf";
             Response.AddHeader("Content-Disposition", "attachment; filename=\"" + filenameNoPath + "\"");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -105,7 +106,34 @@ namespace Nordemex.Tests
                 }
                 // the pdf id is given out once, and its temporary folder is gone
                 Assert.Contains("\"result\":false", http.GetStringAsync("htmltopdf.aspx?mode=get&pdfid=" + m.Groups[1].Value).Result);
-                Assert.False(Directory.Exists(Path.Combine(Path.GetTempPath(), template)));
+                Assert.Empty(Directory.GetDirectories(Path.GetTempPath(), template + "*"));
+            }
+        }
+
+        [Fact]
+        public void HtmlToPdfKeepsRequestsOnTheSameTemplateApart()
+        {
+            string template = "pdf-" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(fx.Site.Dir, template));
+            using (var http = new HttpClient { BaseAddress = new Uri(fx.Site.BaseUrl), Timeout = TimeSpan.FromSeconds(120) })
+            {
+                string[] lines = { "Line A: 1250 units", "Line B: 980 units" };
+                var posts = lines.Select(line => http.PostAsync("htmltopdf.aspx", new FormUrlEncodedContent(new Dictionary<string, string> {
+                    { "mode", "generate" }, { "path", template }, { "name", "Daily Production" }, { "html", Encoded("<p>" + line + "</p>") } }))).ToArray();
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    string json = posts[i].Result.Content.ReadAsStringAsync().Result;
+                    string file = Path.Combine(Path.GetTempPath(), template + i + ".pdf");
+                    File.WriteAllBytes(file, http.GetByteArrayAsync("htmltopdf.aspx?mode=get&pdfid=" + Regex.Match(json, "\"pdfid\":\"([0-9a-f-]{36})\"").Groups[1].Value).Result);
+                    try
+                    {
+                        Assert.Contains(lines[i], LexiconSiteFixture.Run("pdftotext", "\"" + file + "\" -"));
+                    }
+                    finally
+                    {
+                        File.Delete(file);
+                    }
+                }
             }
         }
 
