@@ -175,7 +175,7 @@ namespace WebPortal
                             }
                             else
                             {
-                                fpath = System.IO.Path.GetDirectoryName(CurrentPath());
+                                fpath = CurrentPath().Substring(0, Math.Max(0, CurrentPath().LastIndexOf('/')));
                             }
                             row = new TreeBrowserPathRow(entry.Path, fpath);
                             break;
