@@ -11,7 +11,12 @@ namespace WebPortal
     {
         static WebCore.AppSettingsProxy AppSettings = new WebCore.AppSettingsProxy();
         
-        public static string DRBodyAttrs {get; set;}
+        // kept per session: the page that sets it (drg.aspx) is one user's
+        public static string DRBodyAttrs
+        {
+            get { return redirector.Current.Session["DRBodyAttrs"] as string; }
+            set { redirector.Current.Session["DRBodyAttrs"] = value; }
+        }
 
         protected static string connStrLanguageDb
         {
@@ -561,8 +566,9 @@ namespace WebPortal
 
         protected void CheckLoginCredentials()
         {
-            string login = this.Request.QueryString["login"];
-            string pass = this.Request.QueryString["pass"];
+            // taken from a posted form only: in a query string they would stay in logs, history and referrers
+            string login = this.Request.Form["login"];
+            string pass = this.Request.Form["pass"];
 
             if (login != null && pass != null)
             {

@@ -114,6 +114,37 @@ namespace Nordemex.Tests
         }
 
         [Fact]
+        public void WaitPageInAnotherTabLeavesOnceTheGenerationIsCancelled()
+        {
+            using (Browser b = fx.LoggedIn())
+            using (Browser tab = b.NewTab())
+            {
+                b.Get("generate.aspx?typeRep=1&RepName=Daily Production");
+                tab.Get("wait.aspx");
+                Assert.EndsWith("wait.aspx", tab.Url);
+                b.Post("ctl00$MainContent$CancelButton", "Cancel");
+                Assert.EndsWith("main.aspx", b.Url);
+                tab.Postback(WaitTimer);
+                Assert.EndsWith("main.aspx", tab.Url);
+            }
+        }
+
+        [Fact]
+        public void WebReportShowsTheReportOrInstanceItWasOpenedFor()
+        {
+            using (Browser one = fx.LoggedIn(), other = fx.LoggedIn())
+            {
+                one.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Daily Production&instanceName=Line A");
+                Assert.Contains("<td>Filling line A</td>", one.Html);
+                other.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry");
+                Assert.Contains("<td>Operator Entry</td>", other.Html);
+                Assert.Contains("<td>Manual entries of the operators (web form)</td>", other.Html);
+                one.Get("webreport.aspx?reportPath=Operator_Entry&reportName=Operator Entry");
+                Assert.Contains("<td>Operator Entry</td>", one.Html);
+            }
+        }
+
+        [Fact]
         public void DrgListsBatchDefinitionsAndBatchIds()
         {
             using (Browser b = fx.LoggedIn())
