@@ -53,17 +53,7 @@ namespace WebCore
         {
             if (HttpContext.Current != null)
             {
-                lock (portalDataDict)
-                {
-                    if (portalDataDict.Keys.Contains(HttpContext.Current.Session.SessionID))
-                    {
-                        return portalDataDict[HttpContext.Current.Session.SessionID];
-                    }
-                    else
-                    {
-                        return null;
-                    }
-                }
+                return GetPortalData(HttpContext.Current.Session.SessionID);
             }
             return null;
         }
