@@ -550,11 +550,10 @@ namespace     WebCore
 		
 		    int errCode = 0;
             RequestState st = RequestState.Invalid;
-            // Polls once a second until the request reports done. A poll that fails, or brings
-            // no state because the server did not answer, ends it with false.
+            // Polls once a second until the request reports done. A poll that fails, or answers
+            // with no state, ends it with false.
             do{
                 if(st != RequestState.Invalid) System.Threading.Thread.Sleep(1000);
-                st = RequestState.Invalid;
                 if(Api.GetGenerationRequestState(DEFAULT_RTM_SRV_ADDRESS,rqid, ref errCode, ref st) != 0 || st == RequestState.Invalid)
                     return false;
             }while(st != RequestState.Complete);
