@@ -52,32 +52,37 @@ namespace Nordemex.Tests
         /// <summary>Posts the current page's form: its hidden fields, then the given fields.</summary>
         public string Post(params string[] nameValues)
         {
-            // not FormUrlEncodedContent: its Uri.EscapeDataString refuses a value (a view state) over 64K characters
-            string body = string.Join("&", Fields(nameValues).Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
-            return Send(HttpMethod.Post, new Uri(Url), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"));
+            return Send(HttpMethod.Post, new Uri(Url), FormBody(Fields(Html, nameValues)));
         }
 
         /// <summary>Posts just the given fields to a page of the site, as a form on another page would.</summary>
         public string PostTo(string path, params string[] nameValues)
         {
-            string body = string.Join("&", Enumerable.Range(0, nameValues.Length / 2).Select(i => WebUtility.UrlEncode(nameValues[2 * i]) + "=" + WebUtility.UrlEncode(nameValues[2 * i + 1])));
-            return Send(HttpMethod.Post, new Uri(site, path), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"));
+            return Send(HttpMethod.Post, new Uri(site, path), FormBody(Fields("", nameValues)));
+        }
+
+        // not FormUrlEncodedContent: its Uri.EscapeDataString refuses a value (a view state) over 64K characters
+        static StringContent FormBody(Dictionary<string, string> fields)
+        {
+            string body = string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+            return new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded");
         }
 
         /// <summary>Posts the current page's form as multipart/form-data with one file.</summary>
         public string PostMultipart(string fileField, string fileName, byte[] file, params string[] nameValues)
         {
             var form = new MultipartFormDataContent();
-            foreach (var f in Fields(nameValues).Where(f => f.Key != ""))
+            foreach (var f in Fields(Html, nameValues).Where(f => f.Key != ""))
                 form.Add(new StringContent(f.Value), f.Key);
             form.Add(new ByteArrayContent(file), fileField, fileName);
             return Send(HttpMethod.Post, new Uri(Url), form);
         }
 
-        Dictionary<string, string> Fields(string[] nameValues)
+        /// <summary>The hidden fields of a page's form, then the given fields.</summary>
+        static Dictionary<string, string> Fields(string html, string[] nameValues)
         {
             var fields = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
+            foreach (Match m in Regex.Matches(html, "<input[^>]*type=\"hidden\"[^>]*>"))
                 fields[Attr(m.Value, "name")] = WebUtility.HtmlDecode(Attr(m.Value, "value"));
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
                 fields[nameValues[i]] = nameValues[i + 1];
