@@ -14,14 +14,14 @@ RTM_PORT=${RTM_PORT:-10777}
 GEN_PORT=${GEN_PORT:-10779}
 
 RTM_EXE=$(find "$ROOT/stubs/RtmServer/bin" -name RtmServer.exe 2>/dev/null | head -n 1)
-[ -n "$RTM_EXE" ] && [ -f "$ROOT/009_WebPortal/src/bin/WebPortal.dll" ] || { echo "build first: dotnet build Nordemex.sln && dotnet test Nordemex.sln --no-build" >&2; exit 1; }
+[ -n "$RTM_EXE" ] && [ -f "$ROOT/src/WebPortal/bin/WebPortal.dll" ] || { echo "build first: dotnet build Nordemex.sln && dotnet test Nordemex.sln --no-build" >&2; exit 1; }
 
 # Working copies: the project the stand-in serves (kept between runs) and the sites (fresh each run;
 # the stand-in writes generated web reports into the portal's folder).
 [ -d "$RUN/project" ] || cp -a "$ROOT/stubs/RtmServer/SampleProject" "$RUN/project"
 REPORTS="$RUN/project/Reports"
 copy_site() { rm -rf "$2"; mkdir -p "$2"; tar -C "$1" --exclude=./obj -cf - . | tar -C "$2" -xf -; }
-copy_site "$ROOT/009_WebPortal/src" "$RUN/portal"
+copy_site "$ROOT/src/WebPortal" "$RUN/portal"
 sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/portal/Web.config"
 copy_site "$ROOT/002_MobilePortal/src" "$RUN/mobile"
 sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/mobile/Web.config"

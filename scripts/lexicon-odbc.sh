@@ -1,6 +1,6 @@
 # The portal's lexicon data source. Source it from bash (". scripts/lexicon-odbc.sh FOLDER") or run
 # it ("bash scripts/lexicon-odbc.sh FOLDER"): it builds FOLDER/LexiconWeb.db with sqlite3 from
-# 009_WebPortal/src/App_Data/LexiconWeb.sql and writes FOLDER/odbc.ini with the data source
+# src/WebPortal/App_Data/LexiconWeb.sql and writes FOLDER/odbc.ini with the data source
 # [DR Lexicon Web] on unixODBC's SQLite3 driver; sourced, it also exports ODBCINI=FOLDER/odbc.ini,
 # which the sites started from that shell pass on to unixODBC. FOLDER defaults to start.sh's run
 # folder: ${RUN_DIR:-/tmp/nordemex-run}/odbc.
@@ -10,7 +10,7 @@ lexicon_odbc() {
     root=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
     dir=$(mkdir -p "${1:-${RUN_DIR:-/tmp/nordemex-run}/odbc}" && cd "${1:-${RUN_DIR:-/tmp/nordemex-run}/odbc}" && pwd)
     rm -f "$dir/LexiconWeb.db"
-    sqlite3 -bail "$dir/LexiconWeb.db" < "$root/009_WebPortal/src/App_Data/LexiconWeb.sql" || return 1
+    sqlite3 -bail "$dir/LexiconWeb.db" < "$root/src/WebPortal/App_Data/LexiconWeb.sql" || return 1
     printf '[DR Lexicon Web]\nDriver = SQLite3\nDatabase = %s\n' "$dir/LexiconWeb.db" > "$dir/odbc.ini"
     export ODBCINI="$dir/odbc.ini"
 }

@@ -138,11 +138,11 @@ namespace Nordemex.Tests
         }
     }
 
-    /// <summary>The portal (009_WebPortal, built with the given dll) as an AdmittedSite, admitting through PortalDataManager.AllowSession.</summary>
+    /// <summary>The portal (src/WebPortal, built with the given dll) as an AdmittedSite, admitting through PortalDataManager.AllowSession.</summary>
     public abstract class PortalSite : AdmittedSite
     {
         protected PortalSite(string builtDll, Action<RtmStandIn> start, bool lexicon = false)
-            : base(Built("009_WebPortal/src", "bin/" + builtDll), "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted", start, lexicon)
+            : base(Built("src/WebPortal", "bin/" + builtDll), "<%@ Page Language=\"C#\" %><% WebCore.PortalDataManager.AllowSession(Session.SessionID); %>admitted", start, lexicon)
         {
         }
 
