@@ -23,7 +23,7 @@ REPORTS="$RUN/project/Reports"
 copy_site() { rm -rf "$2"; mkdir -p "$2"; tar -C "$1" --exclude=./obj -cf - . | tar -C "$2" -xf -; }
 copy_site "$ROOT/src/WebPortal" "$RUN/portal"
 sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/portal/Web.config"
-copy_site "$ROOT/002_MobilePortal/src" "$RUN/mobile"
+copy_site "$ROOT/src/MobilePortal" "$RUN/mobile"
 sed -i "s|127.0.0.1:10777|127.0.0.1:$RTM_PORT|" "$RUN/mobile/Web.config"
 # the lexicon data source "DR Lexicon Web" for the sites: $RUN/odbc/LexiconWeb.db, exports ODBCINI
 . "$ROOT/scripts/lexicon-odbc.sh" "$RUN/odbc"

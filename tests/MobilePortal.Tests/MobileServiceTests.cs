@@ -20,7 +20,7 @@ namespace Nordemex.Tests
     /// </summary>
     public sealed class MobileFixture : AdmittedSite
     {
-        public MobileFixture() : base(Built("002_MobilePortal/src", "bin/MobilePortal.dll"), "<%@ Page Language=\"C#\" %><%"
+        public MobileFixture() : base(Built("src/MobilePortal", "bin/MobilePortal.dll"), "<%@ Page Language=\"C#\" %><%"
             + " MobilePortal.Global.authSessions[Session.SessionID] = Session.SessionID;"
             + " Session[\"WebAPIAuthorized\"] = true; Session[\"WebAPIAuthUser\"] = Request.QueryString[\"user\"];"
             + " Session[\"WebAPIAccessMask\"] = 0x22; %>admitted", rtm => rtm.Start(), true)
