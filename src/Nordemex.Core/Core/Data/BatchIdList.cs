@@ -36,9 +36,9 @@ namespace Nordemex.Core.Data
             // Four bytes for the Int32 entry count.
             int nSize = 4;//pocet
 
-            foreach (BatchIdStruct tempLoopVar_nSize in m_ResultList)
+            foreach (BatchIdStruct batch in m_ResultList)
             {
-                nSize += this.GetInfoStructSize(tempLoopVar_nSize);
+                nSize += this.GetInfoStructSize(batch);
             }
 
             return nSize;
@@ -60,9 +60,9 @@ namespace Nordemex.Core.Data
             // the stream, so both share one stream position.
             writer.Write(m_ResultList.Count);
 
-            foreach (BatchIdStruct tempLoopVar_Item in m_ResultList)
+            foreach (BatchIdStruct batch in m_ResultList)
             {
-                PutInfoStructToStream(ref stream, tempLoopVar_Item);
+                PutInfoStructToStream(ref stream, batch);
             }
         }
 
