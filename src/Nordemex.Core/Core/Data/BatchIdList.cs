@@ -114,9 +114,6 @@ namespace Nordemex.Core.Data
 
         private void PutInfoStructToStream(ref MemoryStream stream, BatchIdStruct data)
         {
-            ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            BinaryWriter writer = new BinaryWriter(stream, encoding);
-
             Serializer.StringToStream(data.m_strBatchId, stream);
             Serializer.SystemtimeToStream(data.m_dtStart, stream);
             Serializer.SystemtimeToStream(data.m_dtEnd, stream);
@@ -126,9 +123,6 @@ namespace Nordemex.Core.Data
 
         private void GetInfoStructFromStream(ref MemoryStream stream, ref BatchIdStruct data)
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            BinaryReader reader = new BinaryReader(stream, encoding);
-
             Serializer.StringFromStream(ref data.m_strBatchId, stream);
             Serializer.SystemtimeFromStream(ref data.m_dtStart, stream);
             Serializer.SystemtimeFromStream(ref data.m_dtEnd, stream);
