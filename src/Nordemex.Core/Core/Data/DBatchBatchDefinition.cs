@@ -55,7 +55,6 @@ namespace Nordemex.Core.Data
         {
             // Both enums are written as Int32, giving 4 + 4 bytes ahead of the strings.
             int nDataSize = 8; // BatchStatus + BatchIdInputType
-            BatchLabelData FavoriteItem;
 
             nDataSize += Serializer.StringSize(this.BatchId);
             nDataSize += Serializer.StringSize(this.BatchDefName);
@@ -66,10 +65,9 @@ namespace Nordemex.Core.Data
             // Label count is written as Int32 before the entries.
             nDataSize += 4;// Data count
 
-            foreach (object tempLoopVar_FavoriteItem in this.Data)
+            foreach (BatchLabelData label in this.Data)
             {
-                FavoriteItem = (BatchLabelData)tempLoopVar_FavoriteItem;
-                nDataSize += FavoriteItem.GetStreamSize();
+                nDataSize += label.GetStreamSize();
             }
             return nDataSize;
         }
