@@ -43,9 +43,9 @@ namespace Nordemex.Core.Data
 
             // The list itself is new, so adding or removing labels on the copy leaves the source
             // list unchanged.
-            foreach (BatchLabelData favItem in other.Data)
+            foreach (BatchLabelData label in other.Data)
             {
-                this.Data.Add(favItem);
+                this.Data.Add(label);
             }
         }
 
@@ -86,11 +86,11 @@ namespace Nordemex.Core.Data
             Serializer.SystemtimeToStream(this.StopTime, writer);
 
             writer.Write(this.Data.Count);
-            foreach (BatchLabelData FavoriteItem in this.Data)
+            foreach (BatchLabelData label in this.Data)
             {
                 // Stops at the first label that fails, leaving a partly written stream and
                 // returning false.
-                if (!FavoriteItem.ToStream(writer))
+                if (!label.ToStream(writer))
                     return false;
             }
             return true;
@@ -115,14 +115,14 @@ namespace Nordemex.Core.Data
 
             for (int i = 0; i <= nCount - 1; i++)
             {
-                DBatchBatchDefinition.BatchLabelData FavoriteItem = new DBatchBatchDefinition.BatchLabelData();
+                DBatchBatchDefinition.BatchLabelData label = new DBatchBatchDefinition.BatchLabelData();
 
                 // On failure the labels read so far stay in Data and the remaining fields are not
                 // read.
-                if (!FavoriteItem.FromStream(reader))
+                if (!label.FromStream(reader))
                     return false;
 
-                this.Data.Add(FavoriteItem);
+                this.Data.Add(label);
             }
 
             return true;
