@@ -28,8 +28,7 @@ namespace Nordemex.Core.Data
         public int GetStreamSize()
         {
             // The trailing 4 bytes hold Qt written as Int32.
-            int Size = Serializer.StringSize(Name) + Serializer.StringSize(Tag) + Value.GetStreamSize() + Serializer.GuidStreamSize(id) + Serializer.SystemtimeSize() + 4;
-            return Size;
+            return Serializer.StringSize(Name) + Serializer.StringSize(Tag) + Value.GetStreamSize() + Serializer.GuidStreamSize(id) + Serializer.SystemtimeSize() + 4;
         }
 
         public bool ToStream(System.IO.BinaryWriter writer)
