@@ -36,9 +36,9 @@ namespace Nordemex.Core.Data
             // Four bytes for the Int32 entry count.
             int nSize = 4;//pocet
 
-            foreach (BatchIdStruct tempLoopVar_nSize in m_ResultList)
+            foreach (BatchIdStruct batch in m_ResultList)
             {
-                nSize += this.GetInfoStructSize(tempLoopVar_nSize);
+                nSize += this.GetInfoStructSize(batch);
             }
 
             return nSize;
@@ -60,9 +60,9 @@ namespace Nordemex.Core.Data
             // the stream, so both share one stream position.
             writer.Write(m_ResultList.Count);
 
-            foreach (BatchIdStruct tempLoopVar_Item in m_ResultList)
+            foreach (BatchIdStruct batch in m_ResultList)
             {
-                PutInfoStructToStream(ref stream, tempLoopVar_Item);
+                PutInfoStructToStream(ref stream, batch);
             }
         }
 
@@ -114,9 +114,6 @@ namespace Nordemex.Core.Data
 
         private void PutInfoStructToStream(ref MemoryStream stream, BatchIdStruct data)
         {
-            ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            BinaryWriter writer = new BinaryWriter(stream, encoding);
-
             Serializer.StringToStream(data.m_strBatchId, stream);
             Serializer.SystemtimeToStream(data.m_dtStart, stream);
             Serializer.SystemtimeToStream(data.m_dtEnd, stream);
@@ -126,9 +123,6 @@ namespace Nordemex.Core.Data
 
         private void GetInfoStructFromStream(ref MemoryStream stream, ref BatchIdStruct data)
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            BinaryReader reader = new BinaryReader(stream, encoding);
-
             Serializer.StringFromStream(ref data.m_strBatchId, stream);
             Serializer.SystemtimeFromStream(ref data.m_dtStart, stream);
             Serializer.SystemtimeFromStream(ref data.m_dtEnd, stream);
