@@ -324,7 +324,7 @@ namespace Nordemex.RemoteCommand
 
     public ResultCmdMrcInfo()
     {
-      m_RetCode = (Err)0;
+      m_RetCode = Err.Ok;
       m_ResultList = new List<string>();
     }
 
@@ -534,7 +534,7 @@ namespace Nordemex.RemoteCommand
       RqId = new System.Guid();
       // The reply starts as in progress (19) and has to be set explicitly once the request
       // finishes.
-      Rc = (Err)19;   // 19 is for in progress.
+      Rc = Err.Undefined;   // 19 is for in progress.
     }
 
     public override int GetStreamSize()
@@ -862,7 +862,7 @@ namespace Nordemex.RemoteCommand
     /// <summary>
     /// Starts as not done; the handler sets the real result before the reply is sent.
     /// </summary>
-    public Err result = (Err)19;       // 19 = RPT_ERR_NOT_DONE.
+    public Err result = Err.Undefined;       // 19 = RPT_ERR_NOT_DONE.
     public List<DBatchMessage> Messages = new List<DBatchMessage>();
 
     public ResultCmdDBatchMessageCtl()
@@ -920,7 +920,7 @@ namespace Nordemex.RemoteCommand
 
   public class ResultCmdDBatchCtl : ResultCmd
   {
-    public Err result = (Err)19;       // 19 = RPT_ERR_NOT_DONE.
+    public Err result = Err.Undefined;       // 19 = RPT_ERR_NOT_DONE.
     public DBatchBatchDefinition BatchDefInfo = new DBatchBatchDefinition();
     public List<string> DiagMessages = new List<string>();
 
@@ -967,7 +967,7 @@ namespace Nordemex.RemoteCommand
 
   public class ResultCmdCtlGenRqQueue : ResultCmd
   {
-    public Err Result = (Err)19;   // 19 in progress.
+    public Err Result = Err.Undefined;   // 19 in progress.
     public List<InfoGenRq> Queue = new List<InfoGenRq>();
 
     public ResultCmdCtlGenRqQueue()

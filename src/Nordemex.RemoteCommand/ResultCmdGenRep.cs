@@ -11,7 +11,7 @@ namespace Nordemex.RemoteCommand
     {
         public ResultCmdGenRep()
         {
-            Rc = 0;
+            Rc = Err.Ok;
             // new Guid() is the all-zero Guid until a real id is assigned.
             RqId = new Guid();
         }
