@@ -72,7 +72,7 @@ namespace Nordemex.RemoteCommand
 		{
 			Type = CmdType.GenRep1;
 			m_iOperationType = OperationType.Unknown;
-            m_nGenRequestSource = 0;
+            m_nGenRequestSource = Nordemex.Report.GenRequestSource.Unset;
             m_FormatMask = Nordemex.Report.FormatType.Pdf;
             m_strRepName = "";
 			m_strInstName = "";
@@ -132,11 +132,11 @@ namespace Nordemex.RemoteCommand
             Int32 iOutput = r.ReadInt32();
             // Both masks are reset, then only TXT, PDF, XLSX and FILE, APP, WEB bits are kept from
             // the combined value.
-            m_FormatMask = (Nordemex.Report.FormatType)(0 & 0);
+            m_FormatMask = Nordemex.Report.FormatType.Unknown;
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Txt);
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Pdf);
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Excel);
-            m_TargetMask = (Nordemex.Report.TargetType)(0 & 0);
+            m_TargetMask = Nordemex.Report.TargetType.Unset;
             m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.File);
             m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.App);
             m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.Web);

@@ -79,8 +79,7 @@ namespace Nordemex.RemoteCommand
 		{
 			Type = CmdType.GenTime;
 			OpType = OperationType.Invalid;
-            // Zero cast to the enum; no named member is assumed.
-            m_nGenRequestSource = 0;
+            m_nGenRequestSource = Nordemex.Report.GenRequestSource.Unset;
             m_FormatMask	= Nordemex.Report.FormatType.Pdf;
 			m_strRepName	= "";
 			m_strInstName	= "";
@@ -163,13 +162,13 @@ namespace Nordemex.RemoteCommand
             m_nGenRequestSource = (Nordemex.Report.GenRequestSource)r.ReadInt32();
             Int32 iOutput = r.ReadInt32();
             // Both masks are reset first so bits from an earlier read are not kept.
-            m_FormatMask = (Nordemex.Report.FormatType)(0 & 0);
+            m_FormatMask = Nordemex.Report.FormatType.Unknown;
             // Only TXT, PDF and XLSX format bits survive the read; other format bits in the Int32
             // are dropped.
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Txt);
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Pdf);
             m_FormatMask |= (Nordemex.Report.FormatType)(iOutput & (Int32)Nordemex.Report.FormatType.Excel);
-            m_TargetMask = (Nordemex.Report.TargetType)(0 & 0);
+            m_TargetMask = Nordemex.Report.TargetType.Unset;
             // Only FILE, APP and WEB target bits survive; any other target bit sent is lost.
             m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.File);
             m_TargetMask |= (Nordemex.Report.TargetType)(iOutput & (Int32)Nordemex.Report.TargetType.App);
