@@ -23,7 +23,7 @@ namespace Nordemex.RemoteCommand
         {
             Type = CmdType.InfoFilter;
 
-            m_iOperationType = (Int32)0;
+            m_iOperationType = 0;
             m_strFilterParam = "";
         }
 

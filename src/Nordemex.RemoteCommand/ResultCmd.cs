@@ -281,7 +281,7 @@ namespace Nordemex.RemoteCommand
       // Field order here must match FromStream exactly, as nothing in the stream marks field
       // boundaries.
       writer.Write((int)OpType);
-      writer.Write((int)TransferId);
+      writer.Write(TransferId);
       Serializer.StringToStream(ReportName, writer);
       Serializer.StringToStream(InstanceName, writer);
       Serializer.StringToStream(UserName, writer);
@@ -355,10 +355,10 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       BinaryWriter writer = new BinaryWriter(stream, m_encoding);
       writer.Write((int)m_RetCode);
-      writer.Write((int)m_ResultList.Count);
+      writer.Write(m_ResultList.Count);
       foreach (string strTemp in m_ResultList)
       {
-        Serializer.StringToStream(strTemp, (MemoryStream)stream);
+        Serializer.StringToStream(strTemp, stream);
       }
 
     }
@@ -379,7 +379,7 @@ namespace Nordemex.RemoteCommand
       for (int i = 0; i < len; i++)
       {
         string strTemp = "";
-        Serializer.StringFromStream(ref strTemp, (MemoryStream)stream);
+        Serializer.StringFromStream(ref strTemp, stream);
         m_ResultList.Add(strTemp);
       }
 
@@ -422,7 +422,7 @@ namespace Nordemex.RemoteCommand
 
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
       Serializer.StringToStream(m_strSrcName, stream);
       // The list is written straight after the name string through the same stream, so its
       // position depends on the name being fully written first.
@@ -476,7 +476,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
     }
     public override void FromStream(MemoryStream stream)
     {
@@ -592,7 +592,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
     }
     public override void FromStream(MemoryStream stream)
     {
@@ -1059,7 +1059,7 @@ namespace Nordemex.RemoteCommand
 
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_InstanceList.Count);
+      writer.Write(m_InstanceList.Count);
       foreach (InstanceInfoStruct stTemp in m_InstanceList)
       {
         PutInfoStructToStream(ref stream, stTemp);
@@ -1189,7 +1189,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iReturnCode);
+      writer.Write(m_iReturnCode);
     }
     public override void FromStream(MemoryStream stream)
     {
