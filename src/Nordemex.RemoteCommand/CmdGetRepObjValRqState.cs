@@ -21,8 +21,7 @@ namespace Nordemex.RemoteCommand
         public override int GetStreamSize()
         {
             // The payload is only the Guid.
-            Int32 iBytes = Serializer.GuidStreamSize(RqId);
-            return iBytes;
+            return Serializer.GuidStreamSize(RqId);
         }
 
         public override void ToStream(MemoryStream stream)

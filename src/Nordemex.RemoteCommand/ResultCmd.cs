@@ -463,8 +463,7 @@ namespace Nordemex.RemoteCommand
     public override int GetStreamSize()
     {
       // The only field is m_iOperationType, 4 bytes.
-      int iTmp = 4;
-      return (iTmp);
+      return (4);
     }
     public override void ToStream(MemoryStream stream)
     {
@@ -497,10 +496,8 @@ namespace Nordemex.RemoteCommand
 
     public override int GetStreamSize()
     {
-      int iRet = 0;
       // The result contains nothing but the file list, so its size is the list's size alone.
-      iRet = m_ReportFileList.GetStreamSize();
-      return (iRet);
+      return (m_ReportFileList.GetStreamSize());
     }
     public override void ToStream(MemoryStream stream)
     {
@@ -992,8 +989,7 @@ namespace Nordemex.RemoteCommand
       {
         BinaryWriter writer = new BinaryWriter(stream, encoding);
         writer.Write((int)Result);
-        Int32 count = Queue.Count;
-        writer.Write(count);
+        writer.Write(Queue.Count);
         foreach (InfoGenRq Info in Queue)
         {
           Info.ToStream(writer);

@@ -24,8 +24,7 @@ namespace Nordemex.RemoteCommand
         public override int GetStreamSize()
         {
             // 4 bytes for the return code plus the serialized batch definition.
-            int size = 4 + BatchDefInfo.GetStreamSize();
-            return size;
+            return 4 + BatchDefInfo.GetStreamSize();
         }
 
         public override void ToStream(MemoryStream stream)

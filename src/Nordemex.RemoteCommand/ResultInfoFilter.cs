@@ -89,8 +89,7 @@ namespace Nordemex.RemoteCommand
                 // write items
                 foreach (double value in m_NumResultsList)
                 {
-                    double item_value = (double)value;
-                    writer.Write(item_value);                    
+                    writer.Write(value);
                 }
             }
             else
