@@ -40,8 +40,8 @@ namespace Nordemex.RemoteCommand
         {
             if (stream == null) return;
 
-            System.Text.Encoding ascii = new System.Text.UTF8Encoding();
-            BinaryWriter writer = new BinaryWriter(stream, ascii);
+            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
+            BinaryWriter writer = new BinaryWriter(stream, encoding);
 
             // Store the Number of files in the Stream
             writer.Write(m_ResultList.Count);
@@ -57,8 +57,8 @@ namespace Nordemex.RemoteCommand
         {
             if (stream == null) return;
 
-            System.Text.Encoding ascii = new System.Text.UTF8Encoding();
-            BinaryReader reader = new BinaryReader(stream, ascii);
+            System.Text.Encoding encoding = new System.Text.UTF8Encoding();
+            BinaryReader reader = new BinaryReader(stream, encoding);
 
             // Read the Number of files from the Stream
             int iCount = reader.ReadInt32();
