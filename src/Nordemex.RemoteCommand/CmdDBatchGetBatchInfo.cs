@@ -15,7 +15,7 @@ namespace Nordemex.RemoteCommand
         public CmdDBatchGetBatchInfo()
             : base()
         {
-            Type = CmdType.DBatchGetBatchInto;
+            Type = CmdType.DBatchGetBatchInfo;
 
             BatchId = "";
             BatchDefName = "";

@@ -181,7 +181,7 @@ namespace Nordemex.RemoteCommand
       // DataBatch
       DBatchUM = 800,
       DBatchGetBatchDefs = 810,
-      DBatchGetBatchInto = 820,
+      DBatchGetBatchInfo = 820,
       DBatchCtl = 830,
       DBatchMessageCtl = 840,
 
