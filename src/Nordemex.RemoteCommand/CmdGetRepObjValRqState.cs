@@ -28,7 +28,7 @@ namespace Nordemex.RemoteCommand
         {
             if (stream != null)
             {
-                UTF8Encoding encoding = new UTF8Encoding(); ;
+                UTF8Encoding encoding = new UTF8Encoding();
                 BinaryWriter writer = new BinaryWriter(stream, encoding);
 
                 // This overload writes through the writer, and the other classes pass the stream
@@ -41,7 +41,7 @@ namespace Nordemex.RemoteCommand
         {
             if (stream != null)
             {
-                UTF8Encoding encoding = new UTF8Encoding(); ;
+                UTF8Encoding encoding = new UTF8Encoding();
                 BinaryReader reader = new BinaryReader(stream, encoding);
 
                 Serializer.GuidFromStream(ref RqId, reader);
