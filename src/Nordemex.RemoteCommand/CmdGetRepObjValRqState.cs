@@ -21,15 +21,14 @@ namespace Nordemex.RemoteCommand
         public override int GetStreamSize()
         {
             // The payload is only the Guid.
-            Int32 iBytes = Serializer.GuidStreamSize(RqId);
-            return iBytes;
+            return Serializer.GuidStreamSize(RqId);
         }
 
         public override void ToStream(MemoryStream stream)
         {
             if (stream != null)
             {
-                UTF8Encoding encoding = new UTF8Encoding(); ;
+                UTF8Encoding encoding = new UTF8Encoding();
                 BinaryWriter writer = new BinaryWriter(stream, encoding);
 
                 // This overload writes through the writer, and the other classes pass the stream
@@ -42,7 +41,7 @@ namespace Nordemex.RemoteCommand
         {
             if (stream != null)
             {
-                UTF8Encoding encoding = new UTF8Encoding(); ;
+                UTF8Encoding encoding = new UTF8Encoding();
                 BinaryReader reader = new BinaryReader(stream, encoding);
 
                 Serializer.GuidFromStream(ref RqId, reader);

@@ -181,7 +181,7 @@ namespace Nordemex.RemoteCommand
       // DataBatch
       DBatchUM = 800,
       DBatchGetBatchDefs = 810,
-      DBatchGetBatchInto = 820,
+      DBatchGetBatchInfo = 820,
       DBatchCtl = 830,
       DBatchMessageCtl = 840,
 
@@ -281,7 +281,7 @@ namespace Nordemex.RemoteCommand
       // Field order here must match FromStream exactly, as nothing in the stream marks field
       // boundaries.
       writer.Write((int)OpType);
-      writer.Write((int)TransferId);
+      writer.Write(TransferId);
       Serializer.StringToStream(ReportName, writer);
       Serializer.StringToStream(InstanceName, writer);
       Serializer.StringToStream(UserName, writer);
@@ -324,7 +324,7 @@ namespace Nordemex.RemoteCommand
 
     public ResultCmdMrcInfo()
     {
-      m_RetCode = (Err)0;
+      m_RetCode = Err.Ok;
       m_ResultList = new List<string>();
     }
 
@@ -355,10 +355,10 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       BinaryWriter writer = new BinaryWriter(stream, m_encoding);
       writer.Write((int)m_RetCode);
-      writer.Write((int)m_ResultList.Count);
+      writer.Write(m_ResultList.Count);
       foreach (string strTemp in m_ResultList)
       {
-        Serializer.StringToStream(strTemp, (MemoryStream)stream);
+        Serializer.StringToStream(strTemp, stream);
       }
 
     }
@@ -379,7 +379,7 @@ namespace Nordemex.RemoteCommand
       for (int i = 0; i < len; i++)
       {
         string strTemp = "";
-        Serializer.StringFromStream(ref strTemp, (MemoryStream)stream);
+        Serializer.StringFromStream(ref strTemp, stream);
         m_ResultList.Add(strTemp);
       }
 
@@ -422,7 +422,7 @@ namespace Nordemex.RemoteCommand
 
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
       Serializer.StringToStream(m_strSrcName, stream);
       // The list is written straight after the name string through the same stream, so its
       // position depends on the name being fully written first.
@@ -463,8 +463,7 @@ namespace Nordemex.RemoteCommand
     public override int GetStreamSize()
     {
       // The only field is m_iOperationType, 4 bytes.
-      int iTmp = 4;
-      return (iTmp);
+      return (4);
     }
     public override void ToStream(MemoryStream stream)
     {
@@ -476,7 +475,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
     }
     public override void FromStream(MemoryStream stream)
     {
@@ -497,10 +496,8 @@ namespace Nordemex.RemoteCommand
 
     public override int GetStreamSize()
     {
-      int iRet = 0;
       // The result contains nothing but the file list, so its size is the list's size alone.
-      iRet = m_ReportFileList.GetStreamSize();
-      return (iRet);
+      return (m_ReportFileList.GetStreamSize());
     }
     public override void ToStream(MemoryStream stream)
     {
@@ -534,7 +531,7 @@ namespace Nordemex.RemoteCommand
       RqId = new System.Guid();
       // The reply starts as in progress (19) and has to be set explicitly once the request
       // finishes.
-      Rc = (Err)19;   // 19 is for in progress.
+      Rc = Err.Undefined;   // 19 is for in progress.
     }
 
     public override int GetStreamSize()
@@ -592,7 +589,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iOperationType);
+      writer.Write(m_iOperationType);
     }
     public override void FromStream(MemoryStream stream)
     {
@@ -862,7 +859,7 @@ namespace Nordemex.RemoteCommand
     /// <summary>
     /// Starts as not done; the handler sets the real result before the reply is sent.
     /// </summary>
-    public Err result = (Err)19;       // 19 = RPT_ERR_NOT_DONE.
+    public Err result = Err.Undefined;       // 19 = RPT_ERR_NOT_DONE.
     public List<DBatchMessage> Messages = new List<DBatchMessage>();
 
     public ResultCmdDBatchMessageCtl()
@@ -920,7 +917,7 @@ namespace Nordemex.RemoteCommand
 
   public class ResultCmdDBatchCtl : ResultCmd
   {
-    public Err result = (Err)19;       // 19 = RPT_ERR_NOT_DONE.
+    public Err result = Err.Undefined;       // 19 = RPT_ERR_NOT_DONE.
     public DBatchBatchDefinition BatchDefInfo = new DBatchBatchDefinition();
     public List<string> DiagMessages = new List<string>();
 
@@ -967,7 +964,7 @@ namespace Nordemex.RemoteCommand
 
   public class ResultCmdCtlGenRqQueue : ResultCmd
   {
-    public Err Result = (Err)19;   // 19 in progress.
+    public Err Result = Err.Undefined;   // 19 in progress.
     public List<InfoGenRq> Queue = new List<InfoGenRq>();
 
     public ResultCmdCtlGenRqQueue()
@@ -992,8 +989,7 @@ namespace Nordemex.RemoteCommand
       {
         BinaryWriter writer = new BinaryWriter(stream, encoding);
         writer.Write((int)Result);
-        Int32 count = Queue.Count;
-        writer.Write(count);
+        writer.Write(Queue.Count);
         foreach (InfoGenRq Info in Queue)
         {
           Info.ToStream(writer);
@@ -1059,7 +1055,7 @@ namespace Nordemex.RemoteCommand
 
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_InstanceList.Count);
+      writer.Write(m_InstanceList.Count);
       foreach (InstanceInfoStruct stTemp in m_InstanceList)
       {
         PutInfoStructToStream(ref stream, stTemp);
@@ -1189,7 +1185,7 @@ namespace Nordemex.RemoteCommand
       // 8 byte aligned data
       ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
       BinaryWriter writer = new BinaryWriter(stream, encoding);
-      writer.Write((int)m_iReturnCode);
+      writer.Write(m_iReturnCode);
     }
     public override void FromStream(MemoryStream stream)
     {
