@@ -74,9 +74,9 @@ namespace Nordemex.CommLib
             public AsyncWorkerHandler resultHandler;
 
 
-            public AsyncWorkerParams(Cmd cdm, ResultCmd result, AsyncWorkerHandler resultHandler)
+            public AsyncWorkerParams(Cmd cmd, ResultCmd result, AsyncWorkerHandler resultHandler)
             {
-                this.cmd = cdm;
+                this.cmd = cmd;
                 this.result = result;
                 this.resultHandler = resultHandler;
             }
