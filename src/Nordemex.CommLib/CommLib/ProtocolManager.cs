@@ -74,7 +74,7 @@ namespace Nordemex.CommLib
             BinaryWriter bw = new BinaryWriter(stream, encoding);
 
             bw.Write(gId.ToByteArray());
-            bw.Write((Int32)Proto.ANSWER.STATE_COMPLETE);
+            bw.Write(Proto.ANSWER.STATE_COMPLETE);
             bw.Write(nRc);
             //------------------------------------ PROTO_VERSION_CURRENT
             return 0;
@@ -88,7 +88,7 @@ namespace Nordemex.CommLib
             Int32 nRc = 0;
             
             bw.Write(gId.ToByteArray());
-            bw.Write((Int32)Proto.ANSWER.STATE_INPROGRESS);
+            bw.Write(Proto.ANSWER.STATE_INPROGRESS);
             bw.Write(nRc);
             //----------------------------------------- PROTO_VERSION_CURRENT
             return 0;
