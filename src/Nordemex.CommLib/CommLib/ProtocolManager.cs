@@ -103,8 +103,7 @@ namespace Nordemex.CommLib
             BinaryReader br = new BinaryReader(stream, encoding);
 
             br.BaseStream.Position = 0;
-            byte[] b = br.ReadBytes(16);
-            cmdResult.Id = new Guid(b);
+            cmdResult.Id = new Guid(br.ReadBytes(16));
             //------------------------------------- PROTO_VERSION_CURRENT
             cmdResult.CompletionState = br.ReadInt32();
             cmdResult.InternalRc = br.ReadInt32();
