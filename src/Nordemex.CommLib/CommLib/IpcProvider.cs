@@ -20,8 +20,7 @@ namespace Nordemex.CommLib
             {
                 case (Int32)Base.Endpoint.TransportType.TCP:
                     {
-                        TcpRequester tcpRq = new TcpRequester();
-                        ipcRq = tcpRq;
+                        ipcRq = new TcpRequester();
                         break;
                     }
             }
