@@ -145,10 +145,10 @@ namespace Nordemex.Lexicon
                     // Lexicon table, beside the Str_Code column of the codes.
                     restrictionValues[2] = "Lexicon";
 
-                    DataTable objTables = m_AccessConn.GetSchema("Columns", restrictionValues);
+                    DataTable objColumns = m_AccessConn.GetSchema("Columns", restrictionValues);
 
                     List<string> rtn = new List<string>();
-                    foreach (DataRow row in objTables.Rows)
+                    foreach (DataRow row in objColumns.Rows)
                         if (row["COLUMN_NAME"].ToString() != "Str_Code")
                             rtn.Add(row["COLUMN_NAME"].ToString());
 
