@@ -74,7 +74,7 @@ namespace Nordemex.CommLib
             BinaryWriter bw = new BinaryWriter(stream, encoding);
 
             bw.Write(gId.ToByteArray());
-            bw.Write((Int32)Proto.ANSWER.STATE_COMPLETE);
+            bw.Write(Proto.ANSWER.STATE_COMPLETE);
             bw.Write(nRc);
             //------------------------------------ PROTO_VERSION_CURRENT
             return 0;
@@ -88,7 +88,7 @@ namespace Nordemex.CommLib
             Int32 nRc = 0;
             
             bw.Write(gId.ToByteArray());
-            bw.Write((Int32)Proto.ANSWER.STATE_INPROGRESS);
+            bw.Write(Proto.ANSWER.STATE_INPROGRESS);
             bw.Write(nRc);
             //----------------------------------------- PROTO_VERSION_CURRENT
             return 0;
@@ -103,8 +103,7 @@ namespace Nordemex.CommLib
             BinaryReader br = new BinaryReader(stream, encoding);
 
             br.BaseStream.Position = 0;
-            byte[] b = br.ReadBytes(16);
-            cmdResult.Id = new Guid(b);
+            cmdResult.Id = new Guid(br.ReadBytes(16));
             //------------------------------------- PROTO_VERSION_CURRENT
             cmdResult.CompletionState = br.ReadInt32();
             cmdResult.InternalRc = br.ReadInt32();
