@@ -467,7 +467,7 @@ namespace Nordemex.RtmCli
         }
 
         static public int GenerateStaticReport(string host, string reportName, string instanceName, string userName,
-                                               DateTime currTime, FormatType formatMask, TargetType targetMaks, ItemList itemList, ref Guid rqId)
+                                               DateTime currTime, FormatType formatMask, TargetType targetMask, ItemList itemList, ref Guid rqId)
         {
             CmdGenRep cmd = new CmdGenRep();
             cmd.m_iOperationType = CmdGenRep.OperationType.GenRep;
@@ -475,7 +475,7 @@ namespace Nordemex.RtmCli
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_FormatMask = formatMask;
-            cmd.m_TargetMask = targetMaks;
+            cmd.m_TargetMask = targetMask;
             cmd.currTime = currTime;
             cmd.itemList = itemList;
             cmd.UserName = userName;
