@@ -726,8 +726,8 @@ namespace Nordemex.RtmCli
 
             ResultCmdWebRep result = new ResultCmdWebRep();
 
-            Client m_client = new Client(host);
-            Err rc = m_client.ExecuteCommand(cmd, result);
+            Client client = new Client(host);
+            Err rc = client.ExecuteCommand(cmd, result);
             rqId = result.RqId;
             return rc;
         }
@@ -740,8 +740,8 @@ namespace Nordemex.RtmCli
 
             ResultCmdGetWebRepRqState result = new ResultCmdGetWebRepRqState();
 
-            Client m_client = new Client(host);
-            Err rc = m_client.ExecuteCommand(cmd, result);
+            Client client = new Client(host);
+            Err rc = client.ExecuteCommand(cmd, result);
             state = result.RqState;
             resultRc = result.Rc;
             folder = result.WebPath;
