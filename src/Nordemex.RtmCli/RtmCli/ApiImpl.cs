@@ -430,7 +430,7 @@ namespace Nordemex.RtmCli
             return rc;
         }
 
-        static public int AuthInstanceList(string host, string login, string reportName, ref List<string> m_InstanceList)
+        static public int AuthInstanceList(string host, string login, string reportName, ref List<string> instanceList)
         {
             CmdInfoUM cmd = new CmdInfoUM();
             cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthInstList;
@@ -443,7 +443,7 @@ namespace Nordemex.RtmCli
 
             if (rc == 0)
             {
-                m_InstanceList = result.m_ResultList;
+                instanceList = result.m_ResultList;
             }
 
             return rc;
