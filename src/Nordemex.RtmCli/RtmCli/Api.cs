@@ -6,12 +6,8 @@ using Nordemex.CommLib;
 using Nordemex.RemoteCommand;
 using Nordemex.Report;
 
-using Nordemex.Core.Activity;
 using Nordemex.Core.Data;
-using Nordemex.Core.Environment;
-using Nordemex.Core.Format;
 using Nordemex.Core.Generation;
-using Nordemex.Core.RemoteTask;
 
 namespace Nordemex.RtmCli 
 {
