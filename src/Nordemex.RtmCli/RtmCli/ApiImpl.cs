@@ -430,7 +430,7 @@ namespace Nordemex.RtmCli
             return rc;
         }
 
-        static public int AuthInstanceList(string host, string login, string reportName, ref List<string> m_InstanceList)
+        static public int AuthInstanceList(string host, string login, string reportName, ref List<string> instanceList)
         {
             CmdInfoUM cmd = new CmdInfoUM();
             cmd.m_iOperationType = CmdInfoUM.CommandTypes.AuthInstList;
@@ -443,7 +443,7 @@ namespace Nordemex.RtmCli
 
             if (rc == 0)
             {
-                m_InstanceList = result.m_ResultList;
+                instanceList = result.m_ResultList;
             }
 
             return rc;
@@ -467,7 +467,7 @@ namespace Nordemex.RtmCli
         }
 
         static public int GenerateStaticReport(string host, string reportName, string instanceName, string userName,
-                                               DateTime currTime, FormatType formatMask, TargetType targetMaks, ItemList itemList, ref Guid rqId)
+                                               DateTime currTime, FormatType formatMask, TargetType targetMask, ItemList itemList, ref Guid rqId)
         {
             CmdGenRep cmd = new CmdGenRep();
             cmd.m_iOperationType = CmdGenRep.OperationType.GenRep;
@@ -475,7 +475,7 @@ namespace Nordemex.RtmCli
             cmd.m_strRepName = reportName;
             cmd.m_strInstName = instanceName;
             cmd.m_FormatMask = formatMask;
-            cmd.m_TargetMask = targetMaks;
+            cmd.m_TargetMask = targetMask;
             cmd.currTime = currTime;
             cmd.itemList = itemList;
             cmd.UserName = userName;
@@ -726,8 +726,8 @@ namespace Nordemex.RtmCli
 
             ResultCmdWebRep result = new ResultCmdWebRep();
 
-            Client m_client = new Client(host);
-            Err rc = m_client.ExecuteCommand(cmd, result);
+            Client client = new Client(host);
+            Err rc = client.ExecuteCommand(cmd, result);
             rqId = result.RqId;
             return rc;
         }
@@ -740,8 +740,8 @@ namespace Nordemex.RtmCli
 
             ResultCmdGetWebRepRqState result = new ResultCmdGetWebRepRqState();
 
-            Client m_client = new Client(host);
-            Err rc = m_client.ExecuteCommand(cmd, result);
+            Client client = new Client(host);
+            Err rc = client.ExecuteCommand(cmd, result);
             state = result.RqState;
             resultRc = result.Rc;
             folder = result.WebPath;
