@@ -107,9 +107,7 @@ namespace     WebCore
         {
             // create  command
             CmdMveData cmd = new     CmdMveData();
-            // The operation is selected by a raw code. It must match what the server expects for a
-            // tag value update on CmdMveData.
-            cmd.m_iOperationType     = 411;
+            cmd.m_iOperationType     = (int)CmdMveData.CommandTypes.MveDataWrite;
             cmd.m_strSrcName = source;
 
             // A fresh struct is made for each item so no value from one item reaches the next.
@@ -196,8 +194,7 @@ namespace     WebCore
             }
 		
 		    CmdInfoBatch cmd = new CmdInfoBatch();
-		    // The operation is selected by a raw code for the batch definition list.
-		    cmd.m_iOperationType = 321;
+		    cmd.m_iOperationType = (int)CmdInfoBatch.CommandTypes.BatchDefList;
             ResultCmd resInfo = new ResultInfoBatch();
 						
 		    // The error is ignored. m_ResultList is read whether or not the call succeeded.
@@ -771,8 +768,7 @@ namespace     WebCore
             }
 	
             CmdMveInfo cmd = new CmdMveInfo();
-            // The operation is selected by a raw code for listing data sources.
-            cmd.m_iOperationType = 402;
+            cmd.m_iOperationType = (int)CmdMveInfo.CommandTypes.MveSrcList;
             ResultCmd res = new ResultMveInfo();
             cli.ExecuteCommand(cmd, res);
             ResultMveInfo resultInfo = (ResultMveInfo)res;
@@ -799,9 +795,8 @@ namespace     WebCore
             }
 
             CmdMveInfo cmd = new CmdMveInfo();
-            // The operation is selected by a raw code for one source's items. Items are wrapped in
-            // SDatasourceItem, unlike GetDatasources, which adds bare strings.
-            cmd.m_iOperationType = 403;
+            // Items are wrapped in SDatasourceItem, unlike GetDatasources, which adds bare strings.
+            cmd.m_iOperationType = (int)CmdMveInfo.CommandTypes.MveTagList;
             cmd.m_strSrcName = datasource;
             ResultCmd res = new ResultMveInfo();
             cli.ExecuteCommand(cmd, res);
@@ -846,9 +841,9 @@ namespace     WebCore
             }
 
             CmdInfoFile cmd = new CmdInfoFile();
-            // The operation is selected by a raw code for file search. The instance name is sent
-            // only when an instance is given, so a null instance searches the report's own files.
-            cmd.m_iOperationType = 361;
+            // The instance name is sent only when an instance is given, so a null instance
+            // searches the report's own files.
+            cmd.m_iOperationType = (int)CmdInfoFile.CommandTypes.FileFind;
             cmd.m_strReportName = report.strNameReport;
             if(instance != null)
             {
@@ -925,8 +920,7 @@ namespace     WebCore
             }
             CmdInfoWeb cmd = new CmdInfoWeb();
 
-            // The operation is selected by a raw code for the station list.
-            cmd.m_iOperationType = 352;
+            cmd.m_iOperationType = (int)CmdInfoWeb.CommandTypes.WebStation;
             ResultCmd res = new ResultInfoWeb();
             cli.ExecuteCommand(cmd, res);
             ResultInfoWeb resultInfo = (ResultInfoWeb)res;
