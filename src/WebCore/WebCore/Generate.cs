@@ -221,13 +221,13 @@ namespace WebCore
         {
             Nordemex.Core.Generation.RequestState state = Nordemex.Core.Generation.RequestState.WaitProcessing;
             ReportFileStruct name = new ReportFileStruct();
-            int indexWithin = 0;
+            int genRc = 0;
 
-            Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref indexWithin, ref state, ref name);
+            Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref genRc, ref state, ref name);
             while (state != Nordemex.Core.Generation.RequestState.Complete)
             {
                 Thread.Sleep(1000);
-                if (Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref indexWithin, ref state, ref name) == Nordemex.Core.Generation.RequestState.Invalid)
+                if (Nordemex.RtmCli.Api.GetGenerationRequestStateEx(RtmClient.DEFAULT_RTM_SRV_ADDRESS, rdata.rqId, ref genRc, ref state, ref name) == Nordemex.Core.Generation.RequestState.Invalid)
                 {
                     rdata.result = false;
                     return;
@@ -237,7 +237,7 @@ namespace WebCore
             rdata.instanceName = name.m_strInstanceName;
             rdata.pdfName = name.m_strPdfFile;
             rdata.xlsName = name.m_strXlsFile;
-            rdata.result = indexWithin == 0;
+            rdata.result = genRc == 0;
         }
         #endregion
         #region GenerateWebReport Method
