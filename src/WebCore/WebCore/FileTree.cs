@@ -94,7 +94,7 @@ protected override object SaveViewState()
 	states[0] = ownerStates;
 	states[1] = base.SaveViewState();
 
-	return (object) states;
+	return states;
 }
 
 

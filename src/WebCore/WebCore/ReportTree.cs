@@ -108,7 +108,7 @@ protected override object SaveViewState()
 	states[0] = ownerStates;
 	states[1] = base.SaveViewState();
 
-	return (object) states;
+	return states;
 }
 
 
