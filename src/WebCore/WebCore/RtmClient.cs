@@ -642,7 +642,7 @@ namespace     WebCore
             {
                 sst = new SStation();
                 sst.Name = "DefaultStation";
-                sst.URL = Convert.ToString(AppSettingsProxy.Instance["DefaultStation"]);
+                sst.URL = AppSettingsProxy.Instance["DefaultStation"];
                 stationList.Add(sst);                   
             }
 
@@ -939,7 +939,7 @@ namespace     WebCore
             {
                 sst = new SStation();
                 sst.Name = "DefaultStation";
-                sst.URL = Convert.ToString(AppSettingsProxy.Instance["DefaultStation"]);
+                sst.URL = AppSettingsProxy.Instance["DefaultStation"];
                 ArStations.Add(sst);
             }
             return true;
