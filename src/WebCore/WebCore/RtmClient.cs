@@ -599,9 +599,8 @@ namespace     WebCore
             if (err == Err.Ok)
             {
                 // SessionId and State are written only when the command succeeds.
-                ResultCmdInfoProj result = resInfo;
-                SessionId = result.SessionId;
-                State = result.ProjectState;
+                SessionId = resInfo.SessionId;
+                State = resInfo.ProjectState;
                 return true;
             }
             return false;
