@@ -30,13 +30,10 @@ public Translator(string language)
 	//
 public bool Connect(string dsn)
 {
-string			atxt;
-
 	// Only the first successful call opens a connection; later calls reuse it and return true.
 	if(langDbConnection == null)
 	{
-		atxt = "DSN="+dsn;
-		langDbConnection = new OdbcConnection(atxt);
+		langDbConnection = new OdbcConnection("DSN="+dsn);
 		
 		try
 		{
