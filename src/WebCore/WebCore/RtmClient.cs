@@ -200,8 +200,8 @@ namespace     WebCore
 		    // The error is ignored. m_ResultList is read whether or not the call succeeded.
 		    cli.ExecuteCommand(cmd, resInfo);
 						
-            ResultInfoBatch temp = (ResultInfoBatch)resInfo;
-		    foreach(string str in temp.m_ResultList)
+            ResultInfoBatch resultInfo = (ResultInfoBatch)resInfo;
+		    foreach(string str in resultInfo.m_ResultList)
 		    {
 			    ArBatchDefList.Add(str);
 		    }
@@ -493,9 +493,9 @@ namespace     WebCore
 		    // method still returns true.
 		    cli.ExecuteCommand(cmd, res);
 		
-            ResultInfoRep tempRes = (ResultInfoRep)res;
+            ResultInfoRep resultInfo = (ResultInfoRep)res;
 		
-            foreach(ReportFileStruct rep in tempRes.m_ReportFileList.GetInfoFileList())
+            foreach(ReportFileStruct rep in resultInfo.m_ReportFileList.GetInfoFileList())
             {
                 // This uses the same split as GetReports: a PDF-only record gives one entry,
                 // Excel-only gives one, both gives PDF then Excel, and neither gives none.
