@@ -347,9 +347,9 @@ namespace WebPortal
                         PortalDataManager.AddErrorMessage("Parameter error. No BatchSpecIdGen specified.");
                         return false;
                     }
-                    genData.batchData.specificBatchId.strBatchIdInvervalFrom = PortalDataManager.GetQueryString("BatchFrom");
+                    genData.batchData.specificBatchId.strBatchIdIntervalFrom = PortalDataManager.GetQueryString("BatchFrom");
                     genData.batchData.specificBatchId.strBatchIdIntervalTo = PortalDataManager.GetQueryString("BatchTo");
-                    if (genData.batchData.specificBatchId.strBatchIdInvervalFrom.Length <= 0 ||
+                    if (genData.batchData.specificBatchId.strBatchIdIntervalFrom.Length <= 0 ||
                         genData.batchData.specificBatchId.strBatchIdIntervalTo.Length <= 0)
                     {
                         PortalDataManager.AddErrorMessage("Parameter error. No BatchFrom or BatchTo specified.");

@@ -137,7 +137,7 @@ namespace WebCore.Tests
         {
             Generate gen = new Generate { data = data, reportName = "Daily Production", instanceName = "Line A", authUserName = "admin" };
             BatchBased batch = new BatchBased { strBatchName = "Dryer", strMode = kind, iCount = 2, strAbsoluteName = "DR-0502" };
-            batch.specificBatchId.strBatchIdInvervalFrom = "DR-0501";
+            batch.specificBatchId.strBatchIdIntervalFrom = "DR-0501";
             batch.specificBatchId.strBatchIdIntervalTo = "DR-0503";
             Absolute abs = new Absolute();
             abs.SetFrom(new DateTime(2024, 3, 4, 6, 0, 0));

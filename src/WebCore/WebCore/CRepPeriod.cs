@@ -222,14 +222,14 @@ public void Init()
 //
 public struct SpecificBatchId
 {
-	public string strBatchIdInvervalFrom;
+	public string strBatchIdIntervalFrom;
 	public string strBatchIdIntervalTo;
 
 
 public void Init()
 {
 	strBatchIdIntervalTo = "";
-	strBatchIdInvervalFrom = "";
+	strBatchIdIntervalFrom = "";
 }
 
 };

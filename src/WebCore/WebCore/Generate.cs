@@ -170,7 +170,7 @@ namespace WebCore
             }
             else
             {
-                this.RunResult.result = this.data.GenBatchSpecificInterval(this.reportName, this.instanceName, this.authUserName, batchData.strBatchName, batchData.specificBatchId.strBatchIdInvervalFrom, batchData.specificBatchId.strBatchIdIntervalTo, null, out rqId);
+                this.RunResult.result = this.data.GenBatchSpecificInterval(this.reportName, this.instanceName, this.authUserName, batchData.strBatchName, batchData.specificBatchId.strBatchIdIntervalFrom, batchData.specificBatchId.strBatchIdIntervalTo, null, out rqId);
             }
             if (this.RunResult.result)
             {
