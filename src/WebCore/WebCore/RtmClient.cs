@@ -107,9 +107,7 @@ namespace     WebCore
         {
             // create  command
             CmdMveData cmd = new     CmdMveData();
-            // The operation is selected by a raw code. It must match what the server expects for a
-            // tag value update on CmdMveData.
-            cmd.m_iOperationType     = 411;
+            cmd.m_iOperationType     = (int)CmdMveData.CommandTypes.MveDataWrite;
             cmd.m_strSrcName = source;
 
             // A fresh struct is made for each item so no value from one item reaches the next.
@@ -196,15 +194,14 @@ namespace     WebCore
             }
 		
 		    CmdInfoBatch cmd = new CmdInfoBatch();
-		    // The operation is selected by a raw code for the batch definition list.
-		    cmd.m_iOperationType = 321;
+		    cmd.m_iOperationType = (int)CmdInfoBatch.CommandTypes.BatchDefList;
             ResultCmd resInfo = new ResultInfoBatch();
 						
 		    // The error is ignored. m_ResultList is read whether or not the call succeeded.
 		    cli.ExecuteCommand(cmd, resInfo);
 						
-            ResultInfoBatch temp = (ResultInfoBatch)resInfo;
-		    foreach(string str in temp.m_ResultList)
+            ResultInfoBatch resultInfo = (ResultInfoBatch)resInfo;
+		    foreach(string str in resultInfo.m_ResultList)
 		    {
 			    ArBatchDefList.Add(str);
 		    }
@@ -496,9 +493,9 @@ namespace     WebCore
 		    // method still returns true.
 		    cli.ExecuteCommand(cmd, res);
 		
-            ResultInfoRep tempRes = (ResultInfoRep)res;
+            ResultInfoRep resultInfo = (ResultInfoRep)res;
 		
-            foreach(ReportFileStruct rep in tempRes.m_ReportFileList.GetInfoFileList())
+            foreach(ReportFileStruct rep in resultInfo.m_ReportFileList.GetInfoFileList())
             {
                 // This uses the same split as GetReports: a PDF-only record gives one entry,
                 // Excel-only gives one, both gives PDF then Excel, and neither gives none.
@@ -602,9 +599,8 @@ namespace     WebCore
             if (err == Err.Ok)
             {
                 // SessionId and State are written only when the command succeeds.
-                ResultCmdInfoProj result = resInfo;
-                SessionId = result.SessionId;
-                State = result.ProjectState;
+                SessionId = resInfo.SessionId;
+                State = resInfo.ProjectState;
                 return true;
             }
             return false;
@@ -645,7 +641,7 @@ namespace     WebCore
             {
                 sst = new SStation();
                 sst.Name = "DefaultStation";
-                sst.URL = Convert.ToString(AppSettingsProxy.Instance["DefaultStation"]);
+                sst.URL = AppSettingsProxy.Instance["DefaultStation"];
                 stationList.Add(sst);                   
             }
 
@@ -771,8 +767,7 @@ namespace     WebCore
             }
 	
             CmdMveInfo cmd = new CmdMveInfo();
-            // The operation is selected by a raw code for listing data sources.
-            cmd.m_iOperationType = 402;
+            cmd.m_iOperationType = (int)CmdMveInfo.CommandTypes.MveSrcList;
             ResultCmd res = new ResultMveInfo();
             cli.ExecuteCommand(cmd, res);
             ResultMveInfo resultInfo = (ResultMveInfo)res;
@@ -799,9 +794,8 @@ namespace     WebCore
             }
 
             CmdMveInfo cmd = new CmdMveInfo();
-            // The operation is selected by a raw code for one source's items. Items are wrapped in
-            // SDatasourceItem, unlike GetDatasources, which adds bare strings.
-            cmd.m_iOperationType = 403;
+            // Items are wrapped in SDatasourceItem, unlike GetDatasources, which adds bare strings.
+            cmd.m_iOperationType = (int)CmdMveInfo.CommandTypes.MveTagList;
             cmd.m_strSrcName = datasource;
             ResultCmd res = new ResultMveInfo();
             cli.ExecuteCommand(cmd, res);
@@ -846,9 +840,9 @@ namespace     WebCore
             }
 
             CmdInfoFile cmd = new CmdInfoFile();
-            // The operation is selected by a raw code for file search. The instance name is sent
-            // only when an instance is given, so a null instance searches the report's own files.
-            cmd.m_iOperationType = 361;
+            // The instance name is sent only when an instance is given, so a null instance
+            // searches the report's own files.
+            cmd.m_iOperationType = (int)CmdInfoFile.CommandTypes.FileFind;
             cmd.m_strReportName = report.strNameReport;
             if(instance != null)
             {
@@ -925,8 +919,7 @@ namespace     WebCore
             }
             CmdInfoWeb cmd = new CmdInfoWeb();
 
-            // The operation is selected by a raw code for the station list.
-            cmd.m_iOperationType = 352;
+            cmd.m_iOperationType = (int)CmdInfoWeb.CommandTypes.WebStation;
             ResultCmd res = new ResultInfoWeb();
             cli.ExecuteCommand(cmd, res);
             ResultInfoWeb resultInfo = (ResultInfoWeb)res;
@@ -945,7 +938,7 @@ namespace     WebCore
             {
                 sst = new SStation();
                 sst.Name = "DefaultStation";
-                sst.URL = Convert.ToString(AppSettingsProxy.Instance["DefaultStation"]);
+                sst.URL = AppSettingsProxy.Instance["DefaultStation"];
                 ArStations.Add(sst);
             }
             return true;
