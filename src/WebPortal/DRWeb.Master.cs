@@ -3,8 +3,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI.WebControls;
 
-using redirector = System.Web.HttpContext;
-
 namespace WebPortal
 {
     public partial class DRWeb : System.Web.UI.MasterPage
@@ -14,8 +12,8 @@ namespace WebPortal
         // kept per session: the page that sets it (drg.aspx) is one user's
         public static string DRBodyAttrs
         {
-            get { return redirector.Current.Session["DRBodyAttrs"] as string; }
-            set { redirector.Current.Session["DRBodyAttrs"] = value; }
+            get { return HttpContext.Current.Session["DRBodyAttrs"] as string; }
+            set { HttpContext.Current.Session["DRBodyAttrs"] = value; }
         }
 
         protected static string connStrLanguageDb
@@ -36,9 +34,9 @@ namespace WebPortal
         {
             get 
             { 
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    string station = redirector.Current.Session["DRCurrentStation"] as string;
+                    string station = HttpContext.Current.Session["DRCurrentStation"] as string;
                     if (station != null)
                     {
                         return station; 
@@ -52,15 +50,15 @@ namespace WebPortal
             }
             set
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
                     if (value.Length > 0)
                     {
-                        redirector.Current.Session["DRCurrentStation"] = value;
+                        HttpContext.Current.Session["DRCurrentStation"] = value;
                     }
                     else
                     {
-                        redirector.Current.Session["DRCurrentStation"] = null;
+                        HttpContext.Current.Session["DRCurrentStation"] = null;
                     }
                 }
             }
@@ -226,9 +224,9 @@ namespace WebPortal
         public static string diagSessionId {
             get 
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    return redirector.Current.Session.SessionID;
+                    return HttpContext.Current.Session.SessionID;
                 }
                 return "unknown";
             }
@@ -237,9 +235,9 @@ namespace WebPortal
         public static string diagIsSessionAllowed {
             get 
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    return WebCore.PortalDataManager.IsSessionAllowed(redirector.Current.Session.SessionID).ToString();
+                    return WebCore.PortalDataManager.IsSessionAllowed(HttpContext.Current.Session.SessionID).ToString();
                 }
                 else
                 {
@@ -256,7 +254,7 @@ namespace WebPortal
         {
             get
             {
-                object trier = redirector.Current.Session["Translator"];
+                object trier = HttpContext.Current.Session["Translator"];
                 if (trier == null)
                 {
                     string portalLang = AppSettings["portalLanguage"];
@@ -265,7 +263,7 @@ namespace WebPortal
                         portalLang = "English";
                     }
                     trier = new WebCore.Translator(portalLang);
-                    redirector.Current.Session["Translator"] = trier; 
+                    HttpContext.Current.Session["Translator"] = trier; 
                 }
                 return trier as WebCore.Translator;
             }
@@ -274,7 +272,7 @@ namespace WebPortal
         // atrization check
         public static bool CheckWebPortalIntegrity(ref string whichFile)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 // check files existence
                 string[] files = {"checkstate.aspx", "Default.aspx", "drg.aspx", "error.aspx",
@@ -282,7 +280,7 @@ namespace WebPortal
                     "main.aspx", "wait.aspx", "webreport.aspx", "welcome.aspx", "Global.asax",
                     "Settings.config", "Web.config"};
 
-                string webPortalDir = System.IO.Path.GetDirectoryName(redirector.Current.Request.PhysicalPath);
+                string webPortalDir = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
 
                 foreach (string file in files)
                 {
@@ -300,7 +298,7 @@ namespace WebPortal
 
         public static bool CheckLicenseAccess()
         {
-            if (redirector.Current != null && WebCore.PortalDataManager.IsSessionAllowed( redirector.Current.Session.SessionID ))
+            if (HttpContext.Current != null && WebCore.PortalDataManager.IsSessionAllowed( HttpContext.Current.Session.SessionID ))
             {
                 return true;
             }
@@ -313,7 +311,7 @@ namespace WebPortal
                 {
                     return false;
                 }
-                WebCore.PortalDataManager.AllowSession(redirector.Current.Session.SessionID);
+                WebCore.PortalDataManager.AllowSession(HttpContext.Current.Session.SessionID);
                 return true;
             }
             return false;
@@ -321,9 +319,9 @@ namespace WebPortal
 
         public static void RedirectDefault()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                redirector.Current.Response.Redirect("Default.aspx", true);
+                HttpContext.Current.Response.Redirect("Default.aspx", true);
             }
         }
 
@@ -353,7 +351,7 @@ namespace WebPortal
 
         public static bool AuthrozeUser(string login, string password, ref string DefaultReport)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 if (WebCore.PortalDataManager.IsNeedAuth())
                 {
@@ -431,11 +429,11 @@ namespace WebPortal
 
         public static string GetRedirectBase()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                if (redirector.Current.Session["RedirectBase"] == null)
+                if (HttpContext.Current.Session["RedirectBase"] == null)
                 {
-                    string path = redirector.Current.Request.Url.AbsoluteUri;
+                    string path = HttpContext.Current.Request.Url.AbsoluteUri;
                     string[] parts = path.Split('/');
 
                     string baseUrl = "";
@@ -443,24 +441,24 @@ namespace WebPortal
                     {
                         baseUrl += parts[i] + "/";
                     }
-                    redirector.Current.Session["RedirectBase"] = baseUrl;
+                    HttpContext.Current.Session["RedirectBase"] = baseUrl;
                 }
-                return redirector.Current.Session["RedirectBase"] as string;
+                return HttpContext.Current.Session["RedirectBase"] as string;
             }
             return "";
         }
 
         public static void Redirect(string path)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                redirector.Current.Response.Redirect(path, true);
+                HttpContext.Current.Response.Redirect(path, true);
             }
         }
 
         public static void RedirectToFileReport(string reportName, string instanceName)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 int repId = WebCore.PortalDataManager.GetPortalData().reports.GetReport(reportName).id;
                 if( instanceName.Length > 0 )
@@ -477,9 +475,9 @@ namespace WebPortal
 
         public static string GetPageName()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                return System.IO.Path.GetFileName(redirector.Current.Request.PhysicalPath);
+                return System.IO.Path.GetFileName(HttpContext.Current.Request.PhysicalPath);
             }
             else
             {
