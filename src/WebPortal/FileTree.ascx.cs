@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using WebCore;
 
-using LangProvider = WebPortal.DRWeb;
-
 using Snippets = WebPortal.Properties.Snippets;
 
 using System.Linq;
@@ -205,11 +203,11 @@ namespace WebPortal
         {
             if (IsCurrentWeek(file.fileTime))
             {
-                AddTreeNodeToParent(GetTreeNode(LangProvider.GetLangString("DETAIL_TREE_THIS_WEEK")), file);
+                AddTreeNodeToParent(GetTreeNode(DRWeb.GetLangString("DETAIL_TREE_THIS_WEEK")), file);
             }
             if (IsCurrentMonth(file.fileTime))
             {
-                AddTreeNodeToParent(GetTreeNode(LangProvider.GetLangString("DETAIL_TREE_THIS_MONTH")), file);
+                AddTreeNodeToParent(GetTreeNode(DRWeb.GetLangString("DETAIL_TREE_THIS_MONTH")), file);
             }
             AddTreeNodeToParent(GetTreeNode(GetCurrentYearMonth(file.fileTime)), file);
         }

@@ -6,8 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using htmlTable = System.Web.UI.HtmlControls.HtmlTable;
-
 namespace WebPortal
 {
     public partial class webreport : System.Web.UI.Page
