@@ -360,12 +360,12 @@ namespace WebPortal
                         Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = 0;
                         if (WebCore.PortalDataManager.GetPortalData().GetAuthUser(login, password, ref mask, ref DefaultReport))
                         {
-                            if (mask == 0 || (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED))
+                            if (mask == 0 || Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED == (mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED))
                             {
                                 WebCore.PortalDataManager.ResetAuthCredentials();
                                 return false;
                             }
-                            if ((int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK))
+                            if (Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK == (mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK))
                             {
                                 WebCore.PortalDataManager.SetAuthCredentials(login, password, mask);
                                 return true;
@@ -392,7 +392,7 @@ namespace WebPortal
                 if (WebCore.PortalDataManager.IsLoggedIn())
                 {
                     Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = WebCore.PortalDataManager.GetAuthAccessMask();
-                    if (((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
+                    if ((mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
                     {
                         if (WebCore.PortalDataManager.GetPortalData().GetUmReports(WebCore.PortalDataManager.GetAuthLogin(), WebCore.PortalDataManager.GetAuthPassword()))
                         {

@@ -44,7 +44,7 @@ namespace WebPortal
 					}
 			}
 			String tmpImgs = "";
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Pdf) == (int)Nordemex.Report.FormatType.Pdf)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Pdf) == Nordemex.Report.FormatType.Pdf)
 			{
 				if(repURL.Length > 0)
 				{
@@ -68,7 +68,7 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.InstanceCellFormatPDFNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Excel) == (int)Nordemex.Report.FormatType.Excel)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Excel) == Nordemex.Report.FormatType.Excel)
 			{
 				if(repURL.Length > 0)
 				{
@@ -92,7 +92,7 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.InstanceCellFormatXLSNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Web) == (int)Nordemex.Report.FormatType.Web)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Web) == Nordemex.Report.FormatType.Web)
 			{
 				if(webEnabled && DRWeb.showSRG)
 				{
@@ -165,7 +165,7 @@ namespace WebPortal
 					}
 			}
 			String tmpImgs = "";
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Pdf) == (int)Nordemex.Report.FormatType.Pdf)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Pdf) == Nordemex.Report.FormatType.Pdf)
 			{
 				if(repURL.Length > 0)
 				{
@@ -189,7 +189,7 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.ReportCellFormatPDFNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Excel) == (int)Nordemex.Report.FormatType.Excel)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Excel) == Nordemex.Report.FormatType.Excel)
 			{
 				if(repURL.Length > 0)
 				{
@@ -213,7 +213,7 @@ namespace WebPortal
 					tmpImgs += Properties.Snippets.ReportCellFormatXLSNone;
 				}
 			}
-			if(((int)report.reportInfo.m_ReportFormat & (int)Nordemex.Report.FormatType.Web) == (int)Nordemex.Report.FormatType.Web)
+			if((report.reportInfo.m_ReportFormat & Nordemex.Report.FormatType.Web) == Nordemex.Report.FormatType.Web)
 			{
 				if(webEnabled && DRWeb.showSRG)
 				{
