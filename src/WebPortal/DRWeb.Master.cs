@@ -177,8 +177,7 @@ namespace WebPortal
         {
             if (AppSettings[key] != "")
             {
-                int val = Int32.Parse(AppSettings[key]);
-                return val == 1;
+                return Int32.Parse(AppSettings[key]) == 1;
             }
             return def;
         }

@@ -215,13 +215,11 @@ namespace WebPortal
 
         protected FileTreeNode GetTreeNode(String path)
         {
-            FileTreeNode foundNode;
             foreach (FileTreeNode node in treeMain.Nodes)
             {
                 if (node.Text == path)
                 {
-                    foundNode = node;
-                    return foundNode;
+                    return node;
                 }
             }
 

@@ -23,8 +23,7 @@ namespace WebPortal
                 String empireImages = AppSettingsProxy.Instance["showImageBkg"];
                 if (empireImages.Length > 0)
                 {
-                    Int32 showEmpireNumber = Int32.Parse(empireImages);
-                    return showEmpireNumber == 1;
+                    return Int32.Parse(empireImages) == 1;
                 }
                 return true;
             }

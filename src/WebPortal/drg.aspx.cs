@@ -163,9 +163,7 @@ namespace WebPortal
                 batchNamesArray = new System.Collections.ArrayList();
             }
 
-            bool bResult = PortalDataManager.GetPortalData().GetBatchDefList(ref batchNamesArray);
-
-            return bResult;
+            return PortalDataManager.GetPortalData().GetBatchDefList(ref batchNamesArray);
         }
 
         protected void FillComboBatchNames()

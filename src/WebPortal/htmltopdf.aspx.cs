@@ -87,8 +87,7 @@ namespace WebPortal
 
         protected String StorePDFFile(String filename)
         {
-            Guid newId = Guid.NewGuid();
-            String newIdStr = newId.ToString();
+            String newIdStr = Guid.NewGuid().ToString();
 
             lock (pdfIdFiles)
             {
