@@ -253,18 +253,18 @@ namespace WebPortal
         {
             get
             {
-                object trier = HttpContext.Current.Session["Translator"];
-                if (trier == null)
+                object sessionTranslator = HttpContext.Current.Session["Translator"];
+                if (sessionTranslator == null)
                 {
                     string portalLang = AppSettings["portalLanguage"];
                     if (portalLang.Length == 0)
                     {
                         portalLang = "English";
                     }
-                    trier = new WebCore.Translator(portalLang);
-                    HttpContext.Current.Session["Translator"] = trier; 
+                    sessionTranslator = new WebCore.Translator(portalLang);
+                    HttpContext.Current.Session["Translator"] = sessionTranslator; 
                 }
-                return trier as WebCore.Translator;
+                return sessionTranslator as WebCore.Translator;
             }
         }
         
@@ -283,10 +283,10 @@ namespace WebPortal
 
                 foreach (string file in files)
                 {
-                    var path2 = System.IO.Path.Combine(webPortalDir, file);
-                    if (!System.IO.File.Exists(path2))
+                    var filePath = System.IO.Path.Combine(webPortalDir, file);
+                    if (!System.IO.File.Exists(filePath))
                     {
-                        whichFile = path2;
+                        whichFile = filePath;
                         return false;
                     }
                 }

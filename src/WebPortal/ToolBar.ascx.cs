@@ -20,10 +20,10 @@ namespace WebPortal
         {
             get
             {
-                String empireImages = AppSettingsProxy.Instance["showImageBkg"];
-                if (empireImages.Length > 0)
+                String showImageBkg = AppSettingsProxy.Instance["showImageBkg"];
+                if (showImageBkg.Length > 0)
                 {
-                    return Int32.Parse(empireImages) == 1;
+                    return Int32.Parse(showImageBkg) == 1;
                 }
                 return true;
             }

@@ -216,10 +216,10 @@ namespace WebPortal
 				if( strFromDate.Length > 0 )
 				{
                     // SplitDate's parts are read as day, month, year, in that order.
-                    string[] frDa = TimeDef.SplitDate(strFromDate);
-					genData.absoluteData.iFromDay = Convert.ToInt32(frDa[0]);
-					genData.absoluteData.iFromMonth = Convert.ToInt32(frDa[1]);
-					genData.absoluteData.iFromYear = Convert.ToInt32(frDa[2]);
+                    string[] fromDateArr = TimeDef.SplitDate(strFromDate);
+					genData.absoluteData.iFromDay = Convert.ToInt32(fromDateArr[0]);
+					genData.absoluteData.iFromMonth = Convert.ToInt32(fromDateArr[1]);
+					genData.absoluteData.iFromYear = Convert.ToInt32(fromDateArr[2]);
 					// The non-short-circuit & parses all three fields, so an error message is
 					// logged for each one that is missing rather than only the first.
 					if( !( GetIntParam("ATimeFromH",ref genData.absoluteData.iFromHour) &
@@ -233,10 +233,10 @@ namespace WebPortal
                     string strToDate = PortalDataManager.GetQueryString("ADateTo");
 					if( strToDate.Length > 0 )
 					{
-                        string[] toDa = TimeDef.SplitDate(strToDate);
-						genData.absoluteData.iToDay = Convert.ToInt32(toDa[0]);
-						genData.absoluteData.iToMonth = Convert.ToInt32(toDa[1]);
-						genData.absoluteData.iToYear = Convert.ToInt32(toDa[2]);
+                        string[] toDateArr = TimeDef.SplitDate(strToDate);
+						genData.absoluteData.iToDay = Convert.ToInt32(toDateArr[0]);
+						genData.absoluteData.iToMonth = Convert.ToInt32(toDateArr[1]);
+						genData.absoluteData.iToYear = Convert.ToInt32(toDateArr[2]);
 						// Same here: all three "to" time fields are checked and reported, not just
 						// the first bad one.
 						return GetIntParam("ATimeToH",ref genData.absoluteData.iToHour) &
@@ -414,8 +414,8 @@ namespace WebPortal
                 {
                     // FTimePeriod maps 0..6 to minute, hour, day, week, month, quarter, year;
                     // anything else is rejected.
-                    int nMode = int.Parse(strPer);
-                    switch (nMode)
+                    int nPeriod = int.Parse(strPer);
+                    switch (nPeriod)
                     {
                         case 0:
                             genData.fixedData.strType = "minute";
