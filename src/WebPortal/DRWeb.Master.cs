@@ -96,7 +96,7 @@ namespace WebPortal
             }
         }
 
-        public static bool showDoomNavigation
+        public static bool showNavigation
         {
             get
             {
@@ -600,7 +600,7 @@ namespace WebPortal
 
                 InitLanguages();
 
-                if (showDoomNavigation)
+                if (showNavigation)
                 {
                     ToolBar.ShowNavLinks();
                 }
