@@ -348,7 +348,7 @@ namespace WebPortal
             }
         }
 
-        public static bool AuthrozeUser(string login, string password, ref string DefaultReport)
+        public static bool AuthorizeUser(string login, string password, ref string DefaultReport)
         {
             if (HttpContext.Current != null)
             {

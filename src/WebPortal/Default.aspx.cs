@@ -36,7 +36,7 @@ namespace WebPortal
                 DefaultMessage.Text = DRWeb.GetLangString("PLEASE_WAIT");
 
                 DRWeb drWeb = this.Master as DRWeb;
-                drWeb.GetToolBar().HideNavLInks();
+                drWeb.GetToolBar().HideNavLinks();
 
                 if ( (WebCore.PortalDataManager.GetQueryString("Reload") == String.Empty) && WebCore.PortalDataManager.IsDataLoaded())
                 {

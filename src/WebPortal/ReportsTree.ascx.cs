@@ -340,7 +340,7 @@ namespace WebPortal
 			return null;
 		}
 
-        public void SelectCurentReport(String DRReportName, String DRInstanceName)
+        public void SelectCurrentReport(String DRReportName, String DRInstanceName)
         {
             SReport report = PortalDataManager.GetPortalData().reports.GetReport(DRReportName);
             if (report != null)

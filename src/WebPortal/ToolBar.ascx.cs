@@ -54,7 +54,7 @@ namespace WebPortal
             ToolBarPanel.Visible = true;
         }
 
-        public void HideNavLInks()
+        public void HideNavLinks()
         {
             // Tool bar panel:
             ToolBarPanel.Visible = false;
@@ -65,7 +65,7 @@ namespace WebPortal
             ReloadLink.Visible = false;
         }
 
-        public void HomeLinkVisibity(Boolean visible)
+        public void HomeLinkVisibility(Boolean visible)
         {
             HomeLink.Visible = visible;
         }

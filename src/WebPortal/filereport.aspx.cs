@@ -196,7 +196,7 @@ namespace WebPortal
         protected void CreateReportTree()
         {
             reportsTree.LoadTreeData();
-            reportsTree.SelectCurentReport(DRReportName, DRInstanceName);
+            reportsTree.SelectCurrentReport(DRReportName, DRInstanceName);
         }
 
         protected void InitLang()

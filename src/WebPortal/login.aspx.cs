@@ -19,7 +19,7 @@ namespace WebPortal
                 BtnLogin.Text = DRWeb.GetLangString("GO_BUTTON");
 
                 DRWeb dr = (DRWeb)this.Master;
-                dr.GetToolBar().HomeLinkVisibity(false);
+                dr.GetToolBar().HomeLinkVisibility(false);
 
                 // if there is not need for authentication
                 if (!WebCore.PortalDataManager.IsNeedAuth())
@@ -73,7 +73,7 @@ namespace WebPortal
                         string repName = "";
                         // repName is filled by the sign-in call and, when not empty, turns into a
                         // redirect to generation after sign-in.
-                        if (DRWeb.AuthrozeUser(login, password, ref repName))
+                        if (DRWeb.AuthorizeUser(login, password, ref repName))
                         {
                             // try to reload local data
                             if (DRWeb.ReloadPortalData())

@@ -10,7 +10,7 @@ namespace WebPortal
 {
     public partial class wait : System.Web.UI.Page
     {
-        public string WaitTiele { get { return Page.Title; } set { Page.Title = value; } }
+        public string WaitTitle { get { return Page.Title; } set { Page.Title = value; } }
         public string WaitMessage 
         {
             get { return WaitMessageLabel.Text; }
@@ -31,7 +31,7 @@ namespace WebPortal
         protected void Page_Load(object sender, EventArgs e)
         {
             DRWeb drWeb = this.Master as DRWeb;
-            drWeb.GetToolBar().HideNavLInks();
+            drWeb.GetToolBar().HideNavLinks();
 
             if (!IsPostBack)
             {

@@ -126,7 +126,7 @@ namespace WebPortal
                         if (WebCore.PortalDataManager.IsLoggedIn() && DRWeb.IsReportAccessible(DRReport.strNameReport))
                         {
                             CreateReportTree();
-                            reportsTree.SelectCurentReport(DRReport.strNameReport, DRInstanceName);
+                            reportsTree.SelectCurrentReport(DRReport.strNameReport, DRInstanceName);
                         }
                         else
                         {
