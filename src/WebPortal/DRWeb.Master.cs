@@ -657,7 +657,7 @@ namespace WebPortal
                     {
                         if (WebCore.PortalDataManager.IsLoggedIn())
                         {
-                            Nordemex.RemoteCommand.CmdInfoProj.ProjectState pState = 0;
+                            Nordemex.RemoteCommand.CmdInfoProj.ProjectState pState = Nordemex.RemoteCommand.CmdInfoProj.ProjectState.Unknown;
                             if (portalData.GetProjectState(ref pState))
                             {
                                 if (pState != Nordemex.RemoteCommand.CmdInfoProj.ProjectState.StateGL)

@@ -46,7 +46,7 @@ namespace WebPortal
                         if (DRWeb.CheckLicenseAccess())
                         {
                             WebCore.PortalData portalData = WebCore.PortalDataManager.GetPortalData();
-                            CmdInfoProj.ProjectState pState = 0;
+                            CmdInfoProj.ProjectState pState = CmdInfoProj.ProjectState.Unknown;
                             if (portalData.GetProjectState(ref pState))
                             {
                                 if (pState == CmdInfoProj.ProjectState.StateGL)
@@ -99,7 +99,7 @@ namespace WebPortal
 
         protected void SetCurrentProjectState( WebCore.PortalData data)
         {
-            CmdInfoProj.ProjectState pState = 0;
+            CmdInfoProj.ProjectState pState = CmdInfoProj.ProjectState.Unknown;
             if (data.GetProjectState(ref pState))
             {
                 switch (pState)
