@@ -326,7 +326,7 @@ namespace WebPortal
                 {
                     curNode = lastNode;
                 }
-				for ( i = i; i < parts.Length; i++ )
+				for ( ; i < parts.Length; i++ )
 				{
 					ReportTreeNode newNode = new ReportTreeNode();
 					newNode.SelectAction = TreeNodeSelectAction.None;
