@@ -3,8 +3,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI.WebControls;
 
-using redirector = System.Web.HttpContext;
-
 namespace WebPortal
 {
     public partial class DRWeb : System.Web.UI.MasterPage
@@ -14,8 +12,8 @@ namespace WebPortal
         // kept per session: the page that sets it (drg.aspx) is one user's
         public static string DRBodyAttrs
         {
-            get { return redirector.Current.Session["DRBodyAttrs"] as string; }
-            set { redirector.Current.Session["DRBodyAttrs"] = value; }
+            get { return HttpContext.Current.Session["DRBodyAttrs"] as string; }
+            set { HttpContext.Current.Session["DRBodyAttrs"] = value; }
         }
 
         protected static string connStrLanguageDb
@@ -36,9 +34,9 @@ namespace WebPortal
         {
             get 
             { 
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    string station = redirector.Current.Session["DRCurrentStation"] as string;
+                    string station = HttpContext.Current.Session["DRCurrentStation"] as string;
                     if (station != null)
                     {
                         return station; 
@@ -52,15 +50,15 @@ namespace WebPortal
             }
             set
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
                     if (value.Length > 0)
                     {
-                        redirector.Current.Session["DRCurrentStation"] = value;
+                        HttpContext.Current.Session["DRCurrentStation"] = value;
                     }
                     else
                     {
-                        redirector.Current.Session["DRCurrentStation"] = null;
+                        HttpContext.Current.Session["DRCurrentStation"] = null;
                     }
                 }
             }
@@ -98,7 +96,7 @@ namespace WebPortal
             }
         }
 
-        public static bool showDoomNavigation
+        public static bool showNavigation
         {
             get
             {
@@ -179,8 +177,7 @@ namespace WebPortal
         {
             if (AppSettings[key] != "")
             {
-                int val = Int32.Parse(AppSettings[key]);
-                return val == 1;
+                return Int32.Parse(AppSettings[key]) == 1;
             }
             return def;
         }
@@ -226,9 +223,9 @@ namespace WebPortal
         public static string diagSessionId {
             get 
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    return redirector.Current.Session.SessionID;
+                    return HttpContext.Current.Session.SessionID;
                 }
                 return "unknown";
             }
@@ -237,9 +234,9 @@ namespace WebPortal
         public static string diagIsSessionAllowed {
             get 
             {
-                if (redirector.Current != null)
+                if (HttpContext.Current != null)
                 {
-                    return WebCore.PortalDataManager.IsSessionAllowed(redirector.Current.Session.SessionID).ToString();
+                    return WebCore.PortalDataManager.IsSessionAllowed(HttpContext.Current.Session.SessionID).ToString();
                 }
                 else
                 {
@@ -256,25 +253,25 @@ namespace WebPortal
         {
             get
             {
-                object trier = redirector.Current.Session["Translator"];
-                if (trier == null)
+                object sessionTranslator = HttpContext.Current.Session["Translator"];
+                if (sessionTranslator == null)
                 {
                     string portalLang = AppSettings["portalLanguage"];
                     if (portalLang.Length == 0)
                     {
                         portalLang = "English";
                     }
-                    trier = new WebCore.Translator(portalLang);
-                    redirector.Current.Session["Translator"] = trier; 
+                    sessionTranslator = new WebCore.Translator(portalLang);
+                    HttpContext.Current.Session["Translator"] = sessionTranslator; 
                 }
-                return trier as WebCore.Translator;
+                return sessionTranslator as WebCore.Translator;
             }
         }
         
         // atrization check
         public static bool CheckWebPortalIntegrity(ref string whichFile)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 // check files existence
                 string[] files = {"checkstate.aspx", "Default.aspx", "drg.aspx", "error.aspx",
@@ -282,14 +279,14 @@ namespace WebPortal
                     "main.aspx", "wait.aspx", "webreport.aspx", "welcome.aspx", "Global.asax",
                     "Settings.config", "Web.config"};
 
-                string webPortalDir = System.IO.Path.GetDirectoryName(redirector.Current.Request.PhysicalPath);
+                string webPortalDir = System.IO.Path.GetDirectoryName(HttpContext.Current.Request.PhysicalPath);
 
                 foreach (string file in files)
                 {
-                    var path2 = System.IO.Path.Combine(webPortalDir, file);
-                    if (!System.IO.File.Exists(path2))
+                    var filePath = System.IO.Path.Combine(webPortalDir, file);
+                    if (!System.IO.File.Exists(filePath))
                     {
-                        whichFile = path2;
+                        whichFile = filePath;
                         return false;
                     }
                 }
@@ -300,7 +297,7 @@ namespace WebPortal
 
         public static bool CheckLicenseAccess()
         {
-            if (redirector.Current != null && WebCore.PortalDataManager.IsSessionAllowed( redirector.Current.Session.SessionID ))
+            if (HttpContext.Current != null && WebCore.PortalDataManager.IsSessionAllowed( HttpContext.Current.Session.SessionID ))
             {
                 return true;
             }
@@ -313,7 +310,7 @@ namespace WebPortal
                 {
                     return false;
                 }
-                WebCore.PortalDataManager.AllowSession(redirector.Current.Session.SessionID);
+                WebCore.PortalDataManager.AllowSession(HttpContext.Current.Session.SessionID);
                 return true;
             }
             return false;
@@ -321,9 +318,9 @@ namespace WebPortal
 
         public static void RedirectDefault()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                redirector.Current.Response.Redirect("Default.aspx", true);
+                HttpContext.Current.Response.Redirect("Default.aspx", true);
             }
         }
 
@@ -351,9 +348,9 @@ namespace WebPortal
             }
         }
 
-        public static bool AuthrozeUser(string login, string password, ref string DefaultReport)
+        public static bool AuthorizeUser(string login, string password, ref string DefaultReport)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 if (WebCore.PortalDataManager.IsNeedAuth())
                 {
@@ -362,12 +359,12 @@ namespace WebPortal
                         Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = 0;
                         if (WebCore.PortalDataManager.GetPortalData().GetAuthUser(login, password, ref mask, ref DefaultReport))
                         {
-                            if (mask == 0 || (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED))
+                            if (mask == 0 || Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED == (mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_DISABLED))
                             {
                                 WebCore.PortalDataManager.ResetAuthCredentials();
                                 return false;
                             }
-                            if ((int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK == ((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK))
+                            if (Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK == (mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_OK))
                             {
                                 WebCore.PortalDataManager.SetAuthCredentials(login, password, mask);
                                 return true;
@@ -394,7 +391,7 @@ namespace WebPortal
                 if (WebCore.PortalDataManager.IsLoggedIn())
                 {
                     Nordemex.RemoteCommand.ResultInfoUM.AccesMask mask = WebCore.PortalDataManager.GetAuthAccessMask();
-                    if (((int)mask & (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == (int)Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
+                    if ((mask & Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE) == Nordemex.RemoteCommand.ResultInfoUM.AccesMask.ACCESS_WEB_GENERATE)
                     {
                         if (WebCore.PortalDataManager.GetPortalData().GetUmReports(WebCore.PortalDataManager.GetAuthLogin(), WebCore.PortalDataManager.GetAuthPassword()))
                         {
@@ -431,11 +428,11 @@ namespace WebPortal
 
         public static string GetRedirectBase()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                if (redirector.Current.Session["RedirectBase"] == null)
+                if (HttpContext.Current.Session["RedirectBase"] == null)
                 {
-                    string path = redirector.Current.Request.Url.AbsoluteUri;
+                    string path = HttpContext.Current.Request.Url.AbsoluteUri;
                     string[] parts = path.Split('/');
 
                     string baseUrl = "";
@@ -443,24 +440,24 @@ namespace WebPortal
                     {
                         baseUrl += parts[i] + "/";
                     }
-                    redirector.Current.Session["RedirectBase"] = baseUrl;
+                    HttpContext.Current.Session["RedirectBase"] = baseUrl;
                 }
-                return redirector.Current.Session["RedirectBase"] as string;
+                return HttpContext.Current.Session["RedirectBase"] as string;
             }
             return "";
         }
 
         public static void Redirect(string path)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                redirector.Current.Response.Redirect(path, true);
+                HttpContext.Current.Response.Redirect(path, true);
             }
         }
 
         public static void RedirectToFileReport(string reportName, string instanceName)
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
                 int repId = WebCore.PortalDataManager.GetPortalData().reports.GetReport(reportName).id;
                 if( instanceName.Length > 0 )
@@ -477,9 +474,9 @@ namespace WebPortal
 
         public static string GetPageName()
         {
-            if (redirector.Current != null)
+            if (HttpContext.Current != null)
             {
-                return System.IO.Path.GetFileName(redirector.Current.Request.PhysicalPath);
+                return System.IO.Path.GetFileName(HttpContext.Current.Request.PhysicalPath);
             }
             else
             {
@@ -603,7 +600,7 @@ namespace WebPortal
 
                 InitLanguages();
 
-                if (showDoomNavigation)
+                if (showNavigation)
                 {
                     ToolBar.ShowNavLinks();
                 }
@@ -660,7 +657,7 @@ namespace WebPortal
                     {
                         if (WebCore.PortalDataManager.IsLoggedIn())
                         {
-                            Nordemex.RemoteCommand.CmdInfoProj.ProjectState pState = 0;
+                            Nordemex.RemoteCommand.CmdInfoProj.ProjectState pState = Nordemex.RemoteCommand.CmdInfoProj.ProjectState.Unknown;
                             if (portalData.GetProjectState(ref pState))
                             {
                                 if (pState != Nordemex.RemoteCommand.CmdInfoProj.ProjectState.StateGL)

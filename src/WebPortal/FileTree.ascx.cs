@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using WebCore;
 
-using LangProvider = WebPortal.DRWeb;
-
 using Snippets = WebPortal.Properties.Snippets;
 
 using System.Linq;
@@ -205,11 +203,11 @@ namespace WebPortal
         {
             if (IsCurrentWeek(file.fileTime))
             {
-                AddTreeNodeToParent(GetTreeNode(LangProvider.GetLangString("DETAIL_TREE_THIS_WEEK")), file);
+                AddTreeNodeToParent(GetTreeNode(DRWeb.GetLangString("DETAIL_TREE_THIS_WEEK")), file);
             }
             if (IsCurrentMonth(file.fileTime))
             {
-                AddTreeNodeToParent(GetTreeNode(LangProvider.GetLangString("DETAIL_TREE_THIS_MONTH")), file);
+                AddTreeNodeToParent(GetTreeNode(DRWeb.GetLangString("DETAIL_TREE_THIS_MONTH")), file);
             }
             AddTreeNodeToParent(GetTreeNode(GetCurrentYearMonth(file.fileTime)), file);
         }
@@ -217,13 +215,11 @@ namespace WebPortal
 
         protected FileTreeNode GetTreeNode(String path)
         {
-            FileTreeNode foundNode;
             foreach (FileTreeNode node in treeMain.Nodes)
             {
                 if (node.Text == path)
                 {
-                    foundNode = node;
-                    return foundNode;
+                    return node;
                 }
             }
 

@@ -20,11 +20,10 @@ namespace WebPortal
         {
             get
             {
-                String empireImages = AppSettingsProxy.Instance["showImageBkg"];
-                if (empireImages.Length > 0)
+                String showImageBkg = AppSettingsProxy.Instance["showImageBkg"];
+                if (showImageBkg.Length > 0)
                 {
-                    Int32 showEmpireNumber = Int32.Parse(empireImages);
-                    return showEmpireNumber == 1;
+                    return Int32.Parse(showImageBkg) == 1;
                 }
                 return true;
             }
@@ -55,7 +54,7 @@ namespace WebPortal
             ToolBarPanel.Visible = true;
         }
 
-        public void HideNavLInks()
+        public void HideNavLinks()
         {
             // Tool bar panel:
             ToolBarPanel.Visible = false;
@@ -66,7 +65,7 @@ namespace WebPortal
             ReloadLink.Visible = false;
         }
 
-        public void HomeLinkVisibity(Boolean visible)
+        public void HomeLinkVisibility(Boolean visible)
         {
             HomeLink.Visible = visible;
         }

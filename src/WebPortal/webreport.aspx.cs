@@ -6,8 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using htmlTable = System.Web.UI.HtmlControls.HtmlTable;
-
 namespace WebPortal
 {
     public partial class webreport : System.Web.UI.Page
@@ -128,7 +126,7 @@ namespace WebPortal
                         if (WebCore.PortalDataManager.IsLoggedIn() && DRWeb.IsReportAccessible(DRReport.strNameReport))
                         {
                             CreateReportTree();
-                            reportsTree.SelectCurentReport(DRReport.strNameReport, DRInstanceName);
+                            reportsTree.SelectCurrentReport(DRReport.strNameReport, DRInstanceName);
                         }
                         else
                         {
