@@ -238,7 +238,7 @@ namespace MobilePortal.WebAPI
                         dtSelectedTime,
                         (Nordemex.Report.FormatType)(formatMask),
                         default(Nordemex.Report.TargetType),
-                        (Nordemex.Core.Generation.ItemList)null,
+                        null,
                         ref rqId);
 
                     if (errorValue == (int)Nordemex.Err.Ok)
@@ -355,7 +355,7 @@ namespace MobilePortal.WebAPI
                              repState.genTime = reportFileStruct.m_dtXlsTimestamp.ToString();
                          }
                          
-                         repState.result = (int)errorValue;
+                         repState.result = errorValue;
                          repState.state = (int)reqState;
                          repState.rqId = sRqId;
                          return repState;
