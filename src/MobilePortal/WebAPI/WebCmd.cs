@@ -39,9 +39,8 @@ namespace MobilePortal.WebAPI
         {
             ResultCmdWebRep result = new ResultCmdWebRep();
             Client client = CreateRTMClient();
-            Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmd, result)) == Err.Ok)
+            if (client.ExecuteCommand(cmd, result) == Err.Ok)
                 return result.Rc;
 
             return Err.System;
@@ -164,9 +163,8 @@ namespace MobilePortal.WebAPI
 
                     ResultCmdWebRep result = new ResultCmdWebRep();
                     Client client = CreateRTMClient();
-                    Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdRefreshReport, result)) == Err.Ok)
+                    if (client.ExecuteCommand(cmdRefreshReport, result) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
                         if (result.Rc == Err.Ok)
@@ -229,9 +227,8 @@ namespace MobilePortal.WebAPI
 
                     ResultCmdGenRep result = new ResultCmdGenRep();
                     Client client = CreateRTMClient();
-                    Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdGenRep, result)) == Err.Ok)
+                    if (client.ExecuteCommand(cmdGenRep, result) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
                         if (result.Rc == Err.Ok)
@@ -261,9 +258,8 @@ namespace MobilePortal.WebAPI
             CmdInfoProjWeb cmdInfoProjWeb = new CmdInfoProjWeb();
             ResultCmdInfoProjWeb result = new ResultCmdInfoProjWeb();
             Client client = CreateRTMClient();
-            Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmdInfoProjWeb, result)) == Err.Ok)
+            if (client.ExecuteCommand(cmdInfoProjWeb, result) == Err.Ok)
             {
                 List<StationEntry> stationsList = new List<StationEntry>();
                 foreach (WebStationStruct element in result.WebStnList.GetWebStationsList())
