@@ -151,20 +151,20 @@ namespace MobilePortal.WebAPI
             {
                 if (Report.IsAuthReport(reportName))
                 {
-                    CmdWebRep cmdRefreshReport = new CmdWebRep();
-                    cmdRefreshReport.OpType = action;
-                    cmdRefreshReport.WebElements = new WebElementList(elements);
-                    cmdRefreshReport.ReportName = reportName;
-                    cmdRefreshReport.InstanceName = instanceName;
-                    cmdRefreshReport.TriggerId = triggerId;
-                    cmdRefreshReport.UserName = Session.Instance.SessionAuthUser;
-                    cmdRefreshReport.TemplateType = WebTemplateType.Mobile;
-                    cmdRefreshReport.SerializedState = state;
+                    CmdWebRep cmdWebReport = new CmdWebRep();
+                    cmdWebReport.OpType = action;
+                    cmdWebReport.WebElements = new WebElementList(elements);
+                    cmdWebReport.ReportName = reportName;
+                    cmdWebReport.InstanceName = instanceName;
+                    cmdWebReport.TriggerId = triggerId;
+                    cmdWebReport.UserName = Session.Instance.SessionAuthUser;
+                    cmdWebReport.TemplateType = WebTemplateType.Mobile;
+                    cmdWebReport.SerializedState = state;
 
                     ResultCmdWebRep result = new ResultCmdWebRep();
                     Client client = CreateRTMClient();
 
-                    if (client.ExecuteCommand(cmdRefreshReport, result) == Err.Ok)
+                    if (client.ExecuteCommand(cmdWebReport, result) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
                         if (result.Rc == Err.Ok)
