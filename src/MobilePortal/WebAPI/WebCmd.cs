@@ -309,12 +309,12 @@ namespace MobilePortal.WebAPI
             if (Session.Instance.IsAuthorized())
             {
                 RtmClient rtm = new RtmClient();
-                List<BatchIdInfo> sBatchInfo = new List<BatchIdInfo>();
+                List<BatchIdInfo> lstBatchInfo = new List<BatchIdInfo>();
 
                 // Null means either the caller is not authorized or the server call failed; an
                 // empty array means the call succeeded but found no batch runs.
-                if (rtm.GetBatchIdInfoList(batchName, start, end, ref sBatchInfo))
-                    return sBatchInfo.ToArray();
+                if (rtm.GetBatchIdInfoList(batchName, start, end, ref lstBatchInfo))
+                    return lstBatchInfo.ToArray();
             }
             return null;
         }
