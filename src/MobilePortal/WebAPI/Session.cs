@@ -262,7 +262,7 @@ namespace MobilePortal.WebAPI
             // session ID can still be read.
             SessionAuthorized = false;
             SessionAuthUser = "";
-            SessionAccessmask = 1;
+            SessionAccessmask = (int)AccesMask.ACCESS_DISABLED;
             Instance = null;
             HttpContext.Current.Session.Abandon();   
         }
