@@ -441,8 +441,7 @@ namespace MobilePortal.WebAPI
                     }
                 }
             }
-            Data.ReportItem reportItem = new Data.ReportItem(path);
-            entries.Add(reportItem);
+            entries.Add(new Data.ReportItem(path));
         }
 
 
