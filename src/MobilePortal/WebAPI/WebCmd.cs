@@ -39,9 +39,8 @@ namespace MobilePortal.WebAPI
         {
             ResultCmdWebRep result = new ResultCmdWebRep();
             Client client = CreateRTMClient();
-            Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmd, result)) == Err.Ok)
+            if (client.ExecuteCommand(cmd, result) == Err.Ok)
                 return result.Rc;
 
             return Err.System;
@@ -152,21 +151,20 @@ namespace MobilePortal.WebAPI
             {
                 if (Report.IsAuthReport(reportName))
                 {
-                    CmdWebRep cmdRefreshReport = new CmdWebRep();
-                    cmdRefreshReport.OpType = action;
-                    cmdRefreshReport.WebElements = new WebElementList(elements);
-                    cmdRefreshReport.ReportName = reportName;
-                    cmdRefreshReport.InstanceName = instanceName;
-                    cmdRefreshReport.TriggerId = triggerId;
-                    cmdRefreshReport.UserName = Session.Instance.SessionAuthUser;
-                    cmdRefreshReport.TemplateType = WebTemplateType.Mobile;
-                    cmdRefreshReport.SerializedState = state;
+                    CmdWebRep cmdWebReport = new CmdWebRep();
+                    cmdWebReport.OpType = action;
+                    cmdWebReport.WebElements = new WebElementList(elements);
+                    cmdWebReport.ReportName = reportName;
+                    cmdWebReport.InstanceName = instanceName;
+                    cmdWebReport.TriggerId = triggerId;
+                    cmdWebReport.UserName = Session.Instance.SessionAuthUser;
+                    cmdWebReport.TemplateType = WebTemplateType.Mobile;
+                    cmdWebReport.SerializedState = state;
 
                     ResultCmdWebRep result = new ResultCmdWebRep();
                     Client client = CreateRTMClient();
-                    Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdRefreshReport, result)) == Err.Ok)
+                    if (client.ExecuteCommand(cmdWebReport, result) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
                         if (result.Rc == Err.Ok)
@@ -229,9 +227,8 @@ namespace MobilePortal.WebAPI
 
                     ResultCmdGenRep result = new ResultCmdGenRep();
                     Client client = CreateRTMClient();
-                    Err cmdResult;
 
-                    if ((cmdResult = client.ExecuteCommand(cmdGenRep, result)) == Err.Ok)
+                    if (client.ExecuteCommand(cmdGenRep, result) == Err.Ok)
                     {
                         reqAsyncRes.resultId = result.Rc;
                         if (result.Rc == Err.Ok)
@@ -261,9 +258,8 @@ namespace MobilePortal.WebAPI
             CmdInfoProjWeb cmdInfoProjWeb = new CmdInfoProjWeb();
             ResultCmdInfoProjWeb result = new ResultCmdInfoProjWeb();
             Client client = CreateRTMClient();
-            Err cmdResult;
 
-            if ((cmdResult = client.ExecuteCommand(cmdInfoProjWeb, result)) == Err.Ok)
+            if (client.ExecuteCommand(cmdInfoProjWeb, result) == Err.Ok)
             {
                 List<StationEntry> stationsList = new List<StationEntry>();
                 foreach (WebStationStruct element in result.WebStnList.GetWebStationsList())
@@ -313,12 +309,12 @@ namespace MobilePortal.WebAPI
             if (Session.Instance.IsAuthorized())
             {
                 RtmClient rtm = new RtmClient();
-                List<BatchIdInfo> sBatchInfo = new List<BatchIdInfo>();
+                List<BatchIdInfo> lstBatchInfo = new List<BatchIdInfo>();
 
                 // Null means either the caller is not authorized or the server call failed; an
                 // empty array means the call succeeded but found no batch runs.
-                if (rtm.GetBatchIdInfoList(batchName, start, end, ref sBatchInfo))
-                    return sBatchInfo.ToArray();
+                if (rtm.GetBatchIdInfoList(batchName, start, end, ref lstBatchInfo))
+                    return lstBatchInfo.ToArray();
             }
             return null;
         }
