@@ -101,9 +101,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         public CmdWebRep.OperationType DROPType;
         protected Client CreateRTMClient()
         {
-            Client rtmclient = new RtmClient().GetClient();
-
-            return rtmclient;
+            return new RtmClient().GetClient();
         }
         //UI utility functions
 
@@ -182,9 +180,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         protected void PerformCmdAction(CmdWebRep cmd, ResultCmdGetWebRepRqState resRqState)
         {
             LogMessage("Perform action on " + cmd.OpType + " RqState=" + resRqState.RqState + " CompletionState=" + resRqState.CompletionState);
-            CmdWebRep.OperationType type = cmd.OpType;
-
-            switch (type)
+            switch (cmd.OpType)
             {
                 case CmdWebRep.OperationType.GenRep://This is result of loading web report
                 case CmdWebRep.OperationType.Reset://This is result of loading web report
@@ -206,8 +202,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         }
         protected void ShowResultMessage(Err rc)
         {
-            Err err = rc;
-            switch (err)
+            switch (rc)
             {
                 case Err.Ok:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_SUCCESS", false);
