@@ -329,10 +329,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 // to the redirect URL.
                 case "pdf":
                 case "excel":
-                    typeRep = 1;
+                    typeRep = (int)Generate.ReportType.Static;
                     break;
                 case "web":
-                    typeRep = 7;
+                    typeRep = (int)Generate.ReportType.Web;
                     break;
                 default: //print error message
                     LogError("Unknown target format - '" + repFormat + "'");
