@@ -400,14 +400,14 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             LogMessage("PerformSubmitCorrection()");
             try
             {
-                WebElement inst = GetWebElementByUuid(uuid);
-                if (inst != null)
+                WebElement elem = GetWebElementByUuid(uuid);
+                if (elem != null)
                 {
                     CmdWebRep cmd = new CmdWebRep();
                     cmd.OpType = CmdWebRep.OperationType.SubmitCorrection;
                     // TransferId comes from the element's string value. A non-numeric value throws
                     // FormatException, which the catch below reports.
-                    cmd.TransferId = int.Parse(inst.Value.StrVal);
+                    cmd.TransferId = int.Parse(elem.Value.StrVal);
                     cmd.WebElements = GetWebElementList();
                     cmd.ReportName = DRReportName;
                     cmd.InstanceName = DRInstanceName;
