@@ -1084,16 +1084,16 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 WebControl wcTarget = GetWebControlByName(targetId);
                 if (wcTarget != null)
                 {
-                    List<TargetReloadInfo> targetControlID = null;
+                    List<TargetReloadInfo> targets = null;
                     //make it delegate callaback to source if not given
                     if (SourceDependedElements.ContainsKey(sourceId))
                     {
-                        targetControlID = SourceDependedElements[sourceId];
+                        targets = SourceDependedElements[sourceId];
                     }
                     else
                     {
-                        targetControlID = new List<TargetReloadInfo>();
-                        SourceDependedElements.Add(sourceId, targetControlID);
+                        targets = new List<TargetReloadInfo>();
+                        SourceDependedElements.Add(sourceId, targets);
                         ListControl lc = wcSource as ListControl;
                         if (lc != null)
                         {
@@ -1123,7 +1123,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
 
                     // Registering the same target twice adds it twice, and it is then reloaded
                     // twice per change.
-                    targetControlID.Add(tl);
+                    targets.Add(tl);
                 }
             }
 
