@@ -1181,7 +1181,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 }
             }
         }
-        protected void ReloadTagList(ListControl source, ListItemCollection targetList, DataHistoryType hdType)
+        protected void ReloadTagList(ListControl source, ListItemCollection targetList, DataHistoryType dhType)
         {
             //Retive list items from RTM
             WebCore.PortalDataManager.SessionTimeoutEnabled = false;
@@ -1195,10 +1195,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             CmdGetItemList cmd = new CmdGetItemList();
             cmd.Address = string.Empty;
             cmd.DsName = dsname;
-            cmd.DhType = hdType;
+            cmd.DhType = dhType;
             // Local history is logged from the real-time items, external history comes from the
             // historical items, and anything else is sent as Invalid.
-            switch (hdType)
+            switch (dhType)
             {
                 case Nordemex.Core.Data.DataHistoryType.Local:
                     cmd.DsType = Nordemex.Core.Data.DataSourceType.RtItem;
