@@ -1246,25 +1246,25 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             Client rtmClient = CreateRTMClient();
 
             CmdInfoBatchIdList cmd = new CmdInfoBatchIdList();
-            ResultCmdInfoBatchIdList resRqItemList = new ResultCmdInfoBatchIdList();
+            ResultCmdInfoBatchIdList resRqIdList = new ResultCmdInfoBatchIdList();
             cmd.BatchDefName = batchDef;
             // Both bounds are DateTime's default value, 1 Jan 0001.
             cmd.TimeStart = new DateTime(); //Not supportet yet
             cmd.TimeEnd = new DateTime(); //not supported yet
 
-            Err err = rtmClient.ExecuteCommand(cmd, resRqItemList);
+            Err err = rtmClient.ExecuteCommand(cmd, resRqIdList);
             if (err == Err.Ok)
             {
-                if (resRqItemList.Rc == Err.Ok)
+                if (resRqIdList.Rc == Err.Ok)
                 {
-                    foreach (BatchIdInfo idInfo in resRqItemList.IdList)
+                    foreach (BatchIdInfo idInfo in resRqIdList.IdList)
                     {
                         targetList.Add(new ListItem(idInfo.Id,idInfo.Id));
                     }
                 }
                 else
                 {
-                    ShowResultMessage(string.Format("Error getting batch list for batch def {0} result {1}", batchDef, resRqItemList.Rc));
+                    ShowResultMessage(string.Format("Error getting batch list for batch def {0} result {1}", batchDef, resRqIdList.Rc));
                 }
             }
             else
