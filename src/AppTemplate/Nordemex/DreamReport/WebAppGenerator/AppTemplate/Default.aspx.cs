@@ -101,9 +101,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         public CmdWebRep.OperationType DROPType;
         protected Client CreateRTMClient()
         {
-            Client rtmclient = new RtmClient().GetClient();
-
-            return rtmclient;
+            return new RtmClient().GetClient();
         }
         //UI utility functions
 
@@ -182,9 +180,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         protected void PerformCmdAction(CmdWebRep cmd, ResultCmdGetWebRepRqState resRqState)
         {
             LogMessage("Perform action on " + cmd.OpType + " RqState=" + resRqState.RqState + " CompletionState=" + resRqState.CompletionState);
-            CmdWebRep.OperationType type = cmd.OpType;
-
-            switch (type)
+            switch (cmd.OpType)
             {
                 case CmdWebRep.OperationType.GenRep://This is result of loading web report
                 case CmdWebRep.OperationType.Reset://This is result of loading web report
@@ -206,8 +202,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
         }
         protected void ShowResultMessage(Err rc)
         {
-            Err err = rc;
-            switch (err)
+            switch (rc)
             {
                 case Err.Ok:
                     DRAlertMessageValue.Value = GetLangString("MSG_HTTP_REQUEST_SUCCESS", false);
@@ -334,10 +329,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 // to the redirect URL.
                 case "pdf":
                 case "excel":
-                    typeRep = 1;
+                    typeRep = (int)Generate.ReportType.Static;
                     break;
                 case "web":
-                    typeRep = 7;
+                    typeRep = (int)Generate.ReportType.Web;
                     break;
                 default: //print error message
                     LogError("Unknown target format - '" + repFormat + "'");
@@ -405,14 +400,14 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             LogMessage("PerformSubmitCorrection()");
             try
             {
-                WebElement inst = GetWebElementByUuid(uuid);
-                if (inst != null)
+                WebElement elem = GetWebElementByUuid(uuid);
+                if (elem != null)
                 {
                     CmdWebRep cmd = new CmdWebRep();
                     cmd.OpType = CmdWebRep.OperationType.SubmitCorrection;
                     // TransferId comes from the element's string value. A non-numeric value throws
                     // FormatException, which the catch below reports.
-                    cmd.TransferId = int.Parse(inst.Value.StrVal);
+                    cmd.TransferId = int.Parse(elem.Value.StrVal);
                     cmd.WebElements = GetWebElementList();
                     cmd.ReportName = DRReportName;
                     cmd.InstanceName = DRInstanceName;
@@ -1089,16 +1084,16 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 WebControl wcTarget = GetWebControlByName(targetId);
                 if (wcTarget != null)
                 {
-                    List<TargetReloadInfo> targetControlID = null;
+                    List<TargetReloadInfo> targets = null;
                     //make it delegate callaback to source if not given
                     if (SourceDependedElements.ContainsKey(sourceId))
                     {
-                        targetControlID = SourceDependedElements[sourceId];
+                        targets = SourceDependedElements[sourceId];
                     }
                     else
                     {
-                        targetControlID = new List<TargetReloadInfo>();
-                        SourceDependedElements.Add(sourceId, targetControlID);
+                        targets = new List<TargetReloadInfo>();
+                        SourceDependedElements.Add(sourceId, targets);
                         ListControl lc = wcSource as ListControl;
                         if (lc != null)
                         {
@@ -1128,7 +1123,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
 
                     // Registering the same target twice adds it twice, and it is then reloaded
                     // twice per change.
-                    targetControlID.Add(tl);
+                    targets.Add(tl);
                 }
             }
 
@@ -1186,7 +1181,7 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
                 }
             }
         }
-        protected void ReloadTagList(ListControl source, ListItemCollection targetList, DataHistoryType hdType)
+        protected void ReloadTagList(ListControl source, ListItemCollection targetList, DataHistoryType dhType)
         {
             //Retive list items from RTM
             WebCore.PortalDataManager.SessionTimeoutEnabled = false;
@@ -1200,10 +1195,10 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             CmdGetItemList cmd = new CmdGetItemList();
             cmd.Address = string.Empty;
             cmd.DsName = dsname;
-            cmd.DhType = hdType;
+            cmd.DhType = dhType;
             // Local history is logged from the real-time items, external history comes from the
             // historical items, and anything else is sent as Invalid.
-            switch (hdType)
+            switch (dhType)
             {
                 case Nordemex.Core.Data.DataHistoryType.Local:
                     cmd.DsType = Nordemex.Core.Data.DataSourceType.RtItem;
@@ -1251,25 +1246,25 @@ namespace Nordemex.DreamReport.WebAppGenerator.AppTemplate
             Client rtmClient = CreateRTMClient();
 
             CmdInfoBatchIdList cmd = new CmdInfoBatchIdList();
-            ResultCmdInfoBatchIdList resRqItemList = new ResultCmdInfoBatchIdList();
+            ResultCmdInfoBatchIdList resRqIdList = new ResultCmdInfoBatchIdList();
             cmd.BatchDefName = batchDef;
             // Both bounds are DateTime's default value, 1 Jan 0001.
             cmd.TimeStart = new DateTime(); //Not supportet yet
             cmd.TimeEnd = new DateTime(); //not supported yet
 
-            Err err = rtmClient.ExecuteCommand(cmd, resRqItemList);
+            Err err = rtmClient.ExecuteCommand(cmd, resRqIdList);
             if (err == Err.Ok)
             {
-                if (resRqItemList.Rc == Err.Ok)
+                if (resRqIdList.Rc == Err.Ok)
                 {
-                    foreach (BatchIdInfo idInfo in resRqItemList.IdList)
+                    foreach (BatchIdInfo idInfo in resRqIdList.IdList)
                     {
                         targetList.Add(new ListItem(idInfo.Id,idInfo.Id));
                     }
                 }
                 else
                 {
-                    ShowResultMessage(string.Format("Error getting batch list for batch def {0} result {1}", batchDef, resRqItemList.Rc));
+                    ShowResultMessage(string.Format("Error getting batch list for batch def {0} result {1}", batchDef, resRqIdList.Rc));
                 }
             }
             else
