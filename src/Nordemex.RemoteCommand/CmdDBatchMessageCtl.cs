@@ -6,7 +6,6 @@ namespace Nordemex.RemoteCommand
     using System.IO;
     using System.Text;
     
-    using Nordemex.Core.Shell;
     using Nordemex.Core.Data;
 
     /// <summary>

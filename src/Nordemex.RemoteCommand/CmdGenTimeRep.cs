@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using Nordemex.Core.Generation;
-using Nordemex.Core.Shell;
 using Nordemex.Core.Data;
 using System.Runtime.InteropServices;	// for DLLs stuff
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 
 using Nordemex.Core.Data;
-using Nordemex.Core.Data.Module.Def;
 
 namespace Nordemex.RemoteCommand
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using Nordemex.Core.Data;
-using Nordemex.Core.Generation.Log;
 
 namespace Nordemex.RemoteCommand
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using Nordemex.Core.Shell;
 using Nordemex.Core.Data;
 
 namespace Nordemex.RemoteCommand
